@@ -1,0 +1,77 @@
+using _Core;
+using Microsoft.Xna.Framework;
+using System.Collections.Generic;
+
+namespace _Game
+{
+	public class DwMapEventManagerCh8Map3 : MapEventManager
+	{
+        bool playCombatMusic;
+
+        public DwMapEventManagerCh8Map3(Map _map, Chapter _chapter) : base(_map, _chapter)
+		{
+			missionTextTitle = "Find out what's going on";
+			missionTextInventory = missionTextTitle;
+		}
+		public override bool OnChangeTile(Entity entity)
+		{
+			if (base.OnChangeTile(entity))
+			{
+				return true;
+			}
+			if (!entity.IsPlayer())
+			{
+				return false;
+			}
+			return false;
+		}
+
+
+		public override void OnInteract(Entity entity)
+		{
+			base.OnInteract(entity);
+		}
+
+		public override void OnOpenDoor(Entity entity)
+		{
+		}
+
+		public override void OnStartConversation(Entity entity)
+		{
+		}
+		public override void OnKilledEntity(Entity entity)
+		{
+			base.OnKilledEntity(entity);
+		}
+
+        public override string MusicName()
+        {
+			if (!this.playCombatMusic)
+			{
+				return "ZodiacHolloman_Ambient";
+			}
+			return "ZodiacHolloman_Combat";
+        }
+        public override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);
+        }
+        public void OnUseComputer1(object sender, System.EventArgs args)
+		{
+            List<string> headers = new List<string>();
+            headers.Add("");
+            headers.Add("");
+
+            List<string> text = new List<string>();
+            text.Add("Psychiatrist case notes 1\n\nName : Dw1 Denton\nDescription : Caucasian female, aged 28 years.\nJoint American/British citizenship.\nCrime : homicide\nTrial verdict : death penalty by lethal injection");
+            text.Add("Summary\n\nMs Denton is a complex personality with borderline sociopathic tendencies and anger-management issues. A former alcoholic, Ms Denton murdered her partner as she claimed he was mistreating her son (although this was not proven in court). Her son has since been placed in the custody of his biological father.");
+
+			mapManager.AddComputerPanel(headers, text);
+		}
+
+		public override void OnExitMapTiles(object sender, System.EventArgs args)
+		{
+			Map.mapToLoad = "Ch8Map4";
+		}
+    }
+}

@@ -1,0 +1,81 @@
+using _Core;
+using System.Collections.Generic;
+
+namespace _Game
+{
+    public class DwMapEventManagerCh9Map4 : MapEventManager
+    {
+        private bool playCombatMusic;
+
+        public DwMapEventManagerCh9Map4(Map _map, Chapter _chapter)
+            : base(_map, _chapter)
+        {
+            missionTextTitle = "Find out what's going on";
+            missionTextInventory = missionTextTitle;
+        }
+
+        public override bool OnChangeTile(Entity entity)
+        {
+            if (base.OnChangeTile(entity))
+            {
+                return true;
+            }
+
+            entity.IsPlayer();
+
+            return false;
+        }
+
+        public override void OnInteract(Entity entity)
+        {
+            base.OnInteract(entity);
+        }
+
+        public override void OnOpenDoor(Entity entity)
+        {
+
+        }
+
+        public override void OnStartConversation(Entity entity)
+        {
+            base.OnStartConversation(entity);
+        }
+
+
+        public override void OnKilledEntity(Entity entity)
+        {
+            base.OnKilledEntity(entity);
+        }
+
+        public override string MusicName()
+        {
+            if (!playCombatMusic) return "ZodiacHolloman_Ambient";
+            return "ZodiacHolloman_Combat";
+        }
+
+        public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+        {
+            base.Update(gameTime);
+        }
+
+        public void OnUseComputer1(object sender, System.EventArgs args)
+        {
+            List<string> levelZeroPicturePaths = new List<string>();
+
+            levelZeroPicturePaths.Add(string.Empty);
+            levelZeroPicturePaths.Add(string.Empty);
+
+            List<string> levelZeroText = new List<string>();
+
+            levelZeroText.Add("Psychiatrist case notes 1\n\nName : Dw1 Denton\nDescription : Caucasian female, aged 28 years.\nJoint American/British citizenship.\nCrime : homicide\nTrial verdict : death penalty by lethal injection");
+            levelZeroText.Add("Summary\n\nMs Denton is a complex personality with borderline sociopathic tendencies and anger-management issues. A former alcoholic, Ms Denton murdered her partner as she claimed he was mistreating her son (although this was not proven in court). Her son has since been placed in the custody of his biological father.");
+
+            mapManager.AddComputerPanel(levelZeroPicturePaths, levelZeroText);
+        }
+
+        public override void OnExitMapTiles(object sender, System.EventArgs args)
+        {
+            Map.mapToLoad = Map.ChapterCompleted;
+        }
+    }
+}

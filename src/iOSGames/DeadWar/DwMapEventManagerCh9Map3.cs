@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+
+using Microsoft.Xna.Framework;
+
+using _Core;
+
+namespace _Game
+{
+	public class DwMapEventManagerCh9Map3 : MapEventManager
+	{
+		bool playCombatMusic;
+
+		public DwMapEventManagerCh9Map3(Map _map, Chapter _chapter) : base(_map, _chapter)
+		{
+			missionTextTitle = "Find out what's going on";
+			missionTextInventory = missionTextTitle;
+
+		}
+
+		public override bool OnChangeTile(Entity entity)
+		{
+			if(base.OnChangeTile(entity))
+			{
+				return true;
+			}
+
+			if(entity.IsPlayer())
+			{
+			}
+
+			return false;
+		}
+
+		public override void OnInteract(Entity entity)
+		{
+			base.OnInteract(entity);
+		}
+
+		public override void OnOpenDoor(Entity entity)
+		{
+		}
+
+		public override void OnStartConversation(Entity entity)
+		{
+		}
+
+		public override void OnKilledEntity(Entity entity)
+		{
+			base.OnKilledEntity(entity);
+		}
+
+
+		public override string MusicName()
+		{
+			return playCombatMusic ? "ZodiacHolloman_Combat" : "ZodiacHolloman_Ambient";
+		}
+
+		public override void Update(GameTime gameTime)
+		{
+			base.Update(gameTime);
+
+		}
+
+		public void OnUseComputer1(object sender, EventArgs args)
+		{
+			List<string> buttonNames = new List<string>();
+			buttonNames.Add("");
+			buttonNames.Add("");
+
+			List<string> descriptions = new List<string>();
+			descriptions.Add("Psychiatrist case notes 1\n\nName : Dw1 Denton\nDescription : Caucasian female, aged 28 years.\nJoint American/British citizenship.\nCrime : homicide\nTrial verdict : death penalty by lethal injection");
+			descriptions.Add("Summary\n\nMs Denton is a complex personality with borderline sociopathic tendencies and anger-management issues. A former alcoholic, Ms Denton murdered her partner as she claimed he was mistreating her son (although this was not proven in court). Her son has since been placed in the custody of his biological father.");
+
+			mapManager.AddComputerPanel(buttonNames, descriptions);
+		}
+
+		public override void OnExitMapTiles(object sender, EventArgs args)
+		{
+			Map.mapToLoad = "Ch9Map4";
+		}
+
+	}
+}
