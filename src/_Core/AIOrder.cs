@@ -1,0 +1,38 @@
+namespace _Core
+{
+    public enum AIOrder
+    {
+        None,
+        Attack,
+        Complex,
+        DoNothing,
+        ExitMapTiles,
+        Follow,
+        FollowEntity,
+        FollowMe,
+        FollowPlayer,
+        HEAL,
+        HEALED,
+        Hibernate,
+        HoldPosition,
+        Idle,
+        IdlePatrol,
+        JoinPlayer,
+        LookOutForPlayerInteraction,
+        MoveTo,
+        MoveToPosition,
+        NONE,
+        ORDER_DEFEND_THEN_ROAM,
+        ORDER_MOVETO,
+        ORDER_NONE,
+        Patrol,
+        RUN_AWAY,
+        RunToPosition,
+        SearchArea,
+        SetState,
+        SneakTo,
+        Stay,
+        Stop,
+        Wait,
+    }
+}

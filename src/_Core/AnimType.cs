@@ -1,0 +1,7 @@
+namespace _Core
+{
+    public enum AnimType
+    {
+        Idle,
+    }
+}

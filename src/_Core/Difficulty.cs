@@ -1,0 +1,9 @@
+namespace _Core
+{
+    public enum Difficulty
+    {
+        Easy,
+        Medium,
+        Hard,
+    }
+}

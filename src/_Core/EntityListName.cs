@@ -1,0 +1,8 @@
+namespace _Core
+{
+    public enum EntityListName
+    {
+        Operative = 7,
+        Foreground = 27,
+    }
+}

@@ -1,0 +1,10 @@
+namespace _Core
+{
+    public enum EntityType
+    {
+        Enemy = 6,
+        Player = 7,
+        ScreenPopups = 22,
+        ScreenPopupsText = 23,
+    }
+}

@@ -1,0 +1,16 @@
+namespace _Core
+{
+    [System.Flags]
+    public enum TextProperties
+    {
+        Regular = 0,
+        Centered = 1,
+        Centred = Centered,
+        TEXT_ALIGN_CENTER = Centered,
+        ShadowLeftAligned = 2,
+        Shadow = Centered | ShadowLeftAligned,
+        DROP_SHADOW = Shadow,
+        Align = 4,
+        SetOriginTopLeft = 8,
+    }
+}

@@ -1,0 +1,12 @@
+namespace _Core
+{
+    public enum UiState
+    {
+        Normal,
+        Disabled,
+        Hidden,
+        Pressed,
+        Released,
+        Selected,
+    }
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using _Core;
+using _Game;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace DeadWar.Tests
+{
+    [Collection("Game")]
+    public class StartTests
+    {
+        GameFixture fixture;
+
+        public StartTests(GameFixture _fixture)
+        {
+            fixture = _fixture;
+        }
+
+        List<string> Texts(GameScreenLayer layer)
+        {
+            List<string> texts = new List<string>();
+            foreach (Entity entity in fixture.Game.EntityManagerContainer[(int)layer])
+            {
+                if (entity.GetText() != null)
+                {
+                    texts.Add(entity.GetText());
+                }
+            }
+            return texts;
+        }
+
+        [Fact]
+        public void StartShowsLogoThenTitleThenMainMenu()
+        {
+            fixture.RunUntil(ScreenType.MainMenu);
+            Assert.Empty(Texts(GameScreenLayer.UIText));
+
+            fixture.Press(Keys.Enter);
+
+            Assert.Equal(new[] { "Dead", "War", "Version : 1.1" }, Texts(GameScreenLayer.UIText));
+
+            // CONTROLS is the fourth entry: NEW GAME, BUY FULL GAME, OPTIONS, CONTROLS
+            fixture.Press(Keys.Down);
+            fixture.Press(Keys.Down);
+            fixture.Press(Keys.Down);
+            fixture.Press(Keys.Enter);
+            Assert.Equal(ScreenType.OPTION, fixture.Game.ActiveScreen().Type());
+
+            fixture.Press(Keys.Escape);
+            fixture.RunUntil(ScreenType.MainMenu);
+            Assert.Contains("Dead", Texts(GameScreenLayer.UIText));
+        }
+    }
+}
