@@ -10,7 +10,7 @@ namespace _Core
         ShadowLeftAligned = 2,
         Shadow = Centered | ShadowLeftAligned,
         DROP_SHADOW = Shadow,
-        Align = 4,
+        Align = Centered,
         SetOriginTopLeft = 8,
     }
 }
