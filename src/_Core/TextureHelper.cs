@@ -6,6 +6,8 @@ namespace _Core
 {
     public static class TextureHelper
     {
+        static SpriteBatch effectSpriteBatch;
+
         public static Texture2D CreateTexture(GraphicsDevice device, int width, int height, Color color)
         {
             Texture2D texture = new Texture2D(device, width, height);
@@ -26,11 +28,13 @@ namespace _Core
         {
             double seconds = Environment.TickCount64 / 1000.0;
             Vector2 offset = new Vector2((float)Math.Sin(seconds) * 4, (float)Math.Cos(seconds * 0.7) * 4);
-            SpriteBatch spriteBatch = new SpriteBatch(GameBase.ptr.GraphicsDevice);
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
-            spriteBatch.Draw(texture, offset, Color.White * 0.15f);
-            spriteBatch.End();
-            spriteBatch.Dispose();
+            if (effectSpriteBatch == null)
+            {
+                effectSpriteBatch = new SpriteBatch(GameBase.ptr.GraphicsDevice);
+            }
+            effectSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+            effectSpriteBatch.Draw(texture, offset, Color.White * 0.15f);
+            effectSpriteBatch.End();
         }
     }
 }

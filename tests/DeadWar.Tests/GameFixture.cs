@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using _Core;
 using _Game;
 using Microsoft.Xna.Framework.Input;
@@ -57,6 +59,59 @@ namespace DeadWar.Tests
                 Game.RunOneFrame();
             }
             Assert.Equal(type, Game.ActiveScreen().Type());
+        }
+
+        /// <summary>
+        /// Closes the open screens and passes the title, so that the main menu shows.
+        /// </summary>
+        public void MainMenu()
+        {
+            for (int i = 0; i < 400 && Game.ActiveScreen() is CompanyLogoScreen; i++)
+            {
+                Frames(1);
+            }
+            for (int i = 0; i < 10 && !(Game.ActiveScreen() is DwMainMenuScreen); i++)
+            {
+                Press(Keys.Escape);
+                Frames(2);
+            }
+            Assert.IsType<DwMainMenuScreen>(Game.ActiveScreen());
+            if (Texts((int)GameScreenLayer.UIText).Count == 0)
+            {
+                Press(Keys.Enter);
+            }
+            // rebuilt as on returning to it, so the first entry is selected
+            Game.ActiveScreen().OnEnter();
+            Frames(1);
+        }
+
+        public void Down(int times)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                Press(Keys.Down);
+            }
+        }
+
+        public List<string> Texts(int layer)
+        {
+            List<string> texts = new List<string>();
+            foreach (Entity entity in Game.EntityManagerContainer[layer])
+            {
+                if (entity.GetText() != null && !entity.State.IsDeleted)
+                {
+                    texts.Add(entity.GetText());
+                }
+            }
+            return texts;
+        }
+
+        /// <summary>
+        /// A private field of a screen, to read what it shows.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         public void Dispose()

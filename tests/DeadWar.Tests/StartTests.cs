@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using _Core;
 using _Game;
 using Microsoft.Xna.Framework.Input;
@@ -16,28 +15,15 @@ namespace DeadWar.Tests
             fixture = _fixture;
         }
 
-        List<string> Texts(GameScreenLayer layer)
-        {
-            List<string> texts = new List<string>();
-            foreach (Entity entity in fixture.Game.EntityManagerContainer[(int)layer])
-            {
-                if (entity.GetText() != null)
-                {
-                    texts.Add(entity.GetText());
-                }
-            }
-            return texts;
-        }
-
         [Fact]
         public void StartShowsLogoThenTitleThenMainMenu()
         {
             fixture.RunUntil(ScreenType.MainMenu);
-            Assert.Empty(Texts(GameScreenLayer.UIText));
+            Assert.Empty(fixture.Texts((int)GameScreenLayer.UIText));
 
             fixture.Press(Keys.Enter);
 
-            Assert.Equal(new[] { "Dead", "War", "Version : 1.1" }, Texts(GameScreenLayer.UIText));
+            Assert.Equal(new[] { "Dead", "War", "Version : 1.1" }, fixture.Texts((int)GameScreenLayer.UIText));
 
             // CONTROLS is the fourth entry: NEW GAME, BUY FULL GAME, OPTIONS, CONTROLS
             fixture.Press(Keys.Down);
@@ -48,7 +34,7 @@ namespace DeadWar.Tests
 
             fixture.Press(Keys.Escape);
             fixture.RunUntil(ScreenType.MainMenu);
-            Assert.Contains("Dead", Texts(GameScreenLayer.UIText));
+            Assert.Contains("Dead", fixture.Texts((int)GameScreenLayer.UIText));
         }
     }
 }
