@@ -1,8 +1,11 @@
 namespace _Core
 {
+    /// <summary>
+    /// Orders of the AI. Idle is the default; the scripts read a follower's order under another name than the one they set.
+    /// </summary>
     public enum AIOrder
     {
-        None,
+        Idle,
         Attack,
         Complex,
         DoNothing,
@@ -10,18 +13,15 @@ namespace _Core
         Follow,
         FollowEntity,
         FollowMe,
-        FollowPlayer,
         HEAL,
         HEALED,
         Hibernate,
         HoldPosition,
-        Idle,
         IdlePatrol,
         JoinPlayer,
         LookOutForPlayerInteraction,
         MoveTo,
         MoveToPosition,
-        NONE,
         ORDER_DEFEND_THEN_ROAM,
         ORDER_MOVETO,
         ORDER_NONE,
@@ -34,5 +34,8 @@ namespace _Core
         Stay,
         Stop,
         Wait,
+        None = Follow,
+        NONE = HEAL,
+        FollowPlayer = JoinPlayer,
     }
 }

@@ -1,58 +1,32 @@
-using System;
-
 namespace _Core
 {
     /// <summary>
-    /// An entity's health, infection and awareness state.
+    /// Health, injury, infection and how much an entity draws the zombies' attention.
     /// </summary>
     public class AwarenessComponent
     {
-        public bool HasBeenInjured
+        public AwarenessComponent(int hitPoints)
         {
-            get { throw new NotImplementedException("AwarenessComponent.HasBeenInjured"); }
-            set { throw new NotImplementedException("AwarenessComponent.HasBeenInjured"); }
+            MaxHitPoints = hitPoints;
+            HitPoints = hitPoints;
+            CanBeInfected = true;
         }
 
-        public bool IsAware
-        {
-            set { throw new NotImplementedException("AwarenessComponent.IsAware"); }
-        }
+        public int MaxHitPoints { get; private set; }
+        public int HitPoints { get; set; }
+        public bool HasBeenInjured { get; set; }
+        public bool IsAware { get; set; }
+        public int AttractingAwarenessTime { get; set; }
+        public string PortaitTextureName { get; set; }
+        public bool IsInfected { get; set; }
+        public bool CanBeInfected { get; set; }
 
-        public int AttractingAwarenessTime
-        {
-            set { throw new NotImplementedException("AwarenessComponent.AttractingAwarenessTime"); }
-        }
-
-        public string PortaitTextureName
-        {
-            set { throw new NotImplementedException("AwarenessComponent.PortaitTextureName"); }
-        }
-
-        public bool IsInfected
-        {
-            get { throw new NotImplementedException("AwarenessComponent.IsInfected"); }
-            set { throw new NotImplementedException("AwarenessComponent.IsInfected"); }
-        }
-
-        public int TimeUntilChangeIntoZombie
-        {
-            set { throw new NotImplementedException("AwarenessComponent.TimeUntilChangeIntoZombie"); }
-        }
-
-        public int HitPoints
-        {
-            get { throw new NotImplementedException("AwarenessComponent.HitPoints"); }
-            set { throw new NotImplementedException("AwarenessComponent.HitPoints"); }
-        }
-
-        public bool CanBeInfected
-        {
-            set { throw new NotImplementedException("AwarenessComponent.CanBeInfected"); }
-        }
+        /// <summary>Milliseconds until an infected entity turns; below zero when no change is due.</summary>
+        public int TimeUntilChangeIntoZombie { get; set; } = -1;
 
         public bool IsInjured()
         {
-            throw new NotImplementedException("AwarenessComponent.IsInjured");
+            return HitPoints < MaxHitPoints;
         }
     }
 }

@@ -301,6 +301,7 @@ namespace _Core
             }
             int elapsed = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             timedTextElapsed += elapsed;
+            UpdateGame(elapsed, gameTime);
 
             if (fadeDelay > 0)
             {
@@ -339,7 +340,7 @@ namespace _Core
             {
                 return;
             }
-            Vector2 position = Position + new Vector2(slideOffset, 0);
+            Vector2 position = Position + new Vector2(slideOffset, 0) + GameDrawOffset();
 
             if (isButton)
             {
@@ -351,7 +352,7 @@ namespace _Core
                 {
                     spriteBatch.Draw(Texture, position + new Vector2(DropShadowOffset), SourceRectangle, Color.Black * (alpha * 0.5f), Rotation, Origin, scale, SpriteEffects.None, 0);
                 }
-                spriteBatch.Draw(Texture, position, SourceRectangle, Color * alpha, Rotation, Origin, scale, SpriteEffects.None, 0);
+                spriteBatch.Draw(Texture, position, SourceRectangle, GameDrawColor() * alpha, Rotation, Origin, scale, SpriteEffects.None, 0);
             }
             if (text != null && !isButton)
             {
@@ -410,124 +411,290 @@ namespace _Core
 
         #region Game
 
+        string kind = string.Empty;
+        VariantContainer variant;
+        ItemCarrierComponent itemCarrier;
+        WeaponsComponent weapons;
+        AwarenessComponent awareness;
+        bool doorOpen;
+        bool wasAlly;
+        Vector2 moveTarget;
+        List<Point> path = new List<Point>();
+        List<Vector2> patrol = new List<Vector2>();
+        int patrolIndex;
+        float spinSpeed;
+        int flashTime;
+        TimerRandom vibration;
+        string vibrationSound;
+        int vibrationShake;
+
+        public Vector2 Facing = new Vector2(0, 1);
+        public int AttackCooldown;
+        public int RepathTime;
+        public bool MovedThisFrame;
+        public AnimType UpperBodyAnimation;
+        public Entity Follows;
+
+        /// <summary>
+        /// Makes a game entity of the kind and values of its EntityDB entry.
+        /// </summary>
+        public void InitGame(string templateKey, VariantContainer _variant)
+        {
+            dbKey = templateKey;
+            variant = _variant;
+            kind = variant.GetString(VariantCommonNames.kind);
+            string value;
+            if (variant.Values.TryGetValue("sprite", out value) || variant.Values.TryGetValue("kind", out value) && value == "item")
+            {
+                SpriteSheetDB db = GameBase.ptr.Database.Get(SpriteSheetDB.key) as SpriteSheetDB;
+                SpriteSheet sheet = db.GetSpriteSheetFromTextureName(value);
+                Texture = sheet.Texture;
+                SourceRectangle = sheet.SourceRectangle(value);
+                SetOriginCentreOfTexture();
+            }
+            if (variant.Values.TryGetValue("HitPoints", out value))
+            {
+                awareness = new AwarenessComponent(int.Parse(value));
+            }
+            if (variant.Values.TryGetValue("Speed", out value))
+            {
+                Speed = variant.GetFloat(VariantCommonNames.Speed);
+            }
+            if (variant.Values.TryGetValue("weapon", out value))
+            {
+                weapons = new WeaponsComponent(this, value);
+                weapons.AddAmmo(1000);
+            }
+            wasAlly = variant.Values.ContainsKey("was_ally");
+            itemCarrier = new ItemCarrierComponent();
+            Color = kind == "zombie" ? Color.LightGreen : kind == "door" ? Color.SaddleBrown : kind == "corpse" ? Color.DarkRed : kind == "player" ? Color.CornflowerBlue : kind == "npc" ? Color.Khaki : Color.Gray;
+        }
+
+        public string Kind
+        {
+            get { return kind; }
+        }
+
         public VariantContainer VariantsDB
         {
-            get { throw new NotImplementedException("Entity.VariantsDB"); }
+            get { return variant; }
         }
 
         public Vector2 PositionToMoveTo
         {
-            set { throw new NotImplementedException("Entity.PositionToMoveTo"); }
+            get { return moveTarget; }
+            set
+            {
+                moveTarget = value;
+                path.Clear();
+                RepathTime = 0;
+            }
+        }
+
+        public List<Point> Path
+        {
+            get { return path; }
+        }
+
+        public List<Vector2> Patrol
+        {
+            get { return patrol; }
+        }
+
+        public int PatrolIndex
+        {
+            get { return patrolIndex; }
+            set { patrolIndex = value; }
         }
 
         public ItemCarrierComponent ItemCarrierComponentLookup
         {
-            get { throw new NotImplementedException("Entity.ItemCarrierComponentLookup"); }
+            get { return itemCarrier; }
         }
 
         public WeaponsComponent WeaponsComponentLookup
         {
-            get { throw new NotImplementedException("Entity.WeaponsComponentLookup"); }
+            get { return weapons; }
         }
 
         public AwarenessComponent AwarenessComponentLookup
         {
-            get { throw new NotImplementedException("Entity.AwarenessComponentLookup"); }
+            get { return awareness; }
         }
 
         public void Add(WeaponsComponent component)
         {
-            throw new NotImplementedException("Entity.Add");
+            weapons = component;
         }
 
         public bool IsPlayer()
         {
-            throw new NotImplementedException("Entity.IsPlayer");
+            return kind == "player";
         }
 
         public bool IsAlly()
         {
-            throw new NotImplementedException("Entity.IsAlly");
+            return IsPlayer() || (kind == "npc" && !Flags.IsSetFalse(EntityFlag.Ally));
         }
 
         public bool IsEnemy()
         {
-            throw new NotImplementedException("Entity.IsEnemy");
+            return kind == "zombie";
         }
 
         public bool IsAlive()
         {
-            throw new NotImplementedException("Entity.IsAlive");
+            return (kind == "player" || kind == "npc" || kind == "zombie") && awareness != null && awareness.HitPoints > 0 && !State.IsDeleted;
         }
 
         public bool IsCorpse()
         {
-            throw new NotImplementedException("Entity.IsCorpse");
+            return kind == "corpse";
         }
 
         public bool WasAlly()
         {
-            throw new NotImplementedException("Entity.WasAlly");
+            return wasAlly;
         }
 
         public bool IsVehicle()
         {
-            throw new NotImplementedException("Entity.IsVehicle");
+            return kind == "vehicle";
+        }
+
+        public bool IsDoor()
+        {
+            return kind == "door";
         }
 
         public bool IsMoving()
         {
-            throw new NotImplementedException("Entity.IsMoving");
+            return MovedThisFrame;
         }
 
         public bool IsWeaponUser()
         {
-            throw new NotImplementedException("Entity.IsWeaponUser");
+            return weapons != null;
+        }
+
+        /// <summary>
+        /// A door that only a script or explosives open.
+        /// </summary>
+        public bool IsLockedByTemplate()
+        {
+            return variant != null && variant.Values.ContainsKey("locked");
         }
 
         public bool IsDoorClosed()
         {
-            throw new NotImplementedException("Entity.IsDoorClosed");
+            return kind == "door" && !doorOpen;
+        }
+
+        public void OpenDoor()
+        {
+            doorOpen = true;
+            Alpha = 0.35f;
+        }
+
+        /// <summary>
+        /// The entity dies and stays as a corpse, out of the lists of the living.
+        /// </summary>
+        public void BecomeCorpse()
+        {
+            wasAlly = IsAlly();
+            kind = "corpse";
+            path.Clear();
+            moveTarget = Vector2.Zero;
+            Color = Color.DarkRed;
+            Rotation = MathHelper.PiOver2;
+        }
+
+        /// <summary>
+        /// An infected human turns into a zombie.
+        /// </summary>
+        public void BecomeZombie()
+        {
+            kind = "zombie";
+            AIOrder = AIOrder.Attack;
+            path.Clear();
+            moveTarget = Vector2.Zero;
+            Color = Color.LightGreen;
+            awareness.IsInfected = false;
+            awareness.TimeUntilChangeIntoZombie = -1;
         }
 
         public void StopMoving()
         {
-            throw new NotImplementedException("Entity.StopMoving");
+            path.Clear();
+            moveTarget = Vector2.Zero;
+            MovedThisFrame = false;
         }
 
         public void AddPatrol(List<Vector2> worldPoints)
         {
-            throw new NotImplementedException("Entity.AddPatrol");
+            patrol = new List<Vector2>(worldPoints);
+            patrolIndex = 0;
+            AIOrder = AIOrder.Patrol;
         }
 
         public void Spin(float speed, int n)
         {
-            throw new NotImplementedException("Entity.Spin");
+            spinSpeed = speed;
         }
 
         public void SetAnimationUpperBody(AnimType anim)
         {
-            throw new NotImplementedException("Entity.SetAnimationUpperBody");
+            UpperBodyAnimation = anim;
         }
 
         public void PlayVoice(VoiceEvent voiceEvent)
         {
-            throw new NotImplementedException("Entity.PlayVoice");
+            GameBase.ptr.AudioManager.PlayVoice("voice_" + voiceEvent);
         }
 
         public void StartFlashing(int ms)
         {
-            throw new NotImplementedException("Entity.StartFlashing");
+            flashTime = ms;
         }
 
         public void AddRandomVIbration(int minMs, int maxMs, string soundName)
         {
-            throw new NotImplementedException("Entity.AddRandomVIbration");
+            vibration = new TimerRandom(minMs, maxMs);
+            vibrationSound = soundName;
         }
 
         public void StopVibrating()
         {
-            throw new NotImplementedException("Entity.StopVibrating");
+            vibration = null;
+            vibrationShake = 0;
+        }
+
+        void UpdateGame(int elapsed, GameTime gameTime)
+        {
+            Rotation += spinSpeed;
+            if (flashTime > 0)
+            {
+                flashTime = Math.Max(0, flashTime - elapsed);
+            }
+            if (vibrationShake > 0)
+            {
+                vibrationShake = Math.Max(0, vibrationShake - elapsed);
+            }
+            if (vibration != null && vibration.Update(gameTime))
+            {
+                vibrationShake = 200;
+                GameBase.ptr.AudioManager.PlaySound(vibrationSound, Position);
+            }
+        }
+
+        Vector2 GameDrawOffset()
+        {
+            return vibrationShake > 0 ? new Vector2((vibrationShake / 20 % 2) * 4 - 2, 0) : Vector2.Zero;
+        }
+
+        Color GameDrawColor()
+        {
+            return flashTime > 0 && flashTime / 150 % 2 == 0 ? Color.White : Color;
         }
 
         #endregion

@@ -98,44 +98,93 @@ namespace _Core
             return entity;
         }
 
+        static MapManager MapManager
+        {
+            get { return GameBase.ptr.MapManager; }
+        }
+
+        static Point RandomTile(List<Point> tiles)
+        {
+            return tiles[GameBase.ptr.Rand.GetInt(tiles.Count)];
+        }
+
+        /// <summary>
+        /// An entity of a template in its list, not yet drawn or updated.
+        /// </summary>
         public static Entity Create(string templateName, string key, Vector2 worldPosition)
         {
-            throw new NotImplementedException("EntityFactory.Create");
+            Entity entity = MapManager.CreateEntity(templateName, key, worldPosition);
+            entity.State.canDraw(false);
+            entity.State.canUpdate(false);
+            return entity;
         }
 
         public static Entity CreateZombie(List<Point> spawnTiles)
         {
-            throw new NotImplementedException("EntityFactory.CreateZombie");
+            return CreateZombie(RandomTile(spawnTiles), 0);
         }
 
         public static Entity CreateZombie(List<Point> spawnTiles, int n)
         {
-            throw new NotImplementedException("EntityFactory.CreateZombie");
+            return CreateZombie(RandomTile(spawnTiles), n);
         }
 
+        /// <summary>
+        /// A zombie that already knows where the player is.
+        /// </summary>
         public static Entity CreateZombie(Point tile, int n)
         {
-            throw new NotImplementedException("EntityFactory.CreateZombie");
+            Entity zombie = MapManager.CreateEntity("zombie", "zombie", MapManager.CurrentMap.MapToWorld(tile));
+            zombie.AIOrder = AIOrder.Attack;
+            zombie.AwarenessComponentLookup.IsAware = true;
+            zombie.FadeIn();
+            return zombie;
         }
 
+        /// <summary>
+        /// A prisoner named "escapee" running for one of the escape tiles.
+        /// </summary>
         public static Entity CreatePrisoner(List<Point> spawnTiles, List<Point> escapeTiles)
         {
-            throw new NotImplementedException("EntityFactory.CreatePrisoner");
+            Entity prisoner = MapManager.CreateEntity("npc", "escapee", MapManager.CurrentMap.MapToWorld(RandomTile(spawnTiles)));
+            prisoner.AIOrder = AIOrder.RunToPosition;
+            prisoner.PositionToMoveTo = MapManager.CurrentMap.MapToWorld(RandomTile(escapeTiles));
+            prisoner.FadeIn();
+            return prisoner;
         }
 
         public static Entity CreateVisualIndicator(Entity target)
         {
-            throw new NotImplementedException("EntityFactory.CreateVisualIndicator");
+            Entity indicator = CreateVisualIndicator(target.Position - new Vector2(0, Map.MapTileSize));
+            indicator.Follows = target;
+            return indicator;
         }
 
+        /// <summary>
+        /// A marker over a place or an entity: "talk to me", "go here".
+        /// </summary>
         public static Entity CreateVisualIndicator(Vector2 worldPosition)
         {
-            throw new NotImplementedException("EntityFactory.CreateVisualIndicator");
+            Entity indicator = CreateSpriteCentreOrigin("indicator", "indicator", worldPosition);
+            indicator.Color = Color.Yellow;
+            indicator.StartFlashing(int.MaxValue);
+            GameBase.ptr.EntityManagerContainer[MapManager.LayerEffects].Add(indicator);
+            return indicator;
         }
 
+        /// <summary>
+        /// One puff of smoke that grows and fades away (SmokeParticleEventArgs says where and how).
+        /// </summary>
         public static void CreateSmokeParticle(object sender, EventArgs args)
         {
-            throw new NotImplementedException("EntityFactory.CreateSmokeParticle");
+            SmokeParticleEventArgs smoke = (SmokeParticleEventArgs)args;
+            Entity particle = CreateSpriteCentreOrigin("smoke", "smoke", smoke.position);
+            particle.Color = Color.Gray;
+            particle.Scale = smoke.startScale;
+            particle.ScaleTo(smoke.lifeTime, smoke.endScale);
+            particle.Alpha = 0.6f;
+            particle.FadeAndDie(smoke.lifeTime);
+            GameBase.ptr.EntityManagerContainer[MapManager.LayerEffects].Add(particle);
         }
     }
 }

@@ -153,9 +153,19 @@ namespace _Core
             return string.Empty;
         }
 
+        public const int MaxGameEntities = 300;
+
+        /// <summary>
+        /// Whether the map's lists have room for another entity.
+        /// </summary>
         public bool CanSpawnEntity()
         {
-            throw new NotImplementedException("GameBase.CanSpawnEntity");
+            int count = 0;
+            for (int i = MapManager.LayerEffects; i <= (int)EntityManagerType.ENTITIES; i++)
+            {
+                count += EntityManagerContainer[i].Count;
+            }
+            return count < MaxGameEntities;
         }
 
         public void AddScreen(GameScreen screen)

@@ -5,104 +5,222 @@ using Microsoft.Xna.Framework;
 namespace _Core
 {
     /// <summary>
-    /// Base of the per-map scripts: tile events, conversations, rewards and the map's hooks.
+    /// The script of one map: its tile events and exit tiles, and what happens when the player
+    /// interacts, talks, opens doors or kills. Each map's script derives from it.
     /// </summary>
     public class MapEventManager
     {
-        public static string allySquadName;
+        public static string allySquadName = "ally_squad";
+
+        // Each map names the same roles with its own flags.
+        public static readonly EntityFlag[] LockFlags = { EntityFlag.Locked, EntityFlag.LOCKED, EntityFlag.Lock, EntityFlag.DO_TILE_BLOCKING, EntityFlag.MapPassable, EntityFlag.OpenByKeyPad, EntityFlag.InteractsWithKeys, EntityFlag.Open, EntityFlag.CanOpen, EntityFlag.CanBeInteractedWith, EntityFlag.NoBarricade, EntityFlag.CANT_INTERACT, EntityFlag.CanInteractWithButton, EntityFlag.Ignored, EntityFlag.IsLocked, EntityFlag.Visible };
+        public static readonly EntityFlag[] KeypadFlags = { EntityFlag.KEYPAD, EntityFlag.KeyPad, EntityFlag.Keypad, EntityFlag.Door_KeyPad, EntityFlag.SHOW_INTERACTION_SYMBOL, EntityFlag.CanInteractWithKeypad, EntityFlag.PlayerCanReadDescription, EntityFlag.IsLocked };
+        public static readonly EntityFlag[] InteractFlags = { EntityFlag.ALLOW_INTERACTION, EntityFlag.Interactive, EntityFlag.InteractsWithEnter, EntityFlag.UniqueItemToPickup, EntityFlag.DONT_USE_EFFECT, EntityFlag.Inspectable, EntityFlag.InteractWith, EntityFlag.CanInteract, EntityFlag.Enabled, EntityFlag.DisableEntityCollision };
+        public static readonly EntityFlag[] ConverseFlags = { EntityFlag.CAN_CONVERSE, EntityFlag.Conversation, EntityFlag.CanConverse, EntityFlag.DisableConversation, EntityFlag.AttackForever, EntityFlag.Passive, EntityFlag.CONVERSATION, EntityFlag.SPEAKABLE, EntityFlag.Input, EntityFlag.ConversationListener, EntityFlag.AllowConversation, EntityFlag.AwakeCheckIncludeEnemy, EntityFlag.DropsItem };
+        public static readonly EntityFlag[] HoldFlags = { EntityFlag.IGNORE_PLAYER, EntityFlag.InvinceableUntilQuestGiven, EntityFlag.AI_IgnoreLineOfSight, EntityFlag.SoundEnabled, EntityFlag.Sway, EntityFlag.IsWounded, EntityFlag.Stubborn, EntityFlag.Guard, EntityFlag.Idle };
+
+        public class TileEvent
+        {
+            public string Name;
+            public string Prompt;
+            public EventHandler Handler;
+            public List<Point> Tiles;
+            public Entity Who;
+        }
 
         protected Map map;
         protected MapManager mapManager;
         protected Entity player;
         protected Conversation conversation;
         protected PortraitManager portraitManager;
-        protected List<Point> exitTiles;
-        protected string missionTextTitle;
-        protected string missionTextInventory;
+        protected List<Point> exitTiles = new List<Point>();
+        protected string missionTextTitle = string.Empty;
+        protected string missionTextInventory = string.Empty;
 
         public bool runningCutscene;
         public Entity entityCutsceneText;
         public Entity entityCutsceneButton;
         public Entity entityCutsceneBackground;
 
-        public MapEventManager(Map map, Chapter chapter)
+        public List<TileEvent> TileEvents = new List<TileEvent>();
+        public List<Entity> NotInteractive = new List<Entity>();
+
+        public MapEventManager(Map _map, Chapter chapter)
         {
-            throw new NotImplementedException("MapEventManager.MapEventManager");
+            map = _map;
+            map.MapEventManager = this;
+            mapManager = GameBase.ptr.MapManager;
+            player = mapManager.Player;
+            conversation = mapManager.Conversation;
+            portraitManager = mapManager.PortraitManager;
         }
 
+        public string MissionTextTitle
+        {
+            get { return missionTextTitle; }
+        }
+
+        public string MissionTextInventory
+        {
+            get { return missionTextInventory; }
+        }
+
+        public List<Point> ExitTiles
+        {
+            get { return exitTiles; }
+        }
+
+        #region Tile events
+
+        void AddTileEvent(string eventName, string prompt, Entity who, EventHandler handler, List<Point> tiles)
+        {
+            TileEvent tileEvent = new TileEvent();
+            tileEvent.Name = eventName;
+            tileEvent.Prompt = prompt;
+            tileEvent.Who = who;
+            tileEvent.Handler = handler;
+            tileEvent.Tiles = new List<Point>(tiles);
+            TileEvents.Add(tileEvent);
+        }
+
+        /// <summary>
+        /// The prompt shows while the player stands on one of the tiles; interacting runs the handler.
+        /// </summary>
         public void AddEventOnEnteredTile(string eventName, string prompt, EventHandler handler, List<Point> tiles)
         {
-            throw new NotImplementedException("MapEventManager.AddEventOnEnteredTile");
+            AddTileEvent(eventName, prompt, null, handler, tiles);
         }
 
+        /// <summary>
+        /// Runs the handler whenever the player enters one of the tiles.
+        /// </summary>
         public void AddEventOnEnteredTile(string eventName, EventHandler handler, List<Point> tiles)
         {
-            throw new NotImplementedException("MapEventManager.AddEventOnEnteredTile");
+            AddTileEvent(eventName, null, null, handler, tiles);
         }
 
+        /// <summary>
+        /// Runs the handler once, when that entity enters one of the tiles.
+        /// </summary>
         public void AddEventOnEnteredTile(string eventName, Entity who, EventHandler handler, List<Point> tiles)
         {
-            throw new NotImplementedException("MapEventManager.AddEventOnEnteredTile");
+            AddTileEvent(eventName, null, who, handler, tiles);
         }
 
         public void RemoveEventEventOnEnteredTile(string eventName)
         {
-            throw new NotImplementedException("MapEventManager.RemoveEventEventOnEnteredTile");
+            TileEvents.RemoveAll(e => e.Name == eventName);
         }
+
+        /// <summary>
+        /// The prompted event of the tile the player stands on, or null.
+        /// </summary>
+        public TileEvent PromptEventAt(Point tile)
+        {
+            return TileEvents.Find(e => e.Prompt != null && e.Tiles.Contains(tile));
+        }
+
+        #endregion
+
+        #region Interaction
 
         public void RemoveEntityFromInteractionManager(Entity e)
         {
-            throw new NotImplementedException("MapEventManager.RemoveEntityFromInteractionManager");
+            NotInteractive.Add(e);
         }
+
+        public bool IsLocked(Entity door)
+        {
+            return door.Flags.AnySetFalse(LockFlags) || door.IsLockedByTemplate();
+        }
+
+        public bool CanConverse(Entity npc)
+        {
+            return npc.Kind == "npc" && npc.IsAlive() && npc.Flags.AnyTrue(ConverseFlags);
+        }
+
+        /// <summary>
+        /// Whether the player can interact with the entity now: a closed door, a talker, a flagged entity,
+        /// a vehicle, or a corpse when all corpses are.
+        /// </summary>
+        public bool CanInteract(Entity e)
+        {
+            if (NotInteractive.Contains(e) || e.IsPlayer() || e.State.IsDeleted)
+            {
+                return false;
+            }
+            return e.IsDoorClosed() || e.Kind == "item" || CanConverse(e) || e.Flags.AnyTrue(InteractFlags) || e.IsVehicle() || (e.IsCorpse() && mapManager.AllCorpsesAreInteractive);
+        }
+
+        #endregion
 
         public void OnReceivedSilencer()
         {
-            throw new NotImplementedException("MapEventManager.OnReceivedSilencer");
+            AddSilencer();
+            mapManager.OnPlayerReceivedItem("ui_icon_weapon_pistol_silencer", "SILENCER");
         }
 
         public void AddSilencer()
         {
-            throw new NotImplementedException("MapEventManager.AddSilencer");
+            player.ItemCarrierComponentLookup.Add("item_silencer");
         }
 
         public void OnReceivedFlashlight()
         {
-            throw new NotImplementedException("MapEventManager.OnReceivedFlashlight");
+            player.ItemCarrierComponentLookup.Add("item_flashlight");
+            mapManager.OnPlayerReceivedItem("ui_icon_laser_sight", "FLASHLIGHT");
         }
 
         public void OnReceivedMap()
         {
-            throw new NotImplementedException("MapEventManager.OnReceivedMap");
+            player.ItemCarrierComponentLookup.Add("item_map");
+            mapManager.OnPlayerReceivedItem("ui_icon_map", "MAP");
+            AddMap();
         }
 
         public void AddMap()
         {
-            throw new NotImplementedException("MapEventManager.AddMap");
+            if (mapManager.CanAddMap && player.ItemCarrierComponentLookup.ContainsKey("item_map"))
+            {
+                mapManager.ShowMiniMap = true;
+            }
+        }
+
+        bool GiveItemToPlayer(string itemName)
+        {
+            if (player.ItemCarrierComponentLookup.ContainsKey(itemName))
+            {
+                return false;
+            }
+            player.ItemCarrierComponentLookup.Add(itemName);
+            ItemCarrierComponent.Item item = player.ItemCarrierComponentLookup.Items.Find(i => i.Key == itemName);
+            mapManager.OnPlayerReceivedItem(item.Icon, item.Description);
+            return true;
         }
 
         public bool GiveBaseballBatToPlayer()
         {
-            throw new NotImplementedException("MapEventManager.GiveBaseballBatToPlayer");
+            return GiveItemToPlayer("item_baseball_bat");
         }
 
         public bool GiveLaserSightToPlayer()
         {
-            throw new NotImplementedException("MapEventManager.GiveLaserSightToPlayer");
+            return GiveItemToPlayer("item_laser_sight");
         }
 
         public bool GiveKnifeToPlayer()
         {
-            throw new NotImplementedException("MapEventManager.GiveKnifeToPlayer");
+            return GiveItemToPlayer("item_knife");
         }
 
         public void PanCameraToPosition(Vector2 worldPosition)
         {
-            throw new NotImplementedException("MapEventManager.PanCameraToPosition");
+            PanCameraToPosition(worldPosition, 2000);
         }
 
         public void PanCameraToPosition(Vector2 worldPosition, int durationMs)
         {
-            throw new NotImplementedException("MapEventManager.PanCameraToPosition");
+            mapManager.PanCamera(worldPosition, durationMs);
         }
 
         public Entity InitSon()
@@ -112,72 +230,172 @@ namespace _Core
 
         public bool CanUpdateGameLogic()
         {
-            throw new NotImplementedException("MapEventManager.CanUpdateGameLogic");
+            return mapManager.CanUpdateGameLogic();
         }
 
+        /// <summary>
+        /// The kit a chapter starts with: a pistol and some ammo when the player has no weapon.
+        /// </summary>
         protected virtual void EquipPlayerInventory()
         {
-            throw new NotImplementedException("MapEventManager.EquipPlayerInventory");
+            if (!player.IsWeaponUser())
+            {
+                player.Add(new WeaponsComponent(player, "weapon_pistol"));
+                player.WeaponsComponentLookup.AddAmmo(50);
+            }
         }
 
+        /// <summary>
+        /// An entity entered a new tile: the player on an exit tile leaves the map (true), and the tile events run.
+        /// </summary>
         public virtual bool OnChangeTile(Entity entity)
         {
-            throw new NotImplementedException("MapEventManager.OnChangeTile");
+            if (entity.IsPlayer() && exitTiles.Contains(entity.PositionTile))
+            {
+                OnExitMapTiles(this, EventArgs.Empty);
+                return true;
+            }
+            foreach (TileEvent tileEvent in TileEvents.ToArray())
+            {
+                if (tileEvent.Prompt != null || !tileEvent.Tiles.Contains(entity.PositionTile))
+                {
+                    continue;
+                }
+                if (tileEvent.Who == entity)
+                {
+                    TileEvents.Remove(tileEvent);
+                    tileEvent.Handler(this, EventArgs.Empty);
+                }
+                else if (tileEvent.Who == null && entity.IsPlayer())
+                {
+                    tileEvent.Handler(this, EventArgs.Empty);
+                }
+            }
+            return false;
         }
 
+        /// <summary>
+        /// The default: a keypad door asks for its code, a locked door stays shut, another door opens,
+        /// and a corpse is searched for ammo.
+        /// </summary>
         public virtual void OnInteract(Entity entity)
         {
-            throw new NotImplementedException("MapEventManager.OnInteract");
+            if (entity.IsDoorClosed())
+            {
+                if (entity.Flags.AnyTrue(KeypadFlags))
+                {
+                    OnOpenKeyPad(entity);
+                }
+                else if (IsLocked(entity))
+                {
+                    mapManager.ShowNotice(string.Empty, "LOCKED");
+                }
+                else
+                {
+                    map.OpenDoor(entity);
+                    OnOpenDoor(entity);
+                }
+            }
+            else if (entity.IsCorpse())
+            {
+                mapManager.OnPlayerReceivedAmmo();
+                RemoveEntityFromInteractionManager(entity);
+            }
+            else if (entity.Kind == "item")
+            {
+                PickUp(entity);
+            }
+        }
+
+        /// <summary>
+        /// An item lying in the map goes into the player's inventory.
+        /// </summary>
+        void PickUp(Entity item)
+        {
+            item.State.deleteMe(true);
+            GameBase.ptr.EntityManagerContainer[MapManager.LayerObjects].Remove(item);
+            if (item.DbKey() == "item_ammo")
+            {
+                mapManager.OnPlayerReceivedAmmo();
+            }
+            else if (item.DbKey() == "item_health")
+            {
+                mapManager.OnPlayerFoundHealth();
+            }
+            else
+            {
+                GiveItemToPlayer(item.DbKey());
+            }
         }
 
         public virtual void OnOpenDoor(Entity door)
         {
-            throw new NotImplementedException("MapEventManager.OnOpenDoor");
+            GameBase.ptr.AudioManager.PlaySound("door_open", door.Position);
         }
 
         public virtual void OnOpenKeyPad(Entity door)
         {
-            throw new NotImplementedException("MapEventManager.OnOpenKeyPad");
+            mapManager.ShowNotice(string.Empty, "LOCKED");
         }
 
+        /// <summary>
+        /// Talking to an NPC that has nothing scripted to say.
+        /// </summary>
         public virtual void OnStartConversation(Entity npc)
         {
-            throw new NotImplementedException("MapEventManager.OnStartConversation");
+            if (!conversation.IsRunning)
+            {
+                conversation.Clear();
+                conversation.Add(npc, "...");
+                conversation.Start(npc);
+            }
         }
 
         public virtual void OnKilledEntity(Entity entity)
         {
-            throw new NotImplementedException("MapEventManager.OnKilledEntity");
+            if (entity.IsCorpse() && !entity.WasAlly())
+            {
+                GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.killedZombiesLevel1);
+                GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.killedZombiesLevel2);
+                GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.killedZombiesLevel3);
+            }
         }
 
         public virtual void OnVaccinated(Entity entity)
         {
-            throw new NotImplementedException("MapEventManager.OnVaccinated");
+            GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.vaccinateOneMember);
+            GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.vaccinateFiftyMembers);
         }
 
         public virtual string MusicName()
         {
-            throw new NotImplementedException("MapEventManager.MusicName");
+            return "Zodiac_MainTheme";
         }
 
+        /// <summary>
+        /// Drops the events bound to entities that are gone.
+        /// </summary>
         public virtual void Update(GameTime gameTime)
         {
-            throw new NotImplementedException("MapEventManager.Update");
+            TileEvents.RemoveAll(e => e.Who != null && e.Who.State.IsDeleted);
         }
 
         public virtual Vector2 CameraPosition()
         {
-            throw new NotImplementedException("MapEventManager.CameraPosition");
+            return player.Position;
         }
 
         public virtual void OnExitMapTiles(object sender, EventArgs args)
         {
-            throw new NotImplementedException("MapEventManager.OnExitMapTiles");
+            OnExitMap();
         }
 
+        /// <summary>
+        /// A map that names no next map completes the chapter.
+        /// </summary>
         public virtual void OnExitMap()
         {
-            throw new NotImplementedException("MapEventManager.OnExitMap");
+            Map.mapToLoad = Map.ChapterCompleted;
         }
     }
 }

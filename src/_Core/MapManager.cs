@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 
 namespace _Core
 {
     /// <summary>
-    /// The maps of the chapter being played, the player and the in-game HUD and panels.
+    /// The maps of the chapter being played and the play on the current one: the player, the AI,
+    /// combat, interaction, conversations, panels, the HUD and the camera.
     /// </summary>
     public class MapManager
     {
@@ -16,240 +18,1485 @@ namespace _Core
             ChangeToMainMenu,
             MAIN_MENU = ChangeToMainMenu,
             ChapterCompleted,
-            GameOver
+            GameOver,
         }
+
+        /// <summary>A panel of pages of text (computer, e-mail, TV, help, information, dead body) or a keypad.</summary>
+        public class Panel
+        {
+            public string Kind;
+            public string Texture;
+            public List<string> Titles = new List<string>();
+            public List<string> Pages = new List<string>();
+            public int Page;
+            public bool IsKeypad;
+            public int Passcode;
+            public string Entered = string.Empty;
+            public string Message = string.Empty;
+            public EventHandler OnSuccess;
+            public EventHandler OnCancel;
+        }
+
+        public class Notice
+        {
+            public string Icon;
+            public string Text;
+            public int Time;
+        }
+
+        public const int LayerEffects = 3;
+        public const int LayerObjects = 4;
+        const int NoticeTime = 3000;
+        const int InteractDistance = 48;
+        const float EntityHalfSize = 10;
+        const int ZombieNoticeDistance = 8 * Map.MapTileSize;
+        const int AttackDistance = 28;
+        const int AttackDamage = 10;
+        const int AttackDelay = 1000;
+        const int FollowDistance = 2 * Map.MapTileSize;
 
         public State state;
-        public WeaponPanel weaponPanel;
+        public WeaponPanel weaponPanel = new WeaponPanel();
 
-        public Map CurrentMap
+        Dictionary<string, Map> maps = new Dictionary<string, Map>();
+        Dictionary<Entity, Point> lastTiles = new Dictionary<Entity, Point>();
+        Vector2 camera;
+        Vector2 panFrom;
+        Vector2 panTo;
+        int panDuration;
+        int panElapsed;
+        int fireCooldown;
+        Vector2 tracerFrom;
+        Vector2 tracerTo;
+        int tracerTime;
+        string failMessage = string.Empty;
+        Texture2D pixel;
+        Texture2D lightTexture;
+
+        public MapManager()
         {
-            get { throw new NotImplementedException("MapManager.CurrentMap"); }
+            Conversation = new Conversation();
+            PortraitManager = new PortraitManager();
+            Panels = new List<Panel>();
+            Notices = new List<Notice>();
+            DrawMap = true;
         }
 
-        public Entity Player
+        public Map CurrentMap { get; private set; }
+        public Entity Player { get; private set; }
+        public Conversation Conversation { get; private set; }
+        public PortraitManager PortraitManager { get; private set; }
+        public List<Panel> Panels { get; private set; }
+        public List<Notice> Notices { get; private set; }
+        public bool DrawMap { get; set; }
+        public bool EnableStealth { get; set; }
+        public bool AllCorpsesAreInteractive { get; set; }
+        public bool CanAddMap { get; set; }
+        public bool ShowMiniMap { get; set; }
+
+        public string FailMessage
         {
-            get { throw new NotImplementedException("MapManager.Player"); }
+            get { return failMessage; }
         }
 
-        public bool DrawMap
+        MapEventManager Script
         {
-            set { throw new NotImplementedException("MapManager.DrawMap"); }
+            get { return CurrentMap == null ? null : CurrentMap.MapEventManager; }
         }
 
-        public bool EnableStealth
+        EntityManagerContainer Container
         {
-            set { throw new NotImplementedException("MapManager.EnableStealth"); }
-        }
-
-        public bool AllCorpsesAreInteractive
-        {
-            set { throw new NotImplementedException("MapManager.AllCorpsesAreInteractive"); }
-        }
-
-        public bool CanAddMap
-        {
-            set { throw new NotImplementedException("MapManager.CanAddMap"); }
-        }
-
-        public bool ShowMiniMap
-        {
-            set { throw new NotImplementedException("MapManager.ShowMiniMap"); }
+            get { return GameBase.ptr.EntityManagerContainer; }
         }
 
         public void LoadContent()
         {
-            throw new NotImplementedException("MapManager.LoadContent");
+            pixel = TextureHelper.CreateTexture(GameBase.ptr.GraphicsDevice, 1, 1, Color.White);
+            int size = 256;
+            Color[] data = new Color[size * size];
+            for (int y = 0; y < size; y++)
+            {
+                for (int x = 0; x < size; x++)
+                {
+                    float d = Vector2.Distance(new Vector2(x, y), new Vector2(size / 2f)) / (size / 2f);
+                    data[y * size + x] = Color.Black * MathHelper.Clamp(d * d, 0, 1);
+                }
+            }
+            lightTexture = new Texture2D(GameBase.ptr.GraphicsDevice, size, size);
+            lightTexture.SetData(data);
         }
 
         public void UnloadContent()
         {
-            throw new NotImplementedException("MapManager.UnloadContent");
+            maps.Clear();
         }
 
         public void InitPlayer(string variantDbKey, string description)
         {
-            throw new NotImplementedException("MapManager.InitPlayer");
+            Player = CreateEntity(variantDbKey, "player", Vector2.Zero, false);
+            Player.Description = description;
         }
 
+        /// <summary>
+        /// An entity of an EntityDB template, put in the list of its kind: doors 5, zombies 6, people 7, the rest 4.
+        /// </summary>
+        public Entity CreateEntity(string template, string key, Vector2 position, bool addToList = true)
+        {
+            VariantContainer variant = (GameBase.ptr.Database.Get(VariantDB.key) as VariantDB).Get(template);
+            Entity entity = new Entity(key);
+            entity.InitGame(template, variant);
+            entity.Position = position;
+            if (addToList)
+            {
+                Container[ListOf(entity)].Add(entity);
+            }
+            return entity;
+        }
+
+        public static int ListOf(Entity entity)
+        {
+            switch (entity.Kind)
+            {
+                case "door": return (int)EntityManagerType.DOOR;
+                case "zombie": return (int)EntityManagerType.ENEMY;
+                case "npc":
+                case "player": return (int)EntityManagerType.ENTITIES;
+                case "effect": return LayerEffects;
+            }
+            return LayerObjects;
+        }
+
+        void ClearMapLists()
+        {
+            for (int i = LayerEffects; i <= (int)EntityManagerType.ENTITIES; i++)
+            {
+                Container[i].Clear();
+            }
+            Container[(int)UiManager.ZOrder.Hud].Clear();
+            Container[(int)UiManager.ZOrder.ShadowHud].Clear();
+            lastTiles.Clear();
+            Panels.Clear();
+            Notices.Clear();
+            PortraitManager.Entities.Clear();
+            Conversation.Clear();
+            Conversation.OnFinish(null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Tears down the current map's entities.
+        /// </summary>
         public void OnExit()
         {
-            throw new NotImplementedException("MapManager.OnExit");
+            ClearMapLists();
         }
 
-        public void OnChapterFinished(State state)
+        public void OnChapterFinished(State _state)
         {
-            throw new NotImplementedException("MapManager.OnChapterFinished");
+            state = _state;
+            Panels.Clear();
+            Conversation.OnFinish(null, EventArgs.Empty);
         }
 
         public bool ContainsKey(string mapName)
         {
-            throw new NotImplementedException("MapManager.ContainsKey");
+            return maps.ContainsKey(mapName);
         }
 
         public void Add(string mapName, Map map)
         {
-            throw new NotImplementedException("MapManager.Add");
+            maps[mapName] = map;
         }
 
+        /// <summary>
+        /// Makes the map current: its entities are placed and the player stands on its start tile.
+        /// </summary>
         public void OnSetMap(string mapName)
         {
-            throw new NotImplementedException("MapManager.OnSetMap");
+            ClearMapLists();
+            CurrentMap = maps[mapName];
+            CurrentMap.MapEventManager = null;
+            ShowMiniMap = false;
+            foreach (MapEntity mapEntity in CurrentMap.Entities)
+            {
+                Entity entity = CreateEntity(mapEntity.Template, mapEntity.Key, CurrentMap.MapToWorld(mapEntity.Tile));
+                entity.Rotation = mapEntity.Rotation;
+            }
+            Player.Position = CurrentMap.MapToWorld(CurrentMap.playerStartTile);
+            Player.StopMoving();
+            Player.State.canDraw(true);
+            Player.State.canUpdate(true);
+            Player.Alpha = 1;
+            Container[(int)EntityManagerType.ENTITIES].Insert(0, Player);
+            lastTiles[Player] = Player.PositionTile;
+            camera = Player.Position;
+            panDuration = 0;
+            state = State.Playing;
         }
 
-        public void Update(GameTime gameTime)
-        {
-            throw new NotImplementedException("MapManager.Update");
-        }
+        #region State
 
-        public bool HandleInput(InputState input)
+        public bool CanUpdateGameLogic()
         {
-            throw new NotImplementedException("MapManager.HandleInput");
-        }
-
-        public void Draw(SpriteBatch spriteBatch)
-        {
-            throw new NotImplementedException("MapManager.Draw");
+            return state == State.Playing && Panels.Count == 0 && !Conversation.IsRunning;
         }
 
         public bool AcceptGameInput()
         {
-            throw new NotImplementedException("MapManager.AcceptGameInput");
-        }
-
-        public string MusicName()
-        {
-            throw new NotImplementedException("MapManager.MusicName");
-        }
-
-        public bool CanUpdateGameLogic()
-        {
-            throw new NotImplementedException("MapManager.CanUpdateGameLogic");
+            return CanUpdateGameLogic() && !IsCameraInterpolating();
         }
 
         public bool IsCameraInterpolating()
         {
-            throw new NotImplementedException("MapManager.IsCameraInterpolating");
+            return panDuration > 0;
+        }
+
+        public string MusicName()
+        {
+            return Script == null ? "Zodiac_MainTheme" : Script.MusicName();
+        }
+
+        public void PanCamera(Vector2 worldPosition, int durationMs)
+        {
+            panFrom = camera;
+            panTo = worldPosition;
+            panDuration = Math.Max(durationMs, 1);
+            panElapsed = 0;
+        }
+
+        #endregion
+
+        #region Rewards and failure
+
+        public void ShowNotice(string icon, string text)
+        {
+            Notice notice = new Notice();
+            notice.Icon = icon;
+            notice.Text = text;
+            notice.Time = NoticeTime;
+            Notices.Add(notice);
         }
 
         public void OnPlayerFoundHealth()
         {
-            throw new NotImplementedException("MapManager.OnPlayerFoundHealth");
+            Player.ItemCarrierComponentLookup.Add("item_health");
+            ShowNotice("ui_icon_health", "HEALTH PACK");
         }
 
         public void OnPlayerReceivedHealth()
         {
-            throw new NotImplementedException("MapManager.OnPlayerReceivedHealth");
+            OnPlayerFoundHealth();
         }
 
         public void OnPlayerReceivedAmmo()
         {
-            throw new NotImplementedException("MapManager.OnPlayerReceivedAmmo");
+            if (Player.IsWeaponUser())
+            {
+                Player.WeaponsComponentLookup.AddAmmo(20);
+            }
+            ShowNotice("ui_icon_ammo_bullet", "AMMO");
         }
 
         public void OnPlayerReceivedKey(string description)
         {
-            throw new NotImplementedException("MapManager.OnPlayerReceivedKey");
+            ShowNotice("ui_icon_key", description);
         }
 
         public void OnPlayerReceivedItem(string iconSpriteName, string description)
         {
-            throw new NotImplementedException("MapManager.OnPlayerReceivedItem");
+            ShowNotice(iconSpriteName, description);
         }
 
         public void OnPlayerReceivedWeapon(string weaponName)
         {
-            throw new NotImplementedException("MapManager.OnPlayerReceivedWeapon");
+            if (!Player.IsWeaponUser())
+            {
+                Player.Add(new WeaponsComponent(Player, weaponName));
+            }
+            WeaponsComponent weapons = Player.WeaponsComponentLookup;
+            weapons.AddWeapon(weaponName);
+            weapons.ChangeWeaponByIndex(weapons.NumWeapons() - 1);
+            weaponPanel.OnChangeWeapon(0);
+            VariantContainer weapon = weapons.CurrentVariant;
+            ShowNotice(weapon.Values["Icon"], weapon.GetString(VariantCommonNames.name));
         }
 
         public void OnPlayerFoundVaccine()
         {
-            throw new NotImplementedException("MapManager.OnPlayerFoundVaccine");
+            Player.ItemCarrierComponentLookup.Add("item_vaccine");
+            ShowNotice("ui_icon_syringe", "VACCINE");
         }
 
         public void OnFailedObjective(string message)
         {
-            throw new NotImplementedException("MapManager.OnFailedObjective");
+            OnFailedObjective(message, Vector2.Zero);
         }
 
+        /// <summary>
+        /// The mission has failed: game over, the camera on where it happened.
+        /// </summary>
         public void OnFailedObjective(string message, Vector2 worldPosition)
         {
-            throw new NotImplementedException("MapManager.OnFailedObjective");
+            if (state != State.Playing)
+            {
+                return;
+            }
+            state = State.GameOver;
+            failMessage = message;
+            if (worldPosition != Vector2.Zero)
+            {
+                camera = worldPosition;
+            }
+            Conversation.OnFinish(null, EventArgs.Empty);
+            Panels.Clear();
+        }
+
+        #endregion
+
+        #region Panels
+
+        void AddPanel(string kind, string texture, List<string> titles, List<string> pages)
+        {
+            Panel panel = new Panel();
+            panel.Kind = kind;
+            panel.Texture = texture;
+            panel.Titles.AddRange(titles);
+            foreach (string page in pages)
+            {
+                panel.Pages.Add(page);
+            }
+            Panels.Add(panel);
         }
 
         public void AddHelpPanel(string texture, string title, string text)
         {
-            throw new NotImplementedException("MapManager.AddHelpPanel");
+            AddPanel("HELP", texture, new List<string> { title }, new List<string> { text });
         }
 
         public void AddKeyPadPanel(int passcode, EventHandler onSuccess, EventHandler onCancel)
         {
-            throw new NotImplementedException("MapManager.AddKeyPadPanel");
+            Panel panel = new Panel();
+            panel.Kind = "KEYPAD";
+            panel.IsKeypad = true;
+            panel.Passcode = passcode;
+            panel.OnSuccess = onSuccess;
+            panel.OnCancel = onCancel;
+            panel.Pages.Add("ENTER THE DOOR CODE");
+            Panels.Add(panel);
         }
 
         public void AddComputerPanel(string text)
         {
-            throw new NotImplementedException("MapManager.AddComputerPanel");
+            AddComputerPanel(new List<string> { text });
         }
 
         public void AddComputerPanel(string page1, string page2)
         {
-            throw new NotImplementedException("MapManager.AddComputerPanel");
+            AddComputerPanel(new List<string> { page1, page2 });
         }
 
         public void AddComputerPanel(List<string> pages)
         {
-            throw new NotImplementedException("MapManager.AddComputerPanel");
+            AddPanel("COMPUTER", string.Empty, new List<string>(), pages);
         }
 
+        /// <summary>
+        /// Pages with an icon or title each; empty entries have none.
+        /// </summary>
         public void AddComputerPanel(List<string> iconsOrTitles, List<string> pages)
         {
-            throw new NotImplementedException("MapManager.AddComputerPanel");
+            AddPanel("COMPUTER", string.Empty, iconsOrTitles, pages);
         }
 
         public void AddEmailPanel(string text)
         {
-            throw new NotImplementedException("MapManager.AddEmailPanel");
+            AddPanel("E-MAIL", string.Empty, new List<string>(), new List<string> { text });
         }
 
         public void AddEmailPanel(string page1, string page2)
         {
-            throw new NotImplementedException("MapManager.AddEmailPanel");
+            AddPanel("E-MAIL", string.Empty, new List<string>(), new List<string> { page1, page2 });
         }
 
         public void AddTvPanel(string texture, string text)
         {
-            throw new NotImplementedException("MapManager.AddTvPanel");
+            AddTvPanel(texture, new List<string> { text });
         }
 
         public void AddTvPanel(string texture, List<string> texts)
         {
-            throw new NotImplementedException("MapManager.AddTvPanel");
+            AddPanel("TV", texture, new List<string>(), texts);
         }
 
         public void AddInformationPanel(string texture, List<string> titles, List<string> texts)
         {
-            throw new NotImplementedException("MapManager.AddInformationPanel");
+            AddPanel("INFORMATION", texture, titles, texts);
         }
 
         public void AddInformationPanel(List<string> textures, List<string> texts)
         {
-            throw new NotImplementedException("MapManager.AddInformationPanel");
+            AddPanel("INFORMATION", textures.Count > 0 ? textures[0] : string.Empty, new List<string>(), texts);
         }
 
         public void AddInformationPanel(string text)
         {
-            throw new NotImplementedException("MapManager.AddInformationPanel");
+            AddPanel("INFORMATION", string.Empty, new List<string>(), new List<string> { text });
         }
 
         public void AddDeadBodyPanel(string text)
         {
-            throw new NotImplementedException("MapManager.AddDeadBodyPanel");
+            AddPanel("DEAD BODY", string.Empty, new List<string>(), new List<string> { text });
         }
 
+        /// <summary>
+        /// Removes the panel on top (the keypad once its code was right).
+        /// </summary>
         public void RemoveFloatingEntity()
         {
-            throw new NotImplementedException("MapManager.RemoveFloatingEntity");
+            if (Panels.Count > 0)
+            {
+                Panels.RemoveAt(Panels.Count - 1);
+            }
         }
+
+        bool HandlePanelInput(InputState input)
+        {
+            Panel panel = Panels[Panels.Count - 1];
+            if (panel.IsKeypad)
+            {
+                for (int digit = 0; digit <= 9; digit++)
+                {
+                    if ((input.IsKeyPress(Keys.D0 + digit) || input.IsKeyPress(Keys.NumPad0 + digit)) && panel.Entered.Length < 4)
+                    {
+                        panel.Entered += digit.ToString();
+                        panel.Message = string.Empty;
+                    }
+                }
+                if (input.IsKeyPress(Keys.Back) && panel.Entered.Length > 0)
+                {
+                    panel.Entered = panel.Entered.Substring(0, panel.Entered.Length - 1);
+                }
+                if (input.IsSelectA())
+                {
+                    if (panel.Entered == panel.Passcode.ToString())
+                    {
+                        if (panel.OnSuccess != null)
+                        {
+                            panel.OnSuccess(this, EventArgs.Empty);
+                        }
+                        Panels.Remove(panel);
+                    }
+                    else
+                    {
+                        panel.Message = "WRONG CODE";
+                        panel.Entered = string.Empty;
+                    }
+                }
+                else if (input.IsSelectB())
+                {
+                    Panels.Remove(panel);
+                    if (panel.OnCancel != null)
+                    {
+                        panel.OnCancel(this, EventArgs.Empty);
+                    }
+                }
+                return true;
+            }
+            if (input.IsSelectA())
+            {
+                panel.Page++;
+                if (panel.Page >= panel.Pages.Count)
+                {
+                    Panels.Remove(panel);
+                }
+            }
+            else if (input.IsSelectB())
+            {
+                Panels.Remove(panel);
+            }
+            return true;
+        }
+
+        #endregion
+
+        #region Play
+
+        public void Update(GameTime gameTime)
+        {
+            if (CurrentMap == null)
+            {
+                return;
+            }
+            int elapsed = (int)gameTime.ElapsedGameTime.TotalMilliseconds;
+            foreach (Notice notice in Notices.ToArray())
+            {
+                notice.Time -= elapsed;
+                if (notice.Time <= 0)
+                {
+                    Notices.Remove(notice);
+                }
+            }
+            tracerTime = Math.Max(0, tracerTime - elapsed);
+            weaponPanel.highlightRemaining = Math.Max(0, weaponPanel.highlightRemaining - elapsed);
+            if (state != State.Playing)
+            {
+                return;
+            }
+            if (Conversation.IsRunning && Conversation.CurrentLine == null)
+            {
+                Conversation.OnFinish(null, EventArgs.Empty);
+            }
+            CurrentMap.Update(gameTime);
+            UpdateCamera(elapsed);
+
+            if (CanUpdateGameLogic())
+            {
+                UpdatePlayer(GameBase.ptr.InputState, elapsed);
+                foreach (Entity entity in Container[(int)EntityManagerType.ENEMY].ToArray())
+                {
+                    UpdateZombie(entity, elapsed);
+                }
+                foreach (Entity entity in Container[(int)EntityManagerType.ENTITIES].ToArray())
+                {
+                    if (!entity.IsPlayer())
+                    {
+                        UpdateNpc(entity, elapsed);
+                    }
+                }
+                foreach (Entity entity in Container[LayerEffects].ToArray())
+                {
+                    if (entity.Follows != null)
+                    {
+                        entity.Position = entity.Follows.Position - new Vector2(0, Map.MapTileSize);
+                    }
+                }
+                CheckTileChanges();
+            }
+            if (Script != null)
+            {
+                Script.Update(gameTime);
+            }
+        }
+
+        void UpdateCamera(int elapsed)
+        {
+            if (panDuration > 0)
+            {
+                panElapsed += elapsed;
+                float t = Math.Min(1, panElapsed / (float)panDuration);
+                Vector2 home = Script == null ? Player.Position : Script.CameraPosition();
+                // there and back again
+                camera = t < 0.5f ? Vector2.Lerp(panFrom, panTo, t * 2) : Vector2.Lerp(panTo, home, (t - 0.5f) * 2);
+                if (t >= 1)
+                {
+                    panDuration = 0;
+                }
+            }
+            else if (Script != null)
+            {
+                camera = Script.CameraPosition();
+            }
+        }
+
+        void CheckTileChanges()
+        {
+            List<Entity> movers = new List<Entity>(Container[(int)EntityManagerType.ENTITIES]);
+            movers.AddRange(Container[(int)EntityManagerType.ENEMY]);
+            foreach (Entity entity in movers)
+            {
+                Point tile = entity.PositionTile;
+                Point last;
+                if (!lastTiles.TryGetValue(entity, out last) || last != tile)
+                {
+                    lastTiles[entity] = tile;
+                    if (Script != null && !entity.State.IsDeleted && state == State.Playing)
+                    {
+                        Script.OnChangeTile(entity);
+                    }
+                }
+            }
+        }
+
+        static readonly Keys[] leftKeys = { Keys.Left, Keys.A };
+        static readonly Keys[] rightKeys = { Keys.Right, Keys.D };
+        static readonly Keys[] upKeys = { Keys.Up, Keys.W };
+        static readonly Keys[] downKeys = { Keys.Down, Keys.S };
+
+        static bool AnyDown(InputState input, Keys[] keys)
+        {
+            foreach (Keys key in keys)
+            {
+                if (input.IsKeyDown(key))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        void UpdatePlayer(InputState input, int elapsed)
+        {
+            Player.MovedThisFrame = false;
+            AwarenessComponent awareness = Player.AwarenessComponentLookup;
+            awareness.AttractingAwarenessTime = Math.Max(0, awareness.AttractingAwarenessTime - elapsed);
+            fireCooldown = Math.Max(0, fireCooldown - elapsed);
+            if (!Player.State.CanUpdate || IsCameraInterpolating())
+            {
+                return;
+            }
+            GamePadState pad = input.CurrentGamePadStates[(int)input.ActivePlayerIndex()];
+            Vector2 direction = pad.ThumbSticks.Left * new Vector2(1, -1);
+            if (AnyDown(input, leftKeys) || pad.IsButtonDown(Buttons.DPadLeft)) direction.X -= 1;
+            if (AnyDown(input, rightKeys) || pad.IsButtonDown(Buttons.DPadRight)) direction.X += 1;
+            if (AnyDown(input, upKeys) || pad.IsButtonDown(Buttons.DPadUp)) direction.Y -= 1;
+            if (AnyDown(input, downKeys) || pad.IsButtonDown(Buttons.DPadDown)) direction.Y += 1;
+            if (direction.LengthSquared() > 0.1f)
+            {
+                direction.Normalize();
+                Player.Facing = direction;
+                Move(Player, direction * Player.Speed * elapsed / 16.67f);
+            }
+            if ((input.IsKeyDown(Keys.Space) || pad.IsButtonDown(Buttons.RightTrigger)) && fireCooldown <= 0)
+            {
+                Fire(Player);
+            }
+        }
+
+        bool Overlaps(Vector2 position)
+        {
+            for (int corner = 0; corner < 4; corner++)
+            {
+                Vector2 point = position + new Vector2(corner % 2 == 0 ? -EntityHalfSize : EntityHalfSize, corner < 2 ? -EntityHalfSize : EntityHalfSize);
+                if (CurrentMap.IsBlocked(new Point((int)Math.Floor(point.X / Map.MapTileSize), (int)Math.Floor(point.Y / Map.MapTileSize))))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Moves an entity, sliding along walls and closed doors.
+        /// </summary>
+        public void Move(Entity entity, Vector2 delta)
+        {
+            Vector2 position = entity.Position;
+            if (!Overlaps(position + new Vector2(delta.X, 0)))
+            {
+                position.X += delta.X;
+            }
+            if (!Overlaps(position + new Vector2(0, delta.Y)))
+            {
+                position.Y += delta.Y;
+            }
+            entity.MovedThisFrame = position != entity.Position;
+            entity.Position = position;
+        }
+
+        /// <summary>
+        /// Shortest way over open tiles, 4 neighbours, the goal's own tile allowed.
+        /// </summary>
+        public List<Point> FindPath(Point from, Point to)
+        {
+            int width = CurrentMap.NumTilesX;
+            int height = CurrentMap.NumTilesY;
+            bool[] blocked = new bool[width * height];
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    blocked[y * width + x] = CurrentMap.IsWall(new Point(x, y));
+                }
+            }
+            foreach (Entity door in Container[(int)EntityManagerType.DOOR])
+            {
+                Point t = door.PositionTile;
+                if (door.IsDoorClosed() && t.X >= 0 && t.Y >= 0 && t.X < width && t.Y < height)
+                {
+                    blocked[t.Y * width + t.X] = true;
+                }
+            }
+            List<Point> path = new List<Point>();
+            if (to.X < 0 || to.Y < 0 || to.X >= width || to.Y >= height || from.X < 0 || from.Y < 0 || from.X >= width || from.Y >= height)
+            {
+                return path;
+            }
+            int[] previous = new int[width * height];
+            for (int i = 0; i < previous.Length; i++)
+            {
+                previous[i] = -1;
+            }
+            int start = from.Y * width + from.X;
+            int goal = to.Y * width + to.X;
+            Queue<int> open = new Queue<int>();
+            open.Enqueue(start);
+            previous[start] = start;
+            int[] dx = { 1, -1, 0, 0 };
+            int[] dy = { 0, 0, 1, -1 };
+            while (open.Count > 0)
+            {
+                int current = open.Dequeue();
+                if (current == goal)
+                {
+                    break;
+                }
+                for (int d = 0; d < 4; d++)
+                {
+                    int x = current % width + dx[d];
+                    int y = current / width + dy[d];
+                    int next = y * width + x;
+                    if (x < 0 || y < 0 || x >= width || y >= height || previous[next] != -1 || (blocked[next] && next != goal))
+                    {
+                        continue;
+                    }
+                    previous[next] = current;
+                    open.Enqueue(next);
+                }
+            }
+            if (previous[goal] == -1)
+            {
+                return path;
+            }
+            for (int at = goal; at != start; at = previous[at])
+            {
+                path.Insert(0, new Point(at % width, at / width));
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// Walks an entity along the way to a tile; true once it stands there.
+        /// </summary>
+        bool WalkTo(Entity entity, Point goal, int elapsed)
+        {
+            if (entity.PositionTile == goal && entity.Path.Count == 0)
+            {
+                return true;
+            }
+            entity.RepathTime -= elapsed;
+            if (entity.Path.Count == 0 || entity.RepathTime <= 0 || entity.Path[entity.Path.Count - 1] != goal)
+            {
+                entity.Path.Clear();
+                entity.Path.AddRange(FindPath(entity.PositionTile, goal));
+                entity.RepathTime = 500;
+                if (entity.Path.Count == 0)
+                {
+                    entity.MovedThisFrame = false;
+                    return entity.PositionTile == goal;
+                }
+            }
+            Vector2 next = CurrentMap.MapToWorld(entity.Path[0]);
+            Vector2 toNext = next - entity.Position;
+            float step = Math.Max(entity.Speed, 0.5f) * elapsed / 16.67f;
+            if (toNext.Length() <= step)
+            {
+                entity.Position = next;
+                entity.Path.RemoveAt(0);
+            }
+            else
+            {
+                toNext.Normalize();
+                entity.Facing = toNext;
+                entity.Position += toNext * step;
+            }
+            entity.MovedThisFrame = true;
+            return entity.Path.Count == 0 && entity.PositionTile == goal;
+        }
+
+        void UpdateZombie(Entity zombie, int elapsed)
+        {
+            zombie.MovedThisFrame = false;
+            if (!zombie.State.CanUpdate || !zombie.IsAlive())
+            {
+                return;
+            }
+            zombie.AttackCooldown = Math.Max(0, zombie.AttackCooldown - elapsed);
+            Entity target = zombie.Target != null && zombie.Target.IsAlive() ? zombie.Target : Player;
+            if (!target.State.CanUpdate || !target.IsAlive())
+            {
+                return;
+            }
+            float distance = Vector2.Distance(zombie.Position, target.Position);
+            bool aware = distance < ZombieNoticeDistance || zombie.AwarenessComponentLookup.IsAware || Player.AwarenessComponentLookup.AttractingAwarenessTime > 0;
+            if (zombie.AIOrder == AIOrder.Hibernate && distance > ZombieNoticeDistance / 2)
+            {
+                aware = false;
+            }
+            if (!aware)
+            {
+                if (zombie.AIOrder == AIOrder.Patrol && zombie.Patrol.Count > 0)
+                {
+                    Patrol(zombie, elapsed);
+                }
+                return;
+            }
+            if (distance < AttackDistance)
+            {
+                if (zombie.AttackCooldown <= 0)
+                {
+                    zombie.AttackCooldown = AttackDelay;
+                    Damage(target, AttackDamage);
+                }
+            }
+            else
+            {
+                WalkTo(zombie, target.PositionTile, elapsed);
+            }
+        }
+
+        void Patrol(Entity entity, int elapsed)
+        {
+            Point goal = new Point((int)(entity.Patrol[entity.PatrolIndex].X / Map.MapTileSize), (int)(entity.Patrol[entity.PatrolIndex].Y / Map.MapTileSize));
+            if (WalkTo(entity, goal, elapsed))
+            {
+                entity.PatrolIndex = (entity.PatrolIndex + 1) % entity.Patrol.Count;
+            }
+        }
+
+        static bool IsFollowOrder(AIOrder order)
+        {
+            return order == AIOrder.Follow || order == AIOrder.FollowMe || order == AIOrder.JoinPlayer;
+        }
+
+        void UpdateNpc(Entity npc, int elapsed)
+        {
+            npc.MovedThisFrame = false;
+            if (!npc.State.CanUpdate || !npc.IsAlive())
+            {
+                return;
+            }
+            AwarenessComponent awareness = npc.AwarenessComponentLookup;
+            if (awareness.IsInfected && awareness.TimeUntilChangeIntoZombie >= 0)
+            {
+                awareness.TimeUntilChangeIntoZombie = Math.Max(0, awareness.TimeUntilChangeIntoZombie - elapsed);
+                if (awareness.TimeUntilChangeIntoZombie == 0)
+                {
+                    Container[(int)EntityManagerType.ENTITIES].Remove(npc);
+                    PortraitManager.Remove(npc);
+                    npc.BecomeZombie();
+                    Container[(int)EntityManagerType.ENEMY].Add(npc);
+                    return;
+                }
+            }
+            if (npc.IsWeaponUser())
+            {
+                NpcShoot(npc, elapsed);
+            }
+            if (npc.PositionToMoveTo != Vector2.Zero)
+            {
+                Point goal = new Point((int)(npc.PositionToMoveTo.X / Map.MapTileSize), (int)(npc.PositionToMoveTo.Y / Map.MapTileSize));
+                if (WalkTo(npc, goal, elapsed))
+                {
+                    npc.PositionToMoveTo = Vector2.Zero;
+                }
+            }
+            else if (npc.AIOrder == AIOrder.Patrol && npc.Patrol.Count > 0)
+            {
+                Patrol(npc, elapsed);
+            }
+            else if (IsFollowOrder(npc.AIOrder) && Player.State.CanUpdate && Vector2.Distance(npc.Position, Player.Position) > FollowDistance)
+            {
+                WalkTo(npc, Player.PositionTile, elapsed);
+            }
+            else
+            {
+                npc.Path.Clear();
+            }
+        }
+
+        void NpcShoot(Entity npc, int elapsed)
+        {
+            npc.AttackCooldown = Math.Max(0, npc.AttackCooldown - elapsed);
+            if (npc.AttackCooldown > 0)
+            {
+                return;
+            }
+            VariantContainer weapon = npc.WeaponsComponentLookup.CurrentVariant;
+            float range = float.Parse(weapon.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
+            foreach (Entity zombie in Container[(int)EntityManagerType.ENEMY])
+            {
+                if (zombie.IsAlive() && Vector2.Distance(zombie.Position, npc.Position) < range)
+                {
+                    Vector2 facing = zombie.Position - npc.Position;
+                    facing.Normalize();
+                    npc.Facing = facing;
+                    Fire(npc);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fires the shooter's weapon along its facing: the first enemy on the line within range is hit, walls stop the shot.
+        /// </summary>
+        public void Fire(Entity shooter)
+        {
+            WeaponsComponent weapons = shooter.WeaponsComponentLookup;
+            if (weapons == null)
+            {
+                return;
+            }
+            VariantContainer weapon = weapons.CurrentVariant;
+            int delay = int.Parse(weapon.Values["FireDelay"]);
+            if (shooter.IsPlayer())
+            {
+                fireCooldown = delay;
+            }
+            else
+            {
+                shooter.AttackCooldown = delay;
+            }
+            if (weapons.Ammo <= 0)
+            {
+                GameBase.ptr.AudioManager.PlaySound("fire_no_ammo");
+                return;
+            }
+            weapons.Ammo--;
+            GameBase.ptr.AudioManager.PlaySound("fire_pistol", shooter.Position);
+            float range = float.Parse(weapon.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
+            int damage = int.Parse(weapon.Values["Damage"]);
+            Vector2 point = shooter.Position;
+            Entity hit = null;
+            for (float travelled = 0; travelled < range && hit == null; travelled += 8)
+            {
+                point = shooter.Position + shooter.Facing * travelled;
+                if (CurrentMap.IsWall(new Point((int)Math.Floor(point.X / Map.MapTileSize), (int)Math.Floor(point.Y / Map.MapTileSize))))
+                {
+                    break;
+                }
+                hit = HitAt(point, shooter);
+            }
+            tracerFrom = shooter.Position;
+            tracerTo = point;
+            tracerTime = 80;
+            if (hit != null)
+            {
+                Damage(hit, damage);
+            }
+        }
+
+        Entity HitAt(Vector2 point, Entity shooter)
+        {
+            foreach (Entity entity in Container[(int)EntityManagerType.ENEMY])
+            {
+                if (entity.IsAlive() && entity.State.CanUpdate && Vector2.Distance(entity.Position, point) < 14)
+                {
+                    return entity;
+                }
+            }
+            foreach (Entity entity in Container[(int)EntityManagerType.ENTITIES])
+            {
+                if (entity != shooter && !entity.IsAlly() && entity.IsAlive() && Vector2.Distance(entity.Position, point) < 14)
+                {
+                    return entity;
+                }
+            }
+            return null;
+        }
+
+        public void Damage(Entity entity, int amount)
+        {
+            AwarenessComponent awareness = entity.AwarenessComponentLookup;
+            awareness.HitPoints -= amount;
+            awareness.HasBeenInjured = true;
+            if (awareness.HitPoints <= 0)
+            {
+                Kill(entity);
+            }
+        }
+
+        /// <summary>
+        /// The player's death ends the game; anyone else is taken out of the living and stays as a corpse.
+        /// </summary>
+        public void Kill(Entity entity)
+        {
+            if (entity.IsPlayer())
+            {
+                OnFailedObjective("You have died!", entity.Position);
+                return;
+            }
+            Container[(int)EntityManagerType.ENEMY].Remove(entity);
+            Container[(int)EntityManagerType.ENTITIES].Remove(entity);
+            PortraitManager.Remove(entity);
+            entity.BecomeCorpse();
+            Container[LayerObjects].Add(entity);
+            if (Script != null)
+            {
+                Script.OnKilledEntity(entity);
+            }
+        }
+
+        /// <summary>
+        /// What A would act on: a prompted tile event under the player, or the nearest entity within reach.
+        /// </summary>
+        public Entity InteractionTarget()
+        {
+            Entity best = null;
+            float bestDistance = InteractDistance;
+            for (int i = LayerObjects; i <= (int)EntityManagerType.ENTITIES; i++)
+            {
+                foreach (Entity entity in Container[i])
+                {
+                    if (entity.IsEnemy() || !Script.CanInteract(entity))
+                    {
+                        continue;
+                    }
+                    float distance = Vector2.Distance(entity.Position, Player.Position);
+                    if (distance <= bestDistance)
+                    {
+                        best = entity;
+                        bestDistance = distance;
+                    }
+                }
+            }
+            return best;
+        }
+
+        void Interact()
+        {
+            MapEventManager.TileEvent tileEvent = Script.PromptEventAt(Player.PositionTile);
+            if (tileEvent != null)
+            {
+                tileEvent.Handler(this, EventArgs.Empty);
+                return;
+            }
+            Entity target = InteractionTarget();
+            if (target == null)
+            {
+                return;
+            }
+            if (Script.CanConverse(target))
+            {
+                Script.OnStartConversation(target);
+            }
+            else
+            {
+                Script.OnInteract(target);
+            }
+        }
+
+        Entity AdjacentNpc(Predicate<Entity> match)
+        {
+            foreach (Entity entity in Container[(int)EntityManagerType.ENTITIES])
+            {
+                if (!entity.IsPlayer() && entity.IsAlive() && Vector2.Distance(entity.Position, Player.Position) <= InteractDistance && match(entity))
+                {
+                    return entity;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A health pack heals an injured ally next to the player, or else the player.
+        /// </summary>
+        void UseHealthPack()
+        {
+            Entity patient = AdjacentNpc(e => e.AwarenessComponentLookup.IsInjured());
+            if (patient == null && Player.AwarenessComponentLookup.IsInjured())
+            {
+                patient = Player;
+            }
+            if (patient != null && Player.ItemCarrierComponentLookup.UseOne("item_health"))
+            {
+                patient.AwarenessComponentLookup.HitPoints = patient.AwarenessComponentLookup.MaxHitPoints;
+                ShowNotice("ui_icon_health", "HEALED");
+            }
+        }
+
+        void UseVaccine()
+        {
+            Entity patient = AdjacentNpc(e => e.AwarenessComponentLookup.IsInfected);
+            if (patient != null && Player.ItemCarrierComponentLookup.UseOne("item_vaccine"))
+            {
+                patient.AwarenessComponentLookup.IsInfected = false;
+                patient.AwarenessComponentLookup.TimeUntilChangeIntoZombie = -1;
+                ShowNotice("ui_icon_syringe", "VACCINATED");
+                Script.OnVaccinated(patient);
+            }
+        }
+
+        /// <summary>
+        /// C4 blows open the closed door next to the player.
+        /// </summary>
+        void UseExplosive()
+        {
+            foreach (Entity door in Container[(int)EntityManagerType.DOOR])
+            {
+                if (door.IsDoorClosed() && Vector2.Distance(door.Position, Player.Position) <= InteractDistance && Player.ItemCarrierComponentLookup.UseOne("item_explosive_c4"))
+                {
+                    GameBase.ptr.AudioManager.PlaySound("explosion", door.Position);
+                    CurrentMap.OpenDoor(door);
+                    Script.OnOpenDoor(door);
+                    return;
+                }
+            }
+        }
+
+        void ShowInventory()
+        {
+            string text = Script.MissionTextInventory + "\n";
+            foreach (ItemCarrierComponent.Item item in Player.ItemCarrierComponentLookup.Items)
+            {
+                text += "\n" + item.Description + (item.Count > 1 ? " x" + item.Count : string.Empty);
+            }
+            if (Player.IsWeaponUser())
+            {
+                text += "\n\nAMMO: " + Player.WeaponsComponentLookup.Ammo;
+            }
+            AddPanel("INVENTORY", string.Empty, new List<string>(), new List<string> { text });
+        }
+
+        public bool HandleInput(InputState input)
+        {
+            if (CurrentMap == null || Script == null)
+            {
+                return false;
+            }
+            if (state == State.GameOver)
+            {
+                if (input.IsSelectA())
+                {
+                    state = State.ChangeToMainMenu;
+                    GameBase.ptr.AudioManager.StopAllSounds();
+                }
+                return true;
+            }
+            if (state != State.Playing)
+            {
+                return false;
+            }
+            if (Panels.Count > 0)
+            {
+                return HandlePanelInput(input);
+            }
+            if (Conversation.IsRunning)
+            {
+                if (input.IsSelectA())
+                {
+                    Conversation.PressA();
+                }
+                else if (input.IsSelectB())
+                {
+                    Conversation.PressB();
+                }
+                return true;
+            }
+            if (IsCameraInterpolating() || !Player.State.CanUpdate)
+            {
+                return false;
+            }
+            if (input.IsSelectA())
+            {
+                Interact();
+                return true;
+            }
+            if (input.IsNewButtonPress(Buttons.Y))
+            {
+                ShowInventory();
+                return true;
+            }
+            if ((input.IsKeyPress(Keys.E) || input.IsNewButtonPress(Buttons.RightShoulder)) && Player.IsWeaponUser())
+            {
+                Player.WeaponsComponentLookup.ChangeWeaponByIndex(Player.WeaponsComponentLookup.CurrentIndex + 1);
+                weaponPanel.OnChangeWeapon(0);
+                return true;
+            }
+            if ((input.IsKeyPress(Keys.Q) || input.IsNewButtonPress(Buttons.LeftShoulder)) && Player.IsWeaponUser())
+            {
+                Player.WeaponsComponentLookup.ChangeWeaponByIndex(Player.WeaponsComponentLookup.CurrentIndex - 1);
+                weaponPanel.OnChangeWeapon(0);
+                return true;
+            }
+            if (input.IsKeyPress(Keys.H))
+            {
+                UseHealthPack();
+                return true;
+            }
+            if (input.IsKeyPress(Keys.V))
+            {
+                UseVaccine();
+                return true;
+            }
+            if (input.IsKeyPress(Keys.C))
+            {
+                UseExplosive();
+                return true;
+            }
+            return false;
+        }
+
+        #endregion
+        #region Drawing
+
+        SpriteFont Font(FontType font)
+        {
+            return GameBase.ptr.FontManager.Get(font);
+        }
+
+        void DrawRectangle(SpriteBatch spriteBatch, Rectangle rectangle, Color color)
+        {
+            spriteBatch.Draw(pixel, rectangle, color);
+        }
+
+        void DrawIcon(SpriteBatch spriteBatch, string spriteName, Rectangle destination)
+        {
+            if (string.IsNullOrEmpty(spriteName))
+            {
+                return;
+            }
+            SpriteSheetDB db = GameBase.ptr.Database.Get(SpriteSheetDB.key) as SpriteSheetDB;
+            SpriteSheet sheet = db.GetSpriteSheetFromTextureName(spriteName);
+            spriteBatch.Draw(sheet.Texture, destination, sheet.SourceRectangle(spriteName), Color.White);
+        }
+
+        public Matrix CameraTransform()
+        {
+            return Matrix.CreateTranslation(Resolution.WidthHalf - (int)camera.X, Resolution.HeightHalf - (int)camera.Y, 0);
+        }
+
+        /// <summary>
+        /// The map and its entities under the camera, then the HUD, conversation, panels and the layers of the UI.
+        /// </summary>
+        public void Draw(SpriteBatch spriteBatch)
+        {
+            if (CurrentMap == null)
+            {
+                return;
+            }
+            DrawRectangle(spriteBatch, new Rectangle(0, 0, Resolution.Width, Resolution.Height), Color.Black);
+            spriteBatch.End();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, CameraTransform());
+            if (DrawMap)
+            {
+                DrawWorld(spriteBatch);
+            }
+            spriteBatch.End();
+            GameBase.ptr.SpriteBatchBegin();
+            if (DrawMap && state != State.ChapterCompleted)
+            {
+                DrawHud(spriteBatch);
+            }
+            Container[(int)UiManager.ZOrder.Hud].Draw(spriteBatch);
+            Container[(int)UiManager.ZOrder.ShadowHud].Draw(spriteBatch);
+            Container[(int)EntityManagerContainer.EntityManagerType.Screen].Draw(spriteBatch);
+            Container[(int)EntityManagerContainer.EntityManagerType.ScreenHud].Draw(spriteBatch);
+            Container[(int)UiManager.ZOrder.Overlay].Draw(spriteBatch);
+        }
+
+        void DrawWorld(SpriteBatch spriteBatch)
+        {
+            int size = Map.MapTileSize;
+            for (int y = 0; y < CurrentMap.NumTilesY; y++)
+            {
+                for (int x = 0; x < CurrentMap.NumTilesX; x++)
+                {
+                    Point tile = new Point(x, y);
+                    Color color = CurrentMap.IsWall(tile) ? new Color(70, 70, 80) : new Color(150, 150, 140);
+                    if (Script != null && Script.ExitTiles.Contains(tile))
+                    {
+                        color = new Color(90, 160, 90);
+                    }
+                    else if (Script != null && Script.PromptEventAt(tile) != null)
+                    {
+                        color = new Color(190, 170, 90);
+                    }
+                    DrawRectangle(spriteBatch, new Rectangle(x * size, y * size, size - 1, size - 1), color);
+                }
+            }
+            for (int i = LayerObjects; i <= (int)EntityManagerType.ENTITIES; i++)
+            {
+                Container[i].Draw(spriteBatch);
+            }
+            Container[LayerEffects].Draw(spriteBatch);
+            SpriteFont font = Font(FontType.fontVerySmall);
+            for (int i = (int)EntityManagerType.DOOR; i <= (int)EntityManagerType.ENTITIES; i++)
+            {
+                foreach (Entity entity in Container[i])
+                {
+                    if (!string.IsNullOrEmpty(entity.Description) && entity.State.CanDraw && !entity.IsPlayer())
+                    {
+                        Vector2 textSize = font.MeasureString(entity.Description);
+                        spriteBatch.DrawString(font, entity.Description, entity.Position - new Vector2(textSize.X / 2, size), Color.White);
+                    }
+                }
+            }
+            if (tracerTime > 0)
+            {
+                Vector2 line = tracerTo - tracerFrom;
+                spriteBatch.Draw(pixel, tracerFrom, null, Color.Yellow, (float)Math.Atan2(line.Y, line.X), Vector2.Zero, new Vector2(line.Length(), 2), SpriteEffects.None, 0);
+            }
+            if (CurrentMap.LightMaskActive && CurrentMap.Darkness > 0)
+            {
+                // darkness everywhere but a circle of light round the player
+                float alpha = CurrentMap.Darkness * 0.9f;
+                int radius = Player.ItemCarrierComponentLookup.ContainsKey("item_flashlight") ? 192 : 96;
+                Rectangle light = new Rectangle((int)Player.Position.X - radius, (int)Player.Position.Y - radius, radius * 2, radius * 2);
+                spriteBatch.Draw(lightTexture, light, Color.White * alpha);
+                Rectangle all = new Rectangle(-Resolution.Width, -Resolution.Height, CurrentMap.NumTilesX * size + Resolution.Width * 2, CurrentMap.NumTilesY * size + Resolution.Height * 2);
+                DrawRectangle(spriteBatch, new Rectangle(all.Left, all.Top, all.Width, light.Top - all.Top), Color.Black * alpha);
+                DrawRectangle(spriteBatch, new Rectangle(all.Left, light.Bottom, all.Width, all.Bottom - light.Bottom), Color.Black * alpha);
+                DrawRectangle(spriteBatch, new Rectangle(all.Left, light.Top, light.Left - all.Left, light.Height), Color.Black * alpha);
+                DrawRectangle(spriteBatch, new Rectangle(light.Right, light.Top, all.Right - light.Right, light.Height), Color.Black * alpha);
+            }
+        }
+
+        void DrawHud(SpriteBatch spriteBatch)
+        {
+            SpriteFont font = Font(FontType.Hud);
+            SpriteFont small = Font(FontType.fontVerySmall);
+            int x = Resolution.SafeAreaXOffset;
+            int y = Resolution.SafeAreaYOffset;
+            if (Script != null)
+            {
+                spriteBatch.DrawString(font, Script.MissionTextTitle, new Vector2(x + 2, y + 2), Color.Black);
+                spriteBatch.DrawString(font, Script.MissionTextTitle, new Vector2(x, y), Color.White);
+            }
+
+            // health and weapon
+            AwarenessComponent awareness = Player.AwarenessComponentLookup;
+            int bottom = Resolution.Height - Resolution.SafeAreaYOffset - 40;
+            DrawRectangle(spriteBatch, new Rectangle(x, bottom, 200, 16), Color.Black * 0.6f);
+            DrawRectangle(spriteBatch, new Rectangle(x, bottom, 200 * Math.Max(0, awareness.HitPoints) / awareness.MaxHitPoints, 16), Color.Red);
+            spriteBatch.DrawString(small, "HEALTH " + Math.Max(0, awareness.HitPoints), new Vector2(x + 4, bottom), Color.White);
+            if (Player.IsWeaponUser())
+            {
+                WeaponsComponent weapons = Player.WeaponsComponentLookup;
+                VariantContainer weapon = weapons.CurrentVariant;
+                Color color = weaponPanel.highlightRemaining > 0 ? Color.Yellow : Color.White;
+                DrawIcon(spriteBatch, weapon.Values["Icon"], new Rectangle(x + 210, bottom - 8, 32, 32));
+                spriteBatch.DrawString(font, weapon.GetString(VariantCommonNames.name) + "  " + weapons.Ammo, new Vector2(x + 250, bottom - 4), color);
+            }
+
+            // what A would do
+            string prompt = null;
+            MapEventManager.TileEvent tileEvent = Script == null ? null : Script.PromptEventAt(Player.PositionTile);
+            if (tileEvent != null)
+            {
+                prompt = tileEvent.Prompt;
+            }
+            else if (Script != null && AcceptGameInput())
+            {
+                Entity target = InteractionTarget();
+                if (target != null)
+                {
+                    prompt = Script.CanConverse(target) ? "TALK" : target.IsDoorClosed() ? (Script.IsLocked(target) ? "LOCKED" : "OPEN") : "EXAMINE";
+                    if (!string.IsNullOrEmpty(target.Description))
+                    {
+                        prompt += " " + target.Description;
+                    }
+                }
+            }
+            if (prompt != null && AcceptGameInput())
+            {
+                string text = "[A] " + prompt;
+                Vector2 textSize = font.MeasureString(text);
+                spriteBatch.DrawString(font, text, new Vector2(Resolution.WidthHalf - textSize.X / 2, Resolution.HeightHalf + 60), Color.Yellow);
+            }
+
+            // item notices
+            int noticeY = y;
+            foreach (Notice notice in Notices)
+            {
+                Vector2 textSize = font.MeasureString(notice.Text);
+                int left = Resolution.Width - Resolution.SafeAreaXOffset - (int)textSize.X - 40;
+                DrawRectangle(spriteBatch, new Rectangle(left - 4, noticeY - 2, (int)textSize.X + 48, 36), Color.Black * 0.6f);
+                DrawIcon(spriteBatch, notice.Icon, new Rectangle(left, noticeY, 32, 32));
+                spriteBatch.DrawString(font, notice.Text, new Vector2(left + 40, noticeY + 4), Color.White);
+                noticeY += 40;
+            }
+
+            // portraits of the NPCs with the player
+            int portraitY = Resolution.HeightHalf - 60;
+            foreach (Entity entity in PortraitManager.Entities)
+            {
+                string portrait = entity.AwarenessComponentLookup.PortaitTextureName ?? "hud_portrait_player";
+                int left = Resolution.Width - Resolution.SafeAreaXOffset - 48;
+                DrawIcon(spriteBatch, portrait, new Rectangle(left, portraitY, 48, 48));
+                string name = entity.Description ?? entity.Name;
+                spriteBatch.DrawString(small, name, new Vector2(left + 48 - small.MeasureString(name).X, portraitY + 50), Color.White);
+                portraitY += 72;
+            }
+
+            if (Conversation.IsRunning && Conversation.CurrentLine != null)
+            {
+                DrawConversation(spriteBatch, Conversation.CurrentLine);
+            }
+            if (Panels.Count > 0)
+            {
+                DrawPanel(spriteBatch, Panels[Panels.Count - 1]);
+            }
+            if (state == State.GameOver)
+            {
+                DrawRectangle(spriteBatch, new Rectangle(0, 0, Resolution.Width, Resolution.Height), Color.Black * 0.6f);
+                DrawCentred(spriteBatch, Font(FontType.Big), "GAME OVER", Resolution.HeightHalf - 80, Color.Red);
+                DrawCentred(spriteBatch, font, failMessage, Resolution.HeightHalf, Color.White);
+                DrawCentred(spriteBatch, font, "[A] MAIN MENU", Resolution.HeightHalf + 60, Color.Yellow);
+            }
+        }
+
+        void DrawCentred(SpriteBatch spriteBatch, SpriteFont font, string text, int y, Color color)
+        {
+            Vector2 size = font.MeasureString(text);
+            spriteBatch.DrawString(font, text, new Vector2(Resolution.WidthHalf - size.X / 2, y), color);
+        }
+
+        void DrawConversation(SpriteBatch spriteBatch, Conversation.Line line)
+        {
+            SpriteFont font = Font(FontType.Hud);
+            Rectangle box = new Rectangle(Resolution.SafeAreaXOffset, Resolution.Height - 230, Resolution.Width - Resolution.SafeAreaXOffset * 2, 150);
+            DrawRectangle(spriteBatch, box, Color.Black * 0.8f);
+            string speaker = line.Speaker == null ? string.Empty : (line.Speaker.Description ?? line.Speaker.Name);
+            spriteBatch.DrawString(font, speaker, new Vector2(box.X + 12, box.Y + 8), Color.Orange);
+            spriteBatch.DrawString(font, StringHelper.Wrap(line.Text, 90), new Vector2(box.X + 12, box.Y + 40), Color.White);
+            string buttons = line.OnOption1 == null ? "[A] NEXT   [B] SKIP" : "[A] " + line.Option1Text + (line.OnOption2 == null ? "   [B] SKIP" : "   [B] " + line.Option2Text);
+            Vector2 size = font.MeasureString(buttons);
+            spriteBatch.DrawString(font, buttons, new Vector2(box.Right - size.X - 12, box.Bottom - size.Y - 8), Color.Yellow);
+        }
+
+        void DrawPanel(SpriteBatch spriteBatch, Panel panel)
+        {
+            SpriteFont font = Font(FontType.Hud);
+            Rectangle box = new Rectangle(Resolution.WidthHalf - 360, Resolution.HeightHalf - 220, 720, 440);
+            DrawRectangle(spriteBatch, box, new Color(20, 30, 40) * 0.95f);
+            spriteBatch.DrawString(font, panel.Kind, new Vector2(box.X + 16, box.Y + 12), Color.Orange);
+            int textY = box.Y + 48;
+            string title = panel.Page < panel.Titles.Count ? panel.Titles[panel.Page] : string.Empty;
+            if (!string.IsNullOrEmpty(title))
+            {
+                if (title.StartsWith("textures/"))
+                {
+                    spriteBatch.Draw(GameBase.ptr.TextureManager.Get(title, new Point(100, 100), Color.Gray), new Rectangle(box.X + 16, textY, 100, 100), Color.White);
+                    textY += 110;
+                }
+                else
+                {
+                    spriteBatch.DrawString(font, title, new Vector2(box.X + 16, textY), Color.White);
+                    textY += 32;
+                }
+            }
+            if (!string.IsNullOrEmpty(panel.Texture) && panel.Kind == "TV")
+            {
+                spriteBatch.Draw(GameBase.ptr.TextureManager.Get(panel.Texture, new Point(480, 270), Color.Gray), new Rectangle(box.X + 200, textY, 320, 180), Color.White);
+                textY += 190;
+            }
+            string page = panel.Page < panel.Pages.Count ? panel.Pages[panel.Page] : string.Empty;
+            spriteBatch.DrawString(font, StringHelper.Wrap(page, 60), new Vector2(box.X + 16, textY), Color.White);
+            string buttons;
+            if (panel.IsKeypad)
+            {
+                string code = panel.Entered.PadRight(4, '_');
+                DrawCentred(spriteBatch, Font(FontType.Big), code, box.Y + 200, Color.LightGreen);
+                DrawCentred(spriteBatch, font, panel.Message, box.Y + 280, Color.Red);
+                buttons = "0-9 DIGITS   [A] ENTER   [B] CANCEL";
+            }
+            else
+            {
+                buttons = (panel.Page + 1 < panel.Pages.Count ? "[A] NEXT (" + (panel.Page + 1) + "/" + panel.Pages.Count + ")" : "[A] CLOSE") + "   [B] CLOSE";
+            }
+            Vector2 size = font.MeasureString(buttons);
+            spriteBatch.DrawString(font, buttons, new Vector2(box.Right - size.X - 16, box.Bottom - size.Y - 12), Color.Yellow);
+        }
+
+        #endregion
     }
 }

@@ -1,20 +1,25 @@
-using System;
+using System.Collections.Generic;
 
 namespace _Core
 {
     /// <summary>
-    /// The NPC portraits shown on the HUD (talking or escorted NPCs).
+    /// The NPCs whose portraits the HUD shows.
     /// </summary>
     public class PortraitManager
     {
+        public List<Entity> Entities = new List<Entity>();
+
         public void Add(Entity e)
         {
-            throw new NotImplementedException("PortraitManager.Add");
+            if (!Entities.Contains(e))
+            {
+                Entities.Add(e);
+            }
         }
 
         public void Remove(Entity e)
         {
-            throw new NotImplementedException("PortraitManager.Remove");
+            Entities.Remove(e);
         }
     }
 }

@@ -1,15 +1,13 @@
-using System;
-
 namespace _Core
 {
     /// <summary>
-    /// The keypad panel of keypad doors.
+    /// The keypad of a locked door.
     /// </summary>
     public class UIKeyPadPanel
     {
         public static int GetRandomPasscode()
         {
-            throw new NotImplementedException("UIKeyPadPanel.GetRandomPasscode");
+            return GameBase.ptr.Rand.GetInt(1000, 10000);
         }
     }
 }

@@ -1,15 +1,17 @@
-using System;
-
 namespace _Core
 {
     /// <summary>
-    /// The HUD weapon panel.
+    /// The HUD's weapon display; a scripted weapon change highlights it for a moment.
     /// </summary>
     public class WeaponPanel
     {
+        public const int HighlightTime = 1000;
+
+        public int highlightRemaining;
+
         public void OnChangeWeapon(int slide)
         {
-            throw new NotImplementedException("WeaponPanel.OnChangeWeapon");
+            highlightRemaining = HighlightTime;
         }
     }
 }

@@ -1,40 +1,65 @@
-using System;
+using System.Collections.Generic;
 
 namespace _Core
 {
     /// <summary>
-    /// An entity's weapons and ammunition.
+    /// The weapons an entity carries, the one in hand, and the ammo.
     /// </summary>
     public class WeaponsComponent
     {
-        public WeaponsComponent(Entity owner, string weaponDbKey)
+        Entity owner;
+        List<string> weapons = new List<string>();
+        int current;
+
+        public int Ammo;
+
+        public WeaponsComponent(Entity _owner, string weaponDbKey)
         {
-            throw new NotImplementedException("WeaponsComponent.WeaponsComponent");
+            owner = _owner;
+            AddWeapon(weaponDbKey);
         }
 
         public void AddWeapon(string weaponDbKey)
         {
-            throw new NotImplementedException("WeaponsComponent.AddWeapon");
+            if (!weapons.Contains(weaponDbKey))
+            {
+                weapons.Add(weaponDbKey);
+            }
         }
 
         public void AddAmmo(int amount)
         {
-            throw new NotImplementedException("WeaponsComponent.AddAmmo");
+            Ammo += amount;
         }
 
         public int NumWeapons()
         {
-            throw new NotImplementedException("WeaponsComponent.NumWeapons");
+            return weapons.Count;
         }
 
         public void ChangeWeaponByIndex(int index)
         {
-            throw new NotImplementedException("WeaponsComponent.ChangeWeaponByIndex");
+            current = (index % weapons.Count + weapons.Count) % weapons.Count;
         }
 
         public bool HasWeapon(string weaponDbKey)
         {
-            throw new NotImplementedException("WeaponsComponent.HasWeapon");
+            return weapons.Contains(weaponDbKey);
+        }
+
+        public int CurrentIndex
+        {
+            get { return current; }
+        }
+
+        public string CurrentWeapon
+        {
+            get { return weapons[current]; }
+        }
+
+        public VariantContainer CurrentVariant
+        {
+            get { return (GameBase.ptr.Database.Get(VariantDB.key) as VariantDB).Get(CurrentWeapon); }
         }
     }
 }
