@@ -134,9 +134,12 @@ namespace _Core
             return door.Flags.AnySetFalse(LockFlags) || door.IsLockedByTemplate();
         }
 
+        /// <summary>
+        /// An NPC can be talked to when it is flagged to talk, or waiting where the script put it.
+        /// </summary>
         public bool CanConverse(Entity npc)
         {
-            return npc.Kind == "npc" && npc.IsAlive() && npc.Flags.AnyTrue(ConverseFlags);
+            return npc.Kind == "npc" && npc.IsAlive() && (npc.Flags.AnyTrue(ConverseFlags) || npc.Flags.AnyTrue(HoldFlags));
         }
 
         /// <summary>
@@ -353,7 +356,7 @@ namespace _Core
 
         public virtual void OnKilledEntity(Entity entity)
         {
-            if (entity.IsCorpse() && !entity.WasAlly())
+            if (entity.IsEnemy())
             {
                 GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.killedZombiesLevel1);
                 GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.killedZombiesLevel2);

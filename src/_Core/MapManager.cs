@@ -1005,7 +1005,7 @@ namespace _Core
         }
 
         /// <summary>
-        /// The player's death ends the game; anyone else is taken out of the living and stays as a corpse.
+        /// The player's death ends the game; anyone else is taken out of the living, reported, and stays as a corpse.
         /// </summary>
         public void Kill(Entity entity)
         {
@@ -1017,12 +1017,12 @@ namespace _Core
             Container[(int)EntityManagerType.ENEMY].Remove(entity);
             Container[(int)EntityManagerType.ENTITIES].Remove(entity);
             PortraitManager.Remove(entity);
-            entity.BecomeCorpse();
-            Container[LayerObjects].Add(entity);
             if (Script != null)
             {
                 Script.OnKilledEntity(entity);
             }
+            entity.BecomeCorpse();
+            Container[LayerObjects].Add(entity);
         }
 
         /// <summary>

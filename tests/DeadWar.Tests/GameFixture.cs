@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using _Core;
 using _Game;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -112,6 +113,82 @@ namespace DeadWar.Tests
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public MapManager Map
+        {
+            get { return Game.MapManager; }
+        }
+
+        /// <summary>
+        /// Starts a chapter as chapter select's START does, and runs until its first map is playing.
+        /// </summary>
+        public void StartChapter(int index)
+        {
+            MainMenu();
+            Game.AddScreen(new DwChapterScreen(Game.ChapterManager[index]));
+            Frames(2);
+            Assert.Equal(Game.ChapterManager[index].StartMap, Map.CurrentMap.Name);
+        }
+
+        public Entity Key(string key)
+        {
+            Entity entity = Game.EntityManagerContainer.FromKey(key);
+            Assert.NotNull(entity);
+            return entity;
+        }
+
+        /// <summary>
+        /// The player steps onto a tile.
+        /// </summary>
+        public void MoveTo(int x, int y)
+        {
+            Map.Player.Position = Map.CurrentMap.MapToWorld(new Point(x, y));
+            Frames(1);
+        }
+
+        public void WaitFor(Func<bool> condition, int maxFrames = 900)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+            {
+                Frames(1);
+            }
+            Assert.True(condition());
+        }
+
+        /// <summary>
+        /// Presses A until the conversation and the panels are over.
+        /// </summary>
+        public void PressAThrough()
+        {
+            for (int i = 0; i < 40 && (Map.Conversation.IsRunning || Map.Panels.Count > 0); i++)
+            {
+                Press(Keys.Enter);
+            }
+            Assert.False(Map.Conversation.IsRunning);
+            Assert.Empty(Map.Panels);
+        }
+
+        public void Type(string digits)
+        {
+            foreach (char digit in digits)
+            {
+                Press(Keys.D0 + (digit - '0'));
+            }
+        }
+
+        /// <summary>
+        /// The player walks up to the entity and shoots it until it is dead.
+        /// </summary>
+        public void Shoot(Entity target)
+        {
+            for (int i = 0; i < 20 && target.IsAlive(); i++)
+            {
+                Map.Player.Position = target.Position + new Vector2(0, 12);
+                Map.Player.Facing = new Vector2(0, -1);
+                Map.Fire(Map.Player);
+            }
+            Assert.False(target.IsAlive());
         }
 
         public void Dispose()

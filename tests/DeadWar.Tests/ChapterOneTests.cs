@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using _Core;
+using _Game;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace DeadWar.Tests
+{
+    [Collection("Game")]
+    public class ChapterOneTests
+    {
+        GameFixture fixture;
+
+        public ChapterOneTests(GameFixture _fixture)
+        {
+            fixture = _fixture;
+        }
+
+        MapManager Map
+        {
+            get { return fixture.Map; }
+        }
+
+        string Mission()
+        {
+            return Map.CurrentMap.MapEventManager.MissionTextTitle;
+        }
+
+        [Fact]
+        public void PrisonMap1FromTheCellToTheStairs()
+        {
+            fixture.StartChapter(0);
+            Entity cell = fixture.Key("entityDoorDw1Cell");
+            fixture.WaitFor(() => !cell.IsDoorClosed());
+            Assert.True(Map.Player.State.CanUpdate);
+
+            // the key to the holding cells from the zombie's body
+            fixture.MoveTo(24, 21);
+            fixture.Press(Keys.Enter);
+            Assert.True(Map.Player.ItemCarrierComponentLookup.ContainsKey("Ch1Map1_key_1"));
+            fixture.PressAThrough();
+            fixture.MoveTo(6, 14);
+            fixture.Press(Keys.Enter);
+            Assert.False(fixture.Key("DoorToSolitaryConfinement").IsDoorClosed());
+            Assert.False(Map.Player.ItemCarrierComponentLookup.ContainsKey("Ch1Map1_key_1"));
+
+            // the guard gives the gun, then unlocks the door to the cells
+            Entity guard = fixture.Key("Guard");
+            fixture.MoveTo(7, 9);
+            fixture.Press(Keys.Enter);
+            Assert.True(Map.Conversation.IsRunning);
+            fixture.PressAThrough();
+            Assert.True(Map.Player.WeaponsComponentLookup.HasWeapon("weapon_pistol"));
+            Assert.Equal("Protect the prison guard", Mission());
+            Entity door = fixture.Key("DoorUnlockedByGuard");
+            for (int i = 0; i < 60 && guard.PositionTile != new Microsoft.Xna.Framework.Point(2, 6); i++)
+            {
+                fixture.MoveTo(7 + i % 2, 10);
+                fixture.Frames(10);
+            }
+            Assert.False(door.IsDoorClosed());
+            Assert.Equal(new Microsoft.Xna.Framework.Point(2, 6), guard.PositionTile);
+
+            // "Open them now"
+            fixture.MoveTo(2, 7);
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.Equal("Kill all the zombies", Mission());
+            foreach (Entity bars in GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.DOOR])
+            {
+                Assert.True(!bars.Name.StartsWith("door_bars_") || !bars.IsDoorClosed());
+            }
+            foreach (Entity zombie in new List<Entity>(GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ENEMY]))
+            {
+                fixture.Shoot(zombie);
+            }
+            Assert.Equal("Find the keycard and exit by the stairs", Mission());
+
+            // the keycard from the dead guard, its code at the keypad
+            fixture.MoveTo(20, 5);
+            fixture.Press(Keys.Enter);
+            string code = Map.Player.ItemCarrierComponentLookup.Items.Find(i => i.Key == "Ch1Map1_keycard").Description.Split(": ")[1].TrimEnd(')');
+            fixture.PressAThrough();
+            fixture.MoveTo(22, 2);
+            fixture.Press(Keys.Enter);
+            Assert.True(Map.Panels[0].IsKeypad);
+            fixture.Type(code == "1111" ? "2222" : "1111");
+            fixture.Press(Keys.Enter);
+            Assert.Equal("WRONG CODE", Map.Panels[0].Message);
+            fixture.Type(code);
+            fixture.Press(Keys.Enter);
+            Assert.Empty(Map.Panels);
+            fixture.Press(Keys.Enter);
+            Assert.False(fixture.Key("DoorKeyPad").IsDoorClosed());
+
+            fixture.MoveTo(25, 1);
+            fixture.Frames(2);
+            Assert.Equal("Ch1Map2", Map.CurrentMap.Name);
+            Assert.False(Map.Player.ItemCarrierComponentLookup.ContainsKey("Ch1Map1_keycard"));
+        }
+    }
+}
