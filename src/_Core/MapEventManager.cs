@@ -143,6 +143,14 @@ namespace _Core
         }
 
         /// <summary>
+        /// An ally told to wait or to follow can be told the other.
+        /// </summary>
+        public bool CanTakeOrders(Entity npc)
+        {
+            return npc.Kind == "npc" && npc.IsAlly() && npc.IsAlive() && (npc.AIOrder == AIOrder.Wait || npc.AIOrder == AIOrder.Follow);
+        }
+
+        /// <summary>
         /// Whether the player can interact with the entity now: a closed door, a talker, a flagged entity,
         /// a vehicle, or a corpse when all corpses are.
         /// </summary>
@@ -152,7 +160,7 @@ namespace _Core
             {
                 return false;
             }
-            return e.IsDoorClosed() || e.Kind == "item" || CanConverse(e) || e.Flags.AnyTrue(InteractFlags) || e.IsVehicle() || (e.IsCorpse() && mapManager.AllCorpsesAreInteractive);
+            return e.IsDoorClosed() || e.Kind == "item" || CanConverse(e) || CanTakeOrders(e) || e.Flags.AnyTrue(InteractFlags) || e.IsVehicle() || (e.IsCorpse() && mapManager.AllCorpsesAreInteractive);
         }
 
         #endregion

@@ -605,7 +605,11 @@ namespace _Core
             {
                 Point tile = entity.PositionTile;
                 Point last;
-                if (!lastTiles.TryGetValue(entity, out last) || last != tile)
+                if (!lastTiles.TryGetValue(entity, out last))
+                {
+                    lastTiles[entity] = tile;
+                }
+                else if (last != tile)
                 {
                     lastTiles[entity] = tile;
                     if (Script != null && !entity.State.IsDeleted && state == State.Playing)
@@ -893,7 +897,7 @@ namespace _Core
             {
                 Patrol(npc, elapsed);
             }
-            else if (IsFollowOrder(npc.AIOrder) && Player.State.CanUpdate && Vector2.Distance(npc.Position, Player.Position) > FollowDistance)
+            else if (IsFollowOrder(npc.AIOrder) && !npc.Flags.AnyTrue(MapEventManager.HoldFlags) && Player.State.CanUpdate && Vector2.Distance(npc.Position, Player.Position) > FollowDistance)
             {
                 WalkTo(npc, Player.PositionTile, elapsed);
             }
@@ -1067,6 +1071,11 @@ namespace _Core
             if (Script.CanConverse(target))
             {
                 Script.OnStartConversation(target);
+            }
+            else if (Script.CanTakeOrders(target))
+            {
+                target.AIOrder = target.AIOrder == AIOrder.Wait ? AIOrder.Follow : AIOrder.Wait;
+                ShowNotice(string.Empty, (target.Description ?? "ALLY") + (target.AIOrder == AIOrder.Wait ? ": WAIT" : ": FOLLOW"));
             }
             else
             {
@@ -1379,7 +1388,7 @@ namespace _Core
                 Entity target = InteractionTarget();
                 if (target != null)
                 {
-                    prompt = Script.CanConverse(target) ? "TALK" : target.IsDoorClosed() ? (Script.IsLocked(target) ? "LOCKED" : "OPEN") : "EXAMINE";
+                    prompt = Script.CanConverse(target) ? "TALK" : Script.CanTakeOrders(target) ? (target.AIOrder == AIOrder.Wait ? "FOLLOW ME" : "WAIT HERE") : target.IsDoorClosed() ? (Script.IsLocked(target) ? "LOCKED" : "OPEN") : "EXAMINE";
                     if (!string.IsNullOrEmpty(target.Description))
                     {
                         prompt += " " + target.Description;

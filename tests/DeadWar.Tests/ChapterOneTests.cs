@@ -98,5 +98,87 @@ namespace DeadWar.Tests
             Assert.Equal("Ch1Map2", Map.CurrentMap.Name);
             Assert.False(Map.Player.ItemCarrierComponentLookup.ContainsKey("Ch1Map1_keycard"));
         }
+    
+        string Passcode(string itemKey)
+        {
+            string description = Map.Player.ItemCarrierComponentLookup.Items.Find(i => i.Key == itemKey).Description;
+            return description.Split(": ")[1].TrimEnd(')');
+        }
+
+        [Fact]
+        public void PrisonMap2ThroughTheCheckpointAndTheInjuredGuard()
+        {
+            fixture.StartMap("Ch1Map2");
+            ItemCarrierComponent inventory = Map.Player.ItemCarrierComponentLookup;
+
+            fixture.MoveTo(28, 32);
+            fixture.Press(Keys.Enter);
+            string code = Passcode("Ch1Map2_keycard");
+            fixture.MoveTo(15, 23);
+            fixture.Press(Keys.Enter);
+            fixture.Type(code);
+            fixture.Press(Keys.Enter);
+            Assert.False(inventory.ContainsKey("Ch1Map2_keycard"));
+            fixture.Press(Keys.Enter);
+            Assert.False(fixture.Key("DoorSecurityCheckpoint").IsDoorClosed());
+
+            fixture.MoveTo(10, 20);
+            fixture.Press(Keys.Enter);
+            Assert.True(inventory.ContainsKey("KeyGuardOfficeKey"));
+            fixture.MoveTo(3, 19);
+            fixture.Press(Keys.Enter);
+            Assert.False(fixture.Key("DoorGuardOffice").IsDoorClosed());
+
+            // he gives the key to the medical supplies and wants a health pack
+            Entity guard = fixture.Key("GuardHiding");
+            fixture.MoveTo(3, 15);
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.Equal("Find a health pack for the guard", Mission());
+            fixture.MoveTo(8, 19);
+            fixture.Press(Keys.Enter);
+            fixture.MoveTo(8, 15);
+            fixture.Press(Keys.Enter);
+            Assert.True(inventory.ContainsKey("item_health"));
+            fixture.MoveTo(3, 15);
+            fixture.Press(Keys.H);
+            Assert.False(guard.AwarenessComponentLookup.IsInjured());
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.True(inventory.ContainsKey("KeyExitMap"));
+
+            fixture.MoveTo(20, 6);
+            fixture.Press(Keys.Enter);
+            Assert.False(fixture.Key("DoorExitMap").IsDoorClosed());
+            fixture.MoveTo(20, 1);
+            fixture.Frames(2);
+            Assert.Equal("Ch1Map3", Map.CurrentMap.Name);
+        }
+
+        [Fact]
+        public void PrisonersWaitFollowOnOrderAndEscape()
+        {
+            fixture.StartMap("Ch1Map2");
+            Entity prisoner = fixture.Key("PrisonerToSave_0");
+            fixture.MoveTo(29, 29);
+            fixture.Press(Keys.Enter);
+            fixture.MoveTo(2, 26);
+            fixture.Press(Keys.Enter);
+            Assert.False(fixture.Key("door_bars_1").IsDoorClosed());
+            fixture.MoveTo(1, 28);
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.Equal(AIOrder.Wait, prisoner.AIOrder);
+            Assert.Equal(AIOrder.Wait, fixture.Key("PrisonerToSave_1").AIOrder);
+
+            // A again gives the order to follow; inside the stairwell they head for safety
+            fixture.Press(Keys.Enter);
+            Assert.Equal(AIOrder.Follow, prisoner.AIOrder);
+            int escortedBefore = GameBase.ptr.AchievementManager.GetFromIndex(17).ProgressRemaining;
+            fixture.MoveTo(1, 26);
+            fixture.MoveTo(22, 32);
+            fixture.WaitFor(() => prisoner.State.IsDeleted);
+            Assert.Equal(escortedBefore - 1, GameBase.ptr.AchievementManager.GetFromIndex(17).ProgressRemaining);
+        }
     }
 }

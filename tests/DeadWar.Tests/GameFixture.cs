@@ -73,7 +73,15 @@ namespace DeadWar.Tests
             }
             for (int i = 0; i < 10 && !(Game.ActiveScreen() is DwMainMenuScreen); i++)
             {
-                Press(Keys.Escape);
+                if (Game.ActiveScreen() is DwChapterScreen)
+                {
+                    // as QUIT GAME does
+                    Game.MapManager.state = MapManager.State.MAIN_MENU;
+                }
+                else
+                {
+                    Press(Keys.Escape);
+                }
                 Frames(2);
             }
             Assert.IsType<DwMainMenuScreen>(Game.ActiveScreen());
@@ -129,6 +137,19 @@ namespace DeadWar.Tests
             Game.AddScreen(new DwChapterScreen(Game.ChapterManager[index]));
             Frames(2);
             Assert.Equal(Game.ChapterManager[index].StartMap, Map.CurrentMap.Name);
+        }
+
+        /// <summary>
+        /// Starts play on one map, armed as the player arrives there.
+        /// </summary>
+        public void StartMap(string mapName)
+        {
+            MainMenu();
+            Game.AddScreen(new DwChapterScreen(mapName, false));
+            Frames(2);
+            Assert.Equal(mapName, Map.CurrentMap.Name);
+            Map.OnPlayerReceivedWeapon("weapon_pistol");
+            Map.Player.WeaponsComponentLookup.AddAmmo(100);
         }
 
         public Entity Key(string key)
