@@ -151,8 +151,8 @@ namespace _Core
         }
 
         /// <summary>
-        /// Whether the player can interact with the entity now: a closed door, a talker, a flagged entity,
-        /// a vehicle, or a corpse when all corpses are.
+        /// Whether the player can interact with the entity now: a closed door, an item, a talker, an ally to order,
+        /// a flagged entity, a vehicle, a body placed in the map, or the body of one killed when all corpses are.
         /// </summary>
         public bool CanInteract(Entity e)
         {
@@ -160,7 +160,7 @@ namespace _Core
             {
                 return false;
             }
-            return e.IsDoorClosed() || e.Kind == "item" || CanConverse(e) || CanTakeOrders(e) || e.Flags.AnyTrue(InteractFlags) || e.IsVehicle() || (e.IsCorpse() && mapManager.AllCorpsesAreInteractive);
+            return e.IsDoorClosed() || e.Kind == "item" || CanConverse(e) || CanTakeOrders(e) || e.Flags.AnyTrue(InteractFlags) || e.IsVehicle() || (e.IsCorpse() && (e.DbKey().StartsWith("corpse") || mapManager.AllCorpsesAreInteractive));
         }
 
         #endregion

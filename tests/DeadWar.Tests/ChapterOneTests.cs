@@ -180,5 +180,70 @@ namespace DeadWar.Tests
             fixture.WaitFor(() => prisoner.State.IsDeleted);
             Assert.Equal(escortedBefore - 1, GameBase.ptr.AchievementManager.GetFromIndex(17).ProgressRemaining);
         }
+    
+        [Fact]
+        public void PrisonMap3WithTheDoctorInTheDark()
+        {
+            fixture.StartMap("Ch1Map3");
+            ItemCarrierComponent inventory = Map.Player.ItemCarrierComponentLookup;
+            Entity zombie = fixture.Key("ZombieWithKeyToHospital");
+            fixture.Shoot(zombie);
+            fixture.Touch(zombie);
+            fixture.Press(Keys.Enter);
+            fixture.Touch(fixture.Key("DoorHospital"));
+            fixture.Press(Keys.Enter);
+            Assert.False(fixture.Key("DoorHospital").IsDoorClosed());
+
+            // the lights go out, and the doctor leads to the staff offices
+            Entity doctor = fixture.Key("Doctor");
+            fixture.Touch(doctor);
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.True(Map.CurrentMap.LightMaskActive);
+            fixture.WaitFor(() => Map.CurrentMap.MapEventManager.CanConverse(doctor));
+            Assert.Equal(new Microsoft.Xna.Framework.Point(19, 10), doctor.PositionTile);
+            fixture.Touch(doctor);
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.True(inventory.ContainsKey("item_flashlight"));
+            Assert.False(fixture.Key("DoorGuardArea").IsDoorClosed());
+            foreach (Entity enemy in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
+            {
+                fixture.Shoot(enemy);
+            }
+
+            // the vaccine, for the player and then the guard
+            fixture.Touch(doctor);
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            fixture.WaitFor(() => Mission() == "Talk to the doctor");
+            fixture.Touch(doctor);
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.True(inventory.ContainsKey("item_vaccine"));
+            Entity guard = fixture.Key("GuardInfected");
+            fixture.Touch(guard);
+            fixture.Press(Keys.V);
+            Assert.False(guard.AwarenessComponentLookup.IsInfected);
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.Equal("Find some explosives", Mission());
+
+            fixture.Touch(fixture.Key("entityDoorArmoury"));
+            fixture.Press(Keys.Enter);
+            fixture.Touch(fixture.Key("entityCorpseWithC4Explosive"));
+            fixture.Press(Keys.Enter);
+            fixture.PressAThrough();
+            Assert.Equal(3, inventory.Count("item_explosive_c4"));
+            Entity exit = fixture.Key("unlockedByC4");
+            fixture.Touch(exit);
+            fixture.Press(Keys.Enter);
+            Assert.True(exit.IsDoorClosed());
+            fixture.Press(Keys.C);
+            Assert.False(exit.IsDoorClosed());
+            fixture.MoveTo(2, 1);
+            fixture.Frames(2);
+            Assert.Equal("Ch1Map4", Map.CurrentMap.Name);
+        }
     }
 }

@@ -168,6 +168,15 @@ namespace DeadWar.Tests
             Frames(1);
         }
 
+        /// <summary>
+        /// The player steps up to the entity.
+        /// </summary>
+        public void Touch(Entity entity)
+        {
+            Map.Player.Position = entity.Position + new Vector2(0, 12);
+            Frames(1);
+        }
+
         public void WaitFor(Func<bool> condition, int maxFrames = 900)
         {
             for (int i = 0; i < maxFrames && !condition(); i++)
