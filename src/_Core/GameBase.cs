@@ -185,22 +185,38 @@ namespace _Core
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.LinearClamp, null, null);
         }
 
+        /// <summary>
+        /// Removes the screens that ask to go. A full screen takes the popups over it with it.
+        /// The screen then on top is entered again.
+        /// </summary>
         void RemoveDeletedScreens()
         {
+            GameScreen top = screens.Count > 0 ? ActiveScreen() : null;
             for (int i = screens.Count - 1; i >= 0; i--)
             {
-                if (i < screens.Count && screens[i].DeleteMe())
+                if (i >= screens.Count || !screens[i].DeleteMe())
                 {
-                    GameScreen screen = screens[i];
-                    bool wasTop = i == screens.Count - 1;
-                    screens.RemoveAt(i);
-                    screen.OnExit();
-                    screen.UnloadContent();
-                    if (wasTop && screens.Count > 0)
+                    continue;
+                }
+                int last = i;
+                if (!screens[i].IsPopup())
+                {
+                    while (last + 1 < screens.Count && screens[last + 1].IsPopup())
                     {
-                        screens[screens.Count - 1].OnEnter();
+                        last++;
                     }
                 }
+                for (int j = last; j >= i; j--)
+                {
+                    GameScreen screen = screens[j];
+                    screens.RemoveAt(j);
+                    screen.OnExit();
+                    screen.UnloadContent();
+                }
+            }
+            if (screens.Count > 0 && ActiveScreen() != top)
+            {
+                ActiveScreen().OnEnter();
             }
         }
 

@@ -245,5 +245,89 @@ namespace DeadWar.Tests
             fixture.Frames(2);
             Assert.Equal("Ch1Map4", Map.CurrentMap.Name);
         }
+    
+        [Fact]
+        public void PrisonYardEscapeCompletesTheChapter()
+        {
+            fixture.StartChapter(0);
+            _Core.Map.mapToLoad = "Ch1Map4";
+            fixture.Frames(2);
+            Assert.Equal("Ch1Map4", Map.CurrentMap.Name);
+            Assert.True(Map.IsCameraInterpolating());
+            fixture.WaitFor(() => !Map.IsCameraInterpolating());
+            Assert.NotEqual(Microsoft.Xna.Framework.Vector2.Zero, fixture.Key("DoctorMap3").PositionToMoveTo);
+            Assert.Contains("Escape before the airstrike", Mission());
+
+            fixture.MoveTo(2, 4);
+            fixture.Frames(2);
+            List<string> hud = fixture.Texts((int)UiManager.ZOrder.Hud);
+            Assert.Contains("Chapter completed", hud);
+            Assert.Contains("Next chapter", hud);
+            Assert.Contains("Main Menu", hud);
+            DwGame game = fixture.Game;
+            Assert.True(game.ChapterManager[1].unlocked);
+            Assert.False(game.AchievementManager.GetFromIndex(0).Locked);
+            Assert.Equal("1", System.IO.File.ReadAllLines(Storage.FileName("DeadWar"))[9]);
+
+            // a trial sells nothing and stays on the chapter's end; Main Menu goes back
+            int shown = Microsoft.Xna.Framework.GamerServices.Guide.MarketplaceShown;
+            fixture.Press(Keys.Enter);
+            Assert.Equal(shown + 1, Microsoft.Xna.Framework.GamerServices.Guide.MarketplaceShown);
+            Assert.Equal(MapManager.State.ChapterCompleted, Map.state);
+            fixture.Press(Keys.Escape);
+            fixture.Frames(2);
+            Assert.IsType<DwMainMenuScreen>(fixture.Game.ActiveScreen());
+            game.ChapterManager[1].unlocked = false;
+        }
+
+        [Fact]
+        public void PauseOffersResumeAndQuitAsksFirst()
+        {
+            fixture.StartMap("Ch1Map1");
+            fixture.Press(Keys.Escape);
+            Assert.IsType<DwOptionsScreen>(fixture.Game.ActiveScreen());
+            Assert.Equal(ScreenType.GamePause, fixture.Game.ActiveScreen().Type());
+
+            // QUIT GAME is the last entry: B goes back, A quits
+            fixture.Press(Keys.Up);
+            fixture.Press(Keys.Enter);
+            Assert.IsType<DwOptionsQuitConfirmationScreen>(fixture.Game.ActiveScreen());
+            fixture.Press(Keys.Escape);
+            fixture.Frames(1);
+            Assert.IsType<DwOptionsScreen>(fixture.Game.ActiveScreen());
+            fixture.Press(Keys.Enter);
+            fixture.Press(Keys.Enter);
+            fixture.Frames(2);
+            Assert.IsType<DwMainMenuScreen>(fixture.Game.ActiveScreen());
+            Assert.Null(fixture.Game.MapManager);
+        }
+
+        [Fact]
+        public void PauseResumes()
+        {
+            fixture.StartMap("Ch1Map1");
+            fixture.Press(Keys.Escape);
+            fixture.Press(Keys.Enter);
+            fixture.Frames(1);
+            Assert.IsType<DwChapterScreen>(fixture.Game.ActiveScreen());
+            Assert.Equal(MapManager.State.Playing, Map.state);
+        }
+
+        [Fact]
+        public void GameOverWhenThePlayerOrTheGuardDies()
+        {
+            fixture.StartMap("Ch1Map1");
+            Map.Kill(fixture.Key("Guard"));
+            Assert.Equal(MapManager.State.GameOver, Map.state);
+            Assert.Equal("Guard has died!", Map.FailMessage);
+
+            fixture.StartMap("Ch1Map1");
+            Map.Damage(Map.Player, 1000);
+            Assert.Equal(MapManager.State.GameOver, Map.state);
+            Assert.False(Map.CanUpdateGameLogic());
+            fixture.Press(Keys.Enter);
+            fixture.Frames(2);
+            Assert.IsType<DwMainMenuScreen>(fixture.Game.ActiveScreen());
+        }
     }
 }
