@@ -47,7 +47,7 @@ namespace _Core
         public const int LayerEffects = 3;
         public const int LayerObjects = 4;
         const int NoticeTime = 3000;
-        const int InteractDistance = 48;
+        const int InteractDistance = 56;
         const float EntityHalfSize = 10;
         const int ZombieNoticeDistance = 8 * Map.MapTileSize;
         const int AttackDistance = 28;
@@ -688,12 +688,43 @@ namespace _Core
             {
                 position.X += delta.X;
             }
+            else if (delta.Y == 0)
+            {
+                position.Y = SlideToOpening(position.Y, position.X, Math.Sign(delta.X), Math.Abs(delta.X), false);
+            }
             if (!Overlaps(position + new Vector2(0, delta.Y)))
             {
                 position.Y += delta.Y;
             }
+            else if (delta.X == 0)
+            {
+                position.X = SlideToOpening(position.X, position.Y, Math.Sign(delta.Y), Math.Abs(delta.Y), true);
+            }
             entity.MovedThisFrame = position != entity.Position;
             entity.Position = position;
+        }
+
+        /// <summary>
+        /// Blocked while walking straight at a wall: when the tile ahead in the entity's own row (or column), or in the
+        /// nearest neighbouring one, is open, it slides towards that row's middle, so that one-tile doors and corridors
+        /// are easy to walk into.
+        /// </summary>
+        float SlideToOpening(float across, float along, int direction, float step, bool vertical)
+        {
+            int size = Map.MapTileSize;
+            int own = (int)Math.Floor(across / size);
+            int ahead = (int)Math.Floor(along / size) + direction;
+            int nearest = across - own * size < size / 2f ? own - 1 : own + 1;
+            foreach (int row in new int[] { own, nearest })
+            {
+                float middle = row * size + size / 2f;
+                Point tile = vertical ? new Point(row, ahead) : new Point(ahead, row);
+                if (!CurrentMap.IsBlocked(tile) && Math.Abs(middle - across) < size - EntityHalfSize)
+                {
+                    return Math.Abs(middle - across) <= step ? middle : across + Math.Sign(middle - across) * step;
+                }
+            }
+            return across;
         }
 
         /// <summary>
@@ -858,7 +889,7 @@ namespace _Core
 
         static bool IsFollowOrder(AIOrder order)
         {
-            return order == AIOrder.Follow || order == AIOrder.FollowMe || order == AIOrder.JoinPlayer;
+            return order == AIOrder.Follow || order == AIOrder.FollowMe || order == AIOrder.JoinPlayer || order == AIOrder.HEAL;
         }
 
         void UpdateNpc(Entity npc, int elapsed)
@@ -869,7 +900,7 @@ namespace _Core
                 return;
             }
             AwarenessComponent awareness = npc.AwarenessComponentLookup;
-            if (awareness.IsInfected && awareness.TimeUntilChangeIntoZombie >= 0)
+            if (awareness.IsInfected && awareness.CanBeInfected && awareness.TimeUntilChangeIntoZombie >= 0)
             {
                 awareness.TimeUntilChangeIntoZombie = Math.Max(0, awareness.TimeUntilChangeIntoZombie - elapsed);
                 if (awareness.TimeUntilChangeIntoZombie == 0)
@@ -958,6 +989,10 @@ namespace _Core
             GameBase.ptr.AudioManager.PlaySound("fire_pistol", shooter.Position);
             float range = float.Parse(weapon.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
             int damage = int.Parse(weapon.Values["Damage"]);
+            if (shooter.IsPlayer())
+            {
+                AimAtNearestEnemy(shooter, range);
+            }
             Vector2 point = shooter.Position;
             Entity hit = null;
             for (float travelled = 0; travelled < range && hit == null; travelled += 8)
@@ -975,6 +1010,29 @@ namespace _Core
             if (hit != null)
             {
                 Damage(hit, damage);
+            }
+        }
+
+        /// <summary>
+        /// Aim assist: the player's shot turns to the nearest enemy within 30 degrees of where the player faces.
+        /// </summary>
+        void AimAtNearestEnemy(Entity shooter, float range)
+        {
+            Entity best = null;
+            float bestDistance = range;
+            foreach (Entity enemy in Container[(int)EntityManagerType.ENEMY])
+            {
+                Vector2 toEnemy = enemy.Position - shooter.Position;
+                float distance = toEnemy.Length();
+                if (enemy.IsAlive() && enemy.State.CanUpdate && distance < bestDistance && distance > 0 && Vector2.Dot(toEnemy / distance, shooter.Facing) > 0.86f)
+                {
+                    best = enemy;
+                    bestDistance = distance;
+                }
+            }
+            if (best != null)
+            {
+                shooter.Facing = Vector2.Normalize(best.Position - shooter.Position);
             }
         }
 
