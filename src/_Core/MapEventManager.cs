@@ -16,7 +16,9 @@ namespace _Core
         public static readonly EntityFlag[] LockFlags = { EntityFlag.Locked, EntityFlag.LOCKED, EntityFlag.Lock, EntityFlag.DO_TILE_BLOCKING, EntityFlag.MapPassable, EntityFlag.OpenByKeyPad, EntityFlag.InteractsWithKeys, EntityFlag.Open, EntityFlag.CanOpen, EntityFlag.CanBeInteractedWith, EntityFlag.NoBarricade, EntityFlag.CANT_INTERACT, EntityFlag.CanInteractWithButton, EntityFlag.Ignored, EntityFlag.IsLocked, EntityFlag.Visible };
         public static readonly EntityFlag[] KeypadFlags = { EntityFlag.KEYPAD, EntityFlag.KeyPad, EntityFlag.Keypad, EntityFlag.Door_KeyPad, EntityFlag.SHOW_INTERACTION_SYMBOL, EntityFlag.CanInteractWithKeypad, EntityFlag.PlayerCanReadDescription, EntityFlag.IsLocked };
         public static readonly EntityFlag[] InteractFlags = { EntityFlag.ALLOW_INTERACTION, EntityFlag.Interactive, EntityFlag.InteractsWithEnter, EntityFlag.UniqueItemToPickup, EntityFlag.DONT_USE_EFFECT, EntityFlag.Inspectable, EntityFlag.InteractWith, EntityFlag.CanInteract, EntityFlag.Enabled, EntityFlag.DisableEntityCollision };
-        public static readonly EntityFlag[] ConverseFlags = { EntityFlag.CAN_CONVERSE, EntityFlag.Conversation, EntityFlag.CanConverse, EntityFlag.DisableConversation, EntityFlag.AttackForever, EntityFlag.Passive, EntityFlag.CONVERSATION, EntityFlag.SPEAKABLE, EntityFlag.Input, EntityFlag.ConversationListener, EntityFlag.AllowConversation, EntityFlag.AwakeCheckIncludeEnemy, EntityFlag.DropsItem };
+        public static readonly EntityFlag[] ConverseFlags = { EntityFlag.CAN_CONVERSE, EntityFlag.Conversation, EntityFlag.CanConverse, EntityFlag.DisableConversation, EntityFlag.AttackForever, EntityFlag.Passive, EntityFlag.CONVERSATION, EntityFlag.AwakeCheckIncludeEnemy };
+        // these talk only together with their partner flag
+        public static readonly EntityFlag[,] ConversePairs = { { EntityFlag.SPEAKABLE, EntityFlag.VIEWABLE }, { EntityFlag.SPEAKABLE, EntityFlag.CHECK_MAP_TILES }, { EntityFlag.Input, EntityFlag.Visible }, { EntityFlag.ConversationListener, EntityFlag.Popup }, { EntityFlag.AllowConversation, EntityFlag.AllowInteract }, { EntityFlag.DropsItem, EntityFlag.IsImmuneFromFlash } };
         public static readonly EntityFlag[] HoldFlags = { EntityFlag.IGNORE_PLAYER, EntityFlag.InvinceableUntilQuestGiven, EntityFlag.AI_IgnoreLineOfSight, EntityFlag.SoundEnabled, EntityFlag.Sway, EntityFlag.IsWounded, EntityFlag.Stubborn, EntityFlag.Guard, EntityFlag.Idle };
 
         public class TileEvent
@@ -139,7 +141,18 @@ namespace _Core
         /// </summary>
         public bool CanConverse(Entity npc)
         {
-            return npc.Kind == "npc" && npc.IsAlive() && (npc.Flags.AnyTrue(ConverseFlags) || npc.Flags.AnyTrue(HoldFlags));
+            if (npc.Kind != "npc" || !npc.IsAlive())
+            {
+                return false;
+            }
+            for (int i = 0; i < ConversePairs.GetLength(0); i++)
+            {
+                if (npc.Flags.Get(ConversePairs[i, 0]) && npc.Flags.Get(ConversePairs[i, 1]))
+                {
+                    return true;
+                }
+            }
+            return npc.Flags.AnyTrue(ConverseFlags) || npc.Flags.AnyTrue(HoldFlags);
         }
 
         /// <summary>
@@ -335,7 +348,9 @@ namespace _Core
             }
             else
             {
-                GiveItemToPlayer(item.DbKey());
+                player.ItemCarrierComponentLookup.Add(item.DbKey());
+                ItemCarrierComponent.Item carried = player.ItemCarrierComponentLookup.Items.Find(i => i.Key == item.DbKey());
+                mapManager.OnPlayerReceivedItem(carried.Icon, carried.Description);
             }
         }
 

@@ -90,6 +90,7 @@ namespace _Core
         public List<Notice> Notices { get; private set; }
         public bool DrawMap { get; set; }
         public bool EnableStealth { get; set; }
+        public bool Stealth { get; private set; }
         public bool AllCorpsesAreInteractive { get; set; }
         public bool CanAddMap { get; set; }
         public bool ShowMiniMap { get; set; }
@@ -146,6 +147,10 @@ namespace _Core
             Entity entity = new Entity(key);
             entity.InitGame(template, variant);
             entity.Position = position;
+            if (key == MapEventManager.allySquadName)
+            {
+                entity.AIOrder = AIOrder.Follow;
+            }
             if (addToList)
             {
                 Container[ListOf(entity)].Add(entity);
@@ -649,15 +654,15 @@ namespace _Core
             }
             GamePadState pad = input.CurrentGamePadStates[(int)input.ActivePlayerIndex()];
             Vector2 direction = pad.ThumbSticks.Left * new Vector2(1, -1);
-            if (AnyDown(input, leftKeys) || pad.IsButtonDown(Buttons.DPadLeft)) direction.X -= 1;
-            if (AnyDown(input, rightKeys) || pad.IsButtonDown(Buttons.DPadRight)) direction.X += 1;
-            if (AnyDown(input, upKeys) || pad.IsButtonDown(Buttons.DPadUp)) direction.Y -= 1;
-            if (AnyDown(input, downKeys) || pad.IsButtonDown(Buttons.DPadDown)) direction.Y += 1;
+            if (AnyDown(input, leftKeys)) direction.X -= 1;
+            if (AnyDown(input, rightKeys)) direction.X += 1;
+            if (AnyDown(input, upKeys)) direction.Y -= 1;
+            if (AnyDown(input, downKeys)) direction.Y += 1;
             if (direction.LengthSquared() > 0.1f)
             {
                 direction.Normalize();
                 Player.Facing = direction;
-                Move(Player, direction * Player.Speed * elapsed / 16.67f);
+                Move(Player, direction * Player.Speed * (Stealth ? 0.5f : 1) * elapsed / 16.67f);
             }
             if ((input.IsKeyDown(Keys.Space) || pad.IsButtonDown(Buttons.RightTrigger)) && fireCooldown <= 0)
             {
@@ -851,7 +856,7 @@ namespace _Core
                 return;
             }
             float distance = Vector2.Distance(zombie.Position, target.Position);
-            bool aware = distance < ZombieNoticeDistance || zombie.AwarenessComponentLookup.IsAware || Player.AwarenessComponentLookup.AttractingAwarenessTime > 0;
+            bool aware = distance < ZombieNoticeDistance / (Stealth ? 2 : 1) || zombie.AwarenessComponentLookup.IsAware || Player.AwarenessComponentLookup.AttractingAwarenessTime > 0;
             if (zombie.AIOrder == AIOrder.Hibernate && distance > ZombieNoticeDistance / 2)
             {
                 aware = false;
@@ -1014,7 +1019,7 @@ namespace _Core
         }
 
         /// <summary>
-        /// Aim assist: the player's shot turns to the nearest enemy within 30 degrees of where the player faces.
+        /// Aim assist: the player's shot turns to the nearest enemy in sight within 30 degrees of where the player faces.
         /// </summary>
         void AimAtNearestEnemy(Entity shooter, float range)
         {
@@ -1024,7 +1029,7 @@ namespace _Core
             {
                 Vector2 toEnemy = enemy.Position - shooter.Position;
                 float distance = toEnemy.Length();
-                if (enemy.IsAlive() && enemy.State.CanUpdate && distance < bestDistance && distance > 0 && Vector2.Dot(toEnemy / distance, shooter.Facing) > 0.86f)
+                if (enemy.IsAlive() && enemy.State.CanUpdate && distance < bestDistance && distance > 0 && Vector2.Dot(toEnemy / distance, shooter.Facing) > 0.86f && InSight(shooter.Position, enemy.Position))
                 {
                     best = enemy;
                     bestDistance = distance;
@@ -1034,6 +1039,23 @@ namespace _Core
             {
                 shooter.Facing = Vector2.Normalize(best.Position - shooter.Position);
             }
+        }
+
+        /// <summary>
+        /// No wall between the two points.
+        /// </summary>
+        bool InSight(Vector2 from, Vector2 to)
+        {
+            float distance = Vector2.Distance(from, to);
+            for (float travelled = 0; travelled < distance; travelled += 8)
+            {
+                Vector2 point = Vector2.Lerp(from, to, travelled / distance);
+                if (CurrentMap.IsWall(new Point((int)Math.Floor(point.X / Map.MapTileSize), (int)Math.Floor(point.Y / Map.MapTileSize))))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         Entity HitAt(Vector2 point, Entity shooter)
@@ -1183,13 +1205,13 @@ namespace _Core
         }
 
         /// <summary>
-        /// C4 blows open the closed door next to the player.
+        /// C4 blows open the closed door next to the player, where the door has no key.
         /// </summary>
         void UseExplosive()
         {
             foreach (Entity door in Container[(int)EntityManagerType.DOOR])
             {
-                if (door.IsDoorClosed() && Vector2.Distance(door.Position, Player.Position) <= InteractDistance && Player.ItemCarrierComponentLookup.UseOne("item_explosive_c4"))
+                if (door.IsDoorClosed() && door.IsLockedByTemplate() && Vector2.Distance(door.Position, Player.Position) <= InteractDistance && Player.ItemCarrierComponentLookup.UseOne("item_explosive_c4"))
                 {
                     GameBase.ptr.AudioManager.PlaySound("explosion", door.Position);
                     CurrentMap.OpenDoor(door);
@@ -1197,6 +1219,40 @@ namespace _Core
                     return;
                 }
             }
+        }
+
+        /// <summary>
+        /// The pad's own buttons, without the keys that stand for them in the menus.
+        /// </summary>
+        struct PadButtons
+        {
+            InputState input;
+
+            public PadButtons(InputState _input)
+            {
+                input = _input;
+            }
+
+            public bool IsNewPress(Buttons button)
+            {
+                int i = (int)input.ActivePlayerIndex();
+                return input.CurrentGamePadStates[i].IsButtonDown(button) && input.LastGamePadStates[i].IsButtonUp(button);
+            }
+        }
+
+        /// <summary>
+        /// Every ally that takes orders is told to follow, or to wait.
+        /// </summary>
+        void OrderAllAllies(AIOrder order)
+        {
+            foreach (Entity entity in Container[(int)EntityManagerType.ENTITIES])
+            {
+                if (Script.CanTakeOrders(entity))
+                {
+                    entity.AIOrder = order;
+                }
+            }
+            ShowNotice(string.Empty, order == AIOrder.Follow ? "ALL FOLLOW" : "ALL WAIT");
         }
 
         void ShowInventory()
@@ -1272,6 +1328,18 @@ namespace _Core
             {
                 Player.WeaponsComponentLookup.ChangeWeaponByIndex(Player.WeaponsComponentLookup.CurrentIndex - 1);
                 weaponPanel.OnChangeWeapon(0);
+                return true;
+            }
+            PadButtons pad = new PadButtons(input);
+            if (input.IsKeyPress(Keys.F) || pad.IsNewPress(Buttons.DPadUp) || input.IsKeyPress(Keys.G) || pad.IsNewPress(Buttons.DPadDown))
+            {
+                OrderAllAllies(input.IsKeyPress(Keys.F) || pad.IsNewPress(Buttons.DPadUp) ? AIOrder.Follow : AIOrder.Wait);
+                return true;
+            }
+            if ((input.IsKeyPress(Keys.Z) || pad.IsNewPress(Buttons.DPadLeft) || input.IsKeyPress(Keys.R) || pad.IsNewPress(Buttons.DPadRight)) && EnableStealth)
+            {
+                Stealth = input.IsKeyPress(Keys.Z) || pad.IsNewPress(Buttons.DPadLeft);
+                ShowNotice(string.Empty, Stealth ? "STEALTH ON" : "STEALTH OFF");
                 return true;
             }
             if (input.IsKeyPress(Keys.H))
