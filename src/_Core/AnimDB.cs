@@ -14,11 +14,6 @@ namespace _Core
         public int FrameTime = 100;
         public Dictionary<string, List<string>> Animations = new Dictionary<string, List<string>>();
 
-        public List<string> Get(string name)
-        {
-            return Animations[name];
-        }
-
         public void Validate()
         {
             SpriteSheetDB sheets = GameBase.ptr.Database.Get(SpriteSheetDB.key) as SpriteSheetDB;

@@ -31,11 +31,6 @@ namespace _Core
             }
         }
 
-        public bool Contains(string name)
-        {
-            return Sounds.ContainsKey(name);
-        }
-
         public void Validate()
         {
             foreach (KeyValuePair<string, string> pair in Sounds)

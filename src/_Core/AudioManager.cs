@@ -24,8 +24,6 @@ namespace _Core
         public bool VoiceEnabled { get; set; }
         public float SoundVolume { get; set; } = 1;
         public string CurrentMusic { get; private set; }
-        public bool CurrentMusicLoops { get; private set; }
-        public string LastSound { get; private set; }
 
         public bool MusicEnabled
         {
@@ -79,7 +77,6 @@ namespace _Core
         public void PlayMusic(string name, bool loop)
         {
             CurrentMusic = name;
-            CurrentMusicLoops = loop;
             musicPlaying = true;
             Song song;
             if (music.TryGetValue(name, out song) && song != null)
@@ -115,7 +112,6 @@ namespace _Core
         {
             if (SoundEffectsEnabled)
             {
-                LastSound = name;
                 Play(name, SoundVolume);
             }
         }

@@ -21,10 +21,5 @@ namespace _Core
             }
             effects[assetName] = effect;
         }
-
-        public Effect Get(string assetName)
-        {
-            return effects[assetName];
-        }
     }
 }

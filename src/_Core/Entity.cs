@@ -106,11 +106,6 @@ namespace _Core
             return dbKey;
         }
 
-        public void SetDbKey(string key)
-        {
-            dbKey = key;
-        }
-
         #region Texts and buttons
 
         public void InitText(FontType _font, string _text, TextProperties properties)

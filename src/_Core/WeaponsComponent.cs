@@ -7,7 +7,6 @@ namespace _Core
     /// </summary>
     public class WeaponsComponent
     {
-        Entity owner;
         List<string> weapons = new List<string>();
         int current;
 
@@ -15,7 +14,6 @@ namespace _Core
 
         public WeaponsComponent(Entity _owner, string weaponDbKey)
         {
-            owner = _owner;
             AddWeapon(weaponDbKey);
         }
 

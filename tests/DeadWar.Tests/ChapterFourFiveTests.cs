@@ -243,6 +243,5 @@ namespace DeadWar.Tests
             fixture.Frames(5);
             Assert.Equal(MapManager.State.ChapterCompleted, Map.state);
         }
-        int framesWaited;
     }
 }
