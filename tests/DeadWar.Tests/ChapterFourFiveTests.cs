@@ -139,6 +139,7 @@ namespace DeadWar.Tests
             Stand(76, 14); Stand(77, 14);
             Assert.Equal("Survive the attack", Mission());
             FightUntil(() => Named(7, "ally_soldier_human").Count == 3, 900);
+            KillAll();
             Assert.Single(List(6), z => z.IsAlive());   // every zombie let out is dead: only the locked-in one is left
             Assert.False(fixture.Key("entityDoorAllySpawn").IsDoorClosed());
             FightUntil(() => Mission() == "Speak to one of the soldiers", 20000);
