@@ -247,9 +247,15 @@ namespace _Core
             mapManager.PanCamera(worldPosition, durationMs);
         }
 
+        /// <summary>
+        /// Finds the player's son, "entitySon" in the map data, and gives him his name and portrait.
+        /// </summary>
         public Entity InitSon()
         {
-            throw new NotImplementedException("MapEventManager.InitSon");
+            Entity son = GameBase.ptr.EntityManagerContainer.FromKey("entitySon");
+            son.Description = "JOSEPH";
+            son.AwarenessComponentLookup.PortaitTextureName = "hud_portrait_son";
+            return son;
         }
 
         public bool CanUpdateGameLogic()
