@@ -861,25 +861,23 @@ namespace _Core
             {
                 aware = false;
             }
-            if (!aware)
-            {
-                if (zombie.AIOrder == AIOrder.Patrol && zombie.Patrol.Count > 0)
-                {
-                    Patrol(zombie, elapsed);
-                }
-                return;
-            }
-            if (distance < AttackDistance)
+            // bites its target, or anyone else who stands in its reach
+            Entity victim = distance < AttackDistance ? target : Container[(int)EntityManagerType.ENTITIES].Find(e => e.IsAlive() && e.State.CanUpdate && Vector2.Distance(zombie.Position, e.Position) < AttackDistance);
+            if (victim != null)
             {
                 if (zombie.AttackCooldown <= 0)
                 {
                     zombie.AttackCooldown = AttackDelay;
-                    Damage(target, AttackDamage);
+                    Damage(victim, AttackDamage);
                 }
             }
-            else
+            else if (aware)
             {
                 WalkTo(zombie, target.PositionTile, elapsed);
+            }
+            else if (zombie.AIOrder == AIOrder.Patrol && zombie.Patrol.Count > 0)
+            {
+                Patrol(zombie, elapsed);
             }
         }
 
@@ -1079,6 +1077,10 @@ namespace _Core
 
         public void Damage(Entity entity, int amount)
         {
+            if (entity.Flags.Get(EntityFlag.INVULNERABLE) || entity.Flags.Get(EntityFlag.IsInvincible))
+            {
+                return;
+            }
             AwarenessComponent awareness = entity.AwarenessComponentLookup;
             awareness.HitPoints -= amount;
             awareness.HasBeenInjured = true;
