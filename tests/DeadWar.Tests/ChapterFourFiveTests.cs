@@ -30,7 +30,7 @@ namespace DeadWar.Tests
         {
             foreach (Entity z in List(6).ToList())
             {
-                if (z.IsAlive() && z.State.CanUpdate && z.Name != "zombie_locked_in" && (which == null || which(z)))
+                if (z.IsAlive() && z.State.CanUpdate && (which == null || which(z)))
                 {
                     Ammo();
                     fixture.Shoot(z);
@@ -140,7 +140,7 @@ namespace DeadWar.Tests
             Assert.Equal("Survive the attack", Mission());
             FightUntil(() => Named(7, "ally_soldier_human").Count == 3, 900);
             KillAll();
-            Assert.Single(List(6), z => z.IsAlive());   // every zombie let out is dead: only the locked-in one is left
+            Assert.DoesNotContain(List(6), z => z.IsAlive());
             Assert.False(fixture.Key("entityDoorAllySpawn").IsDoorClosed());
             FightUntil(() => Mission() == "Speak to one of the soldiers", 20000);
             Talk(Named(7, "ally_soldier_human")[0]);

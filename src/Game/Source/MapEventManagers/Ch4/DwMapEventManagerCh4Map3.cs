@@ -292,7 +292,7 @@ namespace _Game
             entity.FadeIn();
             entity.PositionToMoveTo = map.MapToWorld(new Point(tile.X - (1 + GameBase.ptr.Rand.GetInt(5)), tile.Y)); // move away from the doorway
             Int32 size = GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ZOMBIES].Count;
-            entity.Target = size > 1 ? GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ZOMBIES][GameBase.ptr.Rand.GetInt(size)] : GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ZOMBIES][0];
+            entity.Target = size > 0 ? GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ZOMBIES][GameBase.ptr.Rand.GetInt(size)] : null;
             spawnedAllies.Add(entity);
           }
 
