@@ -84,6 +84,20 @@ namespace DeadWar.Tests
         }
 
         [Fact]
+        public void ZombiesBiteWhoeverIsInReachUnlessInvulnerable()
+        {
+            // the guard must survive: a zombie at his side kills him, once he can be hurt, and the mission fails
+            Entity guard = fixture.Key("Guard");
+            guard.Flags.Set(EntityFlag.INVULNERABLE, true);
+            EntityFactory.CreateZombie(guard.PositionTile, 0);
+            fixture.Frames(60);
+            Assert.Equal(guard.AwarenessComponentLookup.MaxHitPoints, guard.AwarenessComponentLookup.HitPoints);
+            guard.Flags.Set(EntityFlag.INVULNERABLE, false);
+            fixture.WaitFor(() => Map.state == MapManager.State.GameOver);
+            Assert.Equal("Guard has died!", Map.FailMessage);
+        }
+
+        [Fact]
         public void RemovingAnItemThePlayerLacksDoesNothing()
         {
             ItemCarrierComponent inventory = Map.Player.ItemCarrierComponentLookup;
