@@ -305,14 +305,14 @@ namespace _Core
         }
 
         /// <summary>
-        /// The default: a keypad door asks for its code, a locked door stays shut, another door opens,
+        /// The default: a locked keypad door asks for its code, a locked door stays shut, another door opens,
         /// and a corpse is searched for ammo.
         /// </summary>
         public virtual void OnInteract(Entity entity)
         {
             if (entity.IsDoorClosed())
             {
-                if (entity.Flags.AnyTrue(KeypadFlags))
+                if (entity.Flags.AnyTrue(KeypadFlags) && IsLocked(entity))
                 {
                     OnOpenKeyPad(entity);
                 }
