@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using _Core;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace DeadWar.Tests
+{
+    [Collection("Game")]
+    public class ChapterSevenTests
+    {
+        GameFixture fixture;
+
+        public ChapterSevenTests(GameFixture _fixture)
+        {
+            fixture = _fixture;
+        }
+
+        MapManager Map { get { return fixture.Map; } }
+        ItemCarrierComponent Inv { get { return Map.Player.ItemCarrierComponentLookup; } }
+        string Mission() { return Map.CurrentMap.MapEventManager.MissionTextTitle; }
+        List<Entity> List(int i) { return GameBase.ptr.EntityManagerContainer[i]; }
+
+        void Heal() { Map.Player.WeaponsComponentLookup.AddAmmo(500); Map.Player.AwarenessComponentLookup.HitPoints = 100; }
+
+        void Kill(params string[] keys)
+        {
+            foreach (Entity z in List(6).Where(z => keys.Contains(z.Name) && z.IsAlive()).ToList())
+            {
+                Heal();
+                fixture.Shoot(z);
+            }
+        }
+
+        /// runs frames, shooting every zombie that has come in, until done
+        void FightUntil(Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+            {
+                foreach (Entity z in List(6).Where(z => z.IsAlive() && z.State.CanUpdate).ToList())
+                {
+                    Heal();
+                    fixture.Shoot(z);
+                }
+                fixture.Frames(1);
+            }
+            Assert.True(done(), "not done; mission: " + Mission());
+        }
+
+        void Talk(Entity who)
+        {
+            fixture.Touch(who);
+            fixture.Press(Keys.Enter);
+            Assert.True(Map.Conversation.IsRunning, "no conversation with " + who.Name);
+            fixture.PressAThrough();
+        }
+
+        void At(int x, int y) { fixture.MoveTo(x, y); fixture.Press(Keys.Enter); }
+
+        void Reach(string next)
+        {
+            fixture.Frames(3);
+            Assert.Equal(next, Map.CurrentMap.Name);
+        }
+
+        [Fact]
+        public void Ch7Map1()
+        {
+            fixture.StartChapter(6);
+            Assert.Equal("Ch7Map1", Map.CurrentMap.Name);
+            Assert.True(Map.Player.WeaponsComponentLookup.HasWeapon("weapon_m16"));
+            List<Entity> survivors = List(7).Where(e => e.Name == "entitySurvivor").ToList();
+            Assert.Equal(3, survivors.Count);
+            Assert.All(survivors, s => Assert.True(s.IsWeaponUser()));
+            Entity door = fixture.Key("entityDoorUniversityEntrance");
+            At(14, 3);
+            Assert.True(door.IsDoorClosed());
+            fixture.MoveTo(12, 25);                                   // near the building the zombies come faster
+            FightUntil(() => Mission() == "Talk to survivors", 6000);
+            Assert.All(survivors, s => Assert.True(s.IsAlive()));
+            Talk(survivors[0]);
+            Assert.Equal("Enter the university", Mission());
+            Assert.False(door.IsDoorClosed());
+            fixture.MoveTo(14, 2);
+            fixture.MoveTo(14, 1);
+            Reach("Ch7Map2");
+        }
+
+        [Fact]
+        public void Ch7Map2()
+        {
+            fixture.StartMap("Ch7Map2");
+            Assert.Equal("Speak to the police captain", Mission());
+            Talk(fixture.Key("entitySurvivorCanTalkTo_0"));
+            Assert.Equal("Speak to the janitor", Mission());
+            Assert.True(Inv.ContainsKey("item_map"));
+            At(27, 21);                                               // office door
+            Assert.False(fixture.Key("office_door").IsDoorClosed());
+            Talk(fixture.Key("entitySurvivorCanTalkTo_1"));
+            Assert.Equal("Investigate the lecture theatres", Mission());
+            string code = Inv.Items.Find(i => i.Key == "keycardName").Description.Split(": ")[1].TrimEnd(')');
+            At(1, 14);                                                // teaching block keypad
+            Assert.NotEmpty(Map.Panels);
+            fixture.Type(code);
+            fixture.Press(Keys.Enter);
+            Assert.Empty(Map.Panels);
+            Assert.True(fixture.Key("entityDoorTeachingBlock").IsDoorClosed());
+            At(1, 14);
+            Assert.False(Inv.ContainsKey("keycardName"));
+            Reach("Ch7Map3");
+        }
+
+        [Fact]
+        public void Ch7Map3()
+        {
+            fixture.StartMap("Ch7Map3");
+            Assert.True(Map.CurrentMap.LightMaskActive);
+            Entity exit = fixture.Key("entityDoorExit");
+            At(39, 14);
+            Assert.True(exit.IsDoorClosed());
+            Kill("zombie_1", "zombie_2", "zombie_7");
+            At(11, 22);                                               // office door
+            At(4, 19);                                                // the key cabinet
+            Assert.True(Inv.ContainsKey("keyNameLectureTheatres"));
+            At(30, 29);                                               // lecture theatre 2
+            Assert.False(fixture.Key("entityDoorLectureTheatre2").IsDoorClosed());
+            Kill("zombie_5", "zombie_6");
+            At(35, 38);                                               // the dead caretaker
+            Assert.True(Inv.ContainsKey("keyNameGeneratorRoom"));
+            At(34, 9);                                                // generator room
+            Assert.False(fixture.Key("entityDoorGeneratorRoom").IsDoorClosed());
+            Assert.False(Inv.ContainsKey("keyNameGeneratorRoom"));
+            At(33, 4);                                                // ACTIVATE GENERATOR
+            Assert.Equal("Exit teaching block", Mission());
+            fixture.WaitFor(() => Map.CurrentMap.Darkness == 0, 200);
+            At(39, 14);
+            Reach("Ch7Map4");
+        }
+
+        [Fact]
+        public void Ch7Map4()
+        {
+            fixture.StartMap("Ch7Map4");
+            Entity door = fixture.Key("entityDoorStudentAccommodationBlock");
+            At(1, 14);
+            Assert.True(fixture.Key("entityDoorTeachingBlock").IsDoorClosed());
+            At(8, 1);
+            Assert.True(door.IsDoorClosed());
+            int ammo = Map.Player.WeaponsComponentLookup.Ammo;
+            Talk(fixture.Key("entitySurvivorCanTalkTo_0"));
+            Assert.Equal("Head to the student accommodation block", Mission());
+            Assert.True(Inv.ContainsKey("keyToStudentAccommodationName"));
+            Assert.Equal(ammo + 7 * 20, Map.Player.WeaponsComponentLookup.Ammo);
+            Talk(fixture.Key("entitySurvivorCanTalkTo_1"));
+            fixture.MoveTo(8, 1);
+            // Enter without running a frame: Ch7Map5's data comes from another branch
+            fixture.Input.LastKeyboardState = new KeyboardState();
+            fixture.Input.CurrentKeyboardState = new KeyboardState(Keys.Enter);
+            fixture.Game.ActiveScreen().HandleInput(fixture.Input);
+            Assert.False(door.IsDoorClosed());
+            Assert.False(Inv.ContainsKey("keyToStudentAccommodationName"));
+            Assert.Equal("Ch7Map5", _Core.Map.mapToLoad);
+            if (File.Exists(Path.Combine(AppContext.BaseDirectory, "Content", "maps", "Dw1", "Ch7Map5.xnb")))
+            {
+                Reach("Ch7Map5");
+            }
+            else
+            {
+                _Core.Map.mapToLoad = string.Empty;
+            }
+        }
+    }
+}
