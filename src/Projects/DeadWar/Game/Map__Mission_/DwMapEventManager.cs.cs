@@ -336,7 +336,7 @@ Ms Denton is a complex personality with borderline sociopathic tendencies and an
                         {
                             if (conversationSurvivor == ConversationSurvivor.FirstMeeting)
                             {
-                                entityVisualIndicator.FadeAndDie();
+                                entityVisualIndicator?.FadeAndDie();
                                 entityVisualIndicator = null;
                                 // start
                                 conversation.Add(entity, "You are lucky to be alive. We saw your truck coming and decided to see if we could help.");
