@@ -1306,7 +1306,8 @@ namespace _Core
                 }
                 return true;
             }
-            if (IsCameraInterpolating() || !Player.State.CanUpdate)
+            // while a cutscene shows, its own button takes the input
+            if (IsCameraInterpolating() || !Player.State.CanUpdate || Script.runningCutscene || Script.entityCutsceneButton != null)
             {
                 return false;
             }
@@ -1413,6 +1414,7 @@ namespace _Core
             {
                 DrawHud(spriteBatch);
             }
+            Container[(int)GameScreenLayer.UIText].Draw(spriteBatch);
             Container[(int)UiManager.ZOrder.Hud].Draw(spriteBatch);
             Container[(int)UiManager.ZOrder.ShadowHud].Draw(spriteBatch);
             Container[(int)EntityManagerContainer.EntityManagerType.Screen].Draw(spriteBatch);
