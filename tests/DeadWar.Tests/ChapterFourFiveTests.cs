@@ -20,7 +20,6 @@ namespace DeadWar.Tests
         }
 
         MapManager Map { get { return fixture.Map; } }
-        string Mission() { return Map.CurrentMap.MapEventManager.MissionTextTitle; }
         EntityManager List(int i) { return GameBase.ptr.EntityManagerContainer[i]; }
         List<Entity> Named(int list, string name) { return List(list).Where(e => e.Name == name).ToList(); }
 
@@ -46,15 +45,7 @@ namespace DeadWar.Tests
                 KillAll(which);
                 fixture.Frames(1);
             }
-            Assert.True(done(), "not done; mission: " + Mission());
-        }
-
-        void Talk(Entity who)
-        {
-            fixture.Touch(who);
-            fixture.Press(Keys.Enter);
-            Assert.True(Map.Conversation.IsRunning, "no conversation with " + who.Name);
-            fixture.PressAThrough();
+            Assert.True(done(), "not done; mission: " + fixture.Mission());
         }
 
         void WaitPan()
@@ -83,10 +74,10 @@ namespace DeadWar.Tests
             Assert.Equal("Ch4Map1", Map.CurrentMap.Name);
             // ---- Ch4Map1
             TalkAt(15, 10);
-            Assert.Equal("Kill all zombies; pilot must survive", Mission());
+            Assert.Equal("Kill all zombies; pilot must survive", fixture.Mission());
             Assert.False(fixture.Key("entityDoorExit").IsDoorClosed());
             Stand(8, 7);
-            FightUntil(() => Mission() == "Exit the car park", 20000);
+            FightUntil(() => fixture.Mission() == "Exit the car park", 20000);
             Assert.False(fixture.Key("entityDoorZombieSpawn").IsDoorClosed());
             At(15, 10);
             Assert.Equal("Take Ammo", Map.Conversation.CurrentLine.Option1Text);
@@ -114,13 +105,13 @@ namespace DeadWar.Tests
             Assert.False(fixture.Key("entityDoorPoliceStation").IsDoorClosed());
             TalkAt(85, 28);                                           // policeman
             At(103, 38);                                              // UNLOCK CELLS
-            Assert.Equal("Find the office key", Mission());
+            Assert.Equal("Find the office key", fixture.Mission());
             Entity worker = fixture.Key("entityCorpseWithOfficesKey");
             fixture.Frames(30);
             Ammo(); fixture.Shoot(worker);
             KillAll();
             fixture.Touch(worker); fixture.Press(Keys.Enter);
-            Assert.Equal("Enter the offices", Mission());
+            Assert.Equal("Enter the offices", fixture.Mission());
             At(95, 12);                                               // offices door
             Assert.False(fixture.Key("entityDoorOffices").IsDoorClosed());
             int health = Count("item_health");
@@ -137,28 +128,28 @@ namespace DeadWar.Tests
             TalkAt(23, 18);
             KillAll(z => z.PositionTile.X < 60);
             Stand(76, 14); Stand(77, 14);
-            Assert.Equal("Survive the attack", Mission());
+            Assert.Equal("Survive the attack", fixture.Mission());
             FightUntil(() => Named(7, "ally_soldier_human").Count == 3, 900);
             KillAll();
             Assert.DoesNotContain(List(6), z => z.IsAlive());
             Assert.False(fixture.Key("entityDoorAllySpawn").IsDoorClosed());
-            FightUntil(() => Mission() == "Speak to one of the soldiers", 20000);
-            Talk(Named(7, "ally_soldier_human")[0]);
-            Assert.Equal("Follow the soldiers to the base", Mission());
+            FightUntil(() => fixture.Mission() == "Speak to one of the soldiers", 20000);
+            fixture.Talk(Named(7, "ally_soldier_human")[0]);
+            Assert.Equal("Follow the soldiers to the base", fixture.Mission());
             StepToExit(82, 14, 83, 14, "Ch4Map4");
 
             // ---- Ch4Map4
             fixture.WaitFor(() => !Map.IsCameraInterpolating(), 900);
             Entity pilot = fixture.Key("entityPilot");
             TalkAt(3, 12);
-            Assert.Equal("Speak to the army commander", Mission());
+            Assert.Equal("Speak to the army commander", fixture.Mission());
             TalkAt(20, 10);                                           // medic, before the attack
             TalkAt(32, 5);
-            Assert.Equal("Survive the zombie attack (commander must survive)", Mission());
-            FightUntil(() => Mission() == "Speak to the army commander", 30000);
+            Assert.Equal("Survive the zombie attack (commander must survive)", fixture.Mission());
+            FightUntil(() => fixture.Mission() == "Speak to the army commander", 30000);
             Assert.True(pilot.State.IsDeleted || pilot.PositionTile == new Point(41, 20));
             TalkAt(32, 5);
-            Assert.Equal("Speak to the patrol leader", Mission());
+            Assert.Equal("Speak to the patrol leader", fixture.Mission());
             Assert.NotNull(Named(7, "ally_soldier_human").Find(e => e.PositionTile == new Point(41, 20)));
             At(40, 20);
             Assert.Equal("NEXT", Map.Conversation.CurrentLine.Option1Text);

@@ -21,11 +21,6 @@ namespace DeadWar.Tests
             get { return fixture.Map; }
         }
 
-        string Mission()
-        {
-            return Map.CurrentMap.MapEventManager.MissionTextTitle;
-        }
-
         [Fact]
         public void PrisonMap1FromTheCellToTheStairs()
         {
@@ -51,7 +46,7 @@ namespace DeadWar.Tests
             Assert.True(Map.Conversation.IsRunning);
             fixture.PressAThrough();
             Assert.True(Map.Player.WeaponsComponentLookup.HasWeapon("weapon_pistol"));
-            Assert.Equal("Protect the prison guard", Mission());
+            Assert.Equal("Protect the prison guard", fixture.Mission());
             Entity door = fixture.Key("DoorUnlockedByGuard");
             for (int i = 0; i < 60 && guard.PositionTile != new Microsoft.Xna.Framework.Point(2, 6); i++)
             {
@@ -65,7 +60,7 @@ namespace DeadWar.Tests
             fixture.MoveTo(2, 7);
             fixture.Press(Keys.Enter);
             fixture.PressAThrough();
-            Assert.Equal("Kill all the zombies", Mission());
+            Assert.Equal("Kill all the zombies", fixture.Mission());
             foreach (Entity bars in GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.DOOR])
             {
                 Assert.True(!bars.Name.StartsWith("door_bars_") || !bars.IsDoorClosed());
@@ -74,7 +69,7 @@ namespace DeadWar.Tests
             {
                 fixture.Shoot(zombie);
             }
-            Assert.Equal("Find the keycard and exit by the stairs", Mission());
+            Assert.Equal("Find the keycard and exit by the stairs", fixture.Mission());
 
             // the keycard from the dead guard, its code at the keypad
             fixture.MoveTo(20, 5);
@@ -134,7 +129,7 @@ namespace DeadWar.Tests
             fixture.MoveTo(3, 15);
             fixture.Press(Keys.Enter);
             fixture.PressAThrough();
-            Assert.Equal("Find a health pack for the guard", Mission());
+            Assert.Equal("Find a health pack for the guard", fixture.Mission());
             fixture.MoveTo(8, 19);
             fixture.Press(Keys.Enter);
             fixture.MoveTo(8, 15);
@@ -216,7 +211,7 @@ namespace DeadWar.Tests
             fixture.Touch(doctor);
             fixture.Press(Keys.Enter);
             fixture.PressAThrough();
-            fixture.WaitFor(() => Mission() == "Talk to the doctor");
+            fixture.WaitFor(() => fixture.Mission() == "Talk to the doctor");
             fixture.Touch(doctor);
             fixture.Press(Keys.Enter);
             fixture.PressAThrough();
@@ -227,7 +222,7 @@ namespace DeadWar.Tests
             Assert.False(guard.AwarenessComponentLookup.IsInfected);
             fixture.Press(Keys.Enter);
             fixture.PressAThrough();
-            Assert.Equal("Find some explosives", Mission());
+            Assert.Equal("Find some explosives", fixture.Mission());
 
             fixture.Touch(fixture.Key("entityDoorArmoury"));
             fixture.Press(Keys.Enter);
@@ -256,7 +251,7 @@ namespace DeadWar.Tests
             Assert.True(Map.IsCameraInterpolating());
             fixture.WaitFor(() => !Map.IsCameraInterpolating());
             Assert.NotEqual(Microsoft.Xna.Framework.Vector2.Zero, fixture.Key("DoctorMap3").PositionToMoveTo);
-            Assert.Contains("Escape before the airstrike", Mission());
+            Assert.Contains("Escape before the airstrike", fixture.Mission());
 
             fixture.MoveTo(2, 4);
             fixture.Frames(2);

@@ -23,21 +23,12 @@ namespace DeadWar.Tests
 
         MapManager Map { get { return fixture.Map; } }
         MapEventManager Script { get { return Map.CurrentMap.MapEventManager; } }
-        string Mission() { return Script.MissionTextTitle; }
         EntityManager List(int i) { return GameBase.ptr.EntityManagerContainer[i]; }
         List<Entity> Named(int list, string name) { return List(list).Where(e => e.Name == name).ToList(); }
         bool Has(string item) { return Map.Player.ItemCarrierComponentLookup.ContainsKey(item); }
 
         void Stand(int x, int y) { fixture.MoveTo(x, y); }
         void At(int x, int y) { Stand(x, y); fixture.Press(Keys.Enter); }
-
-        void Talk(Entity who)
-        {
-            fixture.Touch(who);
-            fixture.Press(Keys.Enter);
-            Assert.True(Map.Conversation.IsRunning, "no conversation with " + who.Name);
-            fixture.PressAThrough();
-        }
 
         /// shoots every zombie standing, then goes back to stand on (x, y)
         void KillAll(int x, int y)
@@ -58,14 +49,14 @@ namespace DeadWar.Tests
                 KillAll(x, y);
                 fixture.Frames(1);
             }
-            Assert.True(done(), "not done; mission: " + Mission());
+            Assert.True(done(), "not done; mission: " + fixture.Mission());
         }
 
         [Fact]
         public void Ch7Map5FindTheSonBeforeTheHelicopterGoes()
         {
             fixture.StartMap("Ch7Map5");
-            Assert.Equal("Find your son", Mission());
+            Assert.Equal("Find your son", fixture.Mission());
             Entity northWing = fixture.Key("entityDoorNorthWing");
             Entity exit = fixture.Key("entityDoorExit");
             Entity husband = fixture.Key("entityHusband");
@@ -74,7 +65,7 @@ namespace DeadWar.Tests
             Assert.True(northWing.IsDoorClosed());
             At(50, 3);                                                // a vaccine in the north-east rooms
             Assert.True(Has("item_vaccine"));
-            Talk(husband);
+            fixture.Talk(husband);
             Assert.True(Has("KeyToNorthWing"));
             Assert.True(husband.AwarenessComponentLookup.IsInfected);
             fixture.Press(Keys.V);                                    // cure him: he leaves by the way in
@@ -91,7 +82,7 @@ namespace DeadWar.Tests
             while (Map.Conversation.IsRunning) fixture.Press(Keys.Enter);
             Assert.StartsWith("I'd saved Joseph's father", Map.Panels[0].Pages[0]);
             fixture.PressAThrough();
-            Assert.Equal("Exit the building", Mission());
+            Assert.Equal("Exit the building", fixture.Mission());
             Assert.Equal(5, List(6).Count(z => z.IsAlive()));
             KillAll(5, 10);
             Stand(20, 16); Stand(45, 19); Stand(50, 24);
@@ -106,7 +97,7 @@ namespace DeadWar.Tests
         public void Ch7Map6EscapeToTheSportsFields()
         {
             fixture.StartMap("Ch7Map6");
-            Assert.Equal("Escape to the sports fields, your son must survive", Mission());
+            Assert.Equal("Escape to the sports fields, your son must survive", fixture.Mission());
             Entity son = fixture.Key("entitySon");
             Entity teachingBlock = fixture.Key("entityDoorTeachingBlock");
             List<Entity> survivors = Named(7, "entitySurvivor");
@@ -131,7 +122,7 @@ namespace DeadWar.Tests
         public void Ch7Map7TheEndingReturnsToTheMainMenu()
         {
             fixture.StartMap("Ch7Map7");
-            Assert.Equal("Get to the chopper!", Mission());
+            Assert.Equal("Get to the chopper!", fixture.Mission());
             Entity son = fixture.Key("entitySon");
             List<Entity> survivors = Named(7, "entitySurvivor");
             Stand(101, 19);                                           // over the line: the dead come after us

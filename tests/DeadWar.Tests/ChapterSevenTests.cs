@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using _Core;
 using Microsoft.Xna.Framework.Input;
@@ -20,7 +19,6 @@ namespace DeadWar.Tests
 
         MapManager Map { get { return fixture.Map; } }
         ItemCarrierComponent Inv { get { return Map.Player.ItemCarrierComponentLookup; } }
-        string Mission() { return Map.CurrentMap.MapEventManager.MissionTextTitle; }
         List<Entity> List(int i) { return GameBase.ptr.EntityManagerContainer[i]; }
 
         void Heal() { Map.Player.WeaponsComponentLookup.AddAmmo(500); Map.Player.AwarenessComponentLookup.HitPoints = 100; }
@@ -46,15 +44,7 @@ namespace DeadWar.Tests
                 }
                 fixture.Frames(1);
             }
-            Assert.True(done(), "not done; mission: " + Mission());
-        }
-
-        void Talk(Entity who)
-        {
-            fixture.Touch(who);
-            fixture.Press(Keys.Enter);
-            Assert.True(Map.Conversation.IsRunning, "no conversation with " + who.Name);
-            fixture.PressAThrough();
+            Assert.True(done(), "not done; mission: " + fixture.Mission());
         }
 
         void At(int x, int y) { fixture.MoveTo(x, y); fixture.Press(Keys.Enter); }
@@ -78,10 +68,10 @@ namespace DeadWar.Tests
             At(14, 3);
             Assert.True(door.IsDoorClosed());
             fixture.MoveTo(12, 25);                                   // near the building the zombies come faster
-            FightUntil(() => Mission() == "Talk to survivors", 6000);
+            FightUntil(() => fixture.Mission() == "Talk to survivors", 6000);
             Assert.All(survivors, s => Assert.True(s.IsAlive()));
-            Talk(survivors[0]);
-            Assert.Equal("Enter the university", Mission());
+            fixture.Talk(survivors[0]);
+            Assert.Equal("Enter the university", fixture.Mission());
             Assert.False(door.IsDoorClosed());
             fixture.MoveTo(14, 2);
             fixture.MoveTo(14, 1);
@@ -92,14 +82,14 @@ namespace DeadWar.Tests
         public void Ch7Map2()
         {
             fixture.StartMap("Ch7Map2");
-            Assert.Equal("Speak to the police captain", Mission());
-            Talk(fixture.Key("entitySurvivorCanTalkTo_0"));
-            Assert.Equal("Speak to the janitor", Mission());
+            Assert.Equal("Speak to the police captain", fixture.Mission());
+            fixture.Talk(fixture.Key("entitySurvivorCanTalkTo_0"));
+            Assert.Equal("Speak to the janitor", fixture.Mission());
             Assert.True(Inv.ContainsKey("item_map"));
             At(27, 21);                                               // office door
             Assert.False(fixture.Key("office_door").IsDoorClosed());
-            Talk(fixture.Key("entitySurvivorCanTalkTo_1"));
-            Assert.Equal("Investigate the lecture theatres", Mission());
+            fixture.Talk(fixture.Key("entitySurvivorCanTalkTo_1"));
+            Assert.Equal("Investigate the lecture theatres", fixture.Mission());
             string code = Inv.Items.Find(i => i.Key == "keycardName").Description.Split(": ")[1].TrimEnd(')');
             At(1, 14);                                                // teaching block keypad
             Assert.NotEmpty(Map.Panels);
@@ -133,7 +123,7 @@ namespace DeadWar.Tests
             Assert.False(fixture.Key("entityDoorGeneratorRoom").IsDoorClosed());
             Assert.False(Inv.ContainsKey("keyNameGeneratorRoom"));
             At(33, 4);                                                // ACTIVATE GENERATOR
-            Assert.Equal("Exit teaching block", Mission());
+            Assert.Equal("Exit teaching block", fixture.Mission());
             fixture.WaitFor(() => Map.CurrentMap.Darkness == 0, 200);
             At(39, 14);
             Reach("Ch7Map4");
@@ -149,27 +139,15 @@ namespace DeadWar.Tests
             At(8, 1);
             Assert.True(door.IsDoorClosed());
             int ammo = Map.Player.WeaponsComponentLookup.Ammo;
-            Talk(fixture.Key("entitySurvivorCanTalkTo_0"));
-            Assert.Equal("Head to the student accommodation block", Mission());
+            fixture.Talk(fixture.Key("entitySurvivorCanTalkTo_0"));
+            Assert.Equal("Head to the student accommodation block", fixture.Mission());
             Assert.True(Inv.ContainsKey("keyToStudentAccommodationName"));
             Assert.Equal(ammo + 7 * 20, Map.Player.WeaponsComponentLookup.Ammo);
-            Talk(fixture.Key("entitySurvivorCanTalkTo_1"));
-            fixture.MoveTo(8, 1);
-            // Enter without running a frame: Ch7Map5's data comes from another branch
-            fixture.Input.LastKeyboardState = new KeyboardState();
-            fixture.Input.CurrentKeyboardState = new KeyboardState(Keys.Enter);
-            fixture.Game.ActiveScreen().HandleInput(fixture.Input);
+            fixture.Talk(fixture.Key("entitySurvivorCanTalkTo_1"));
+            At(8, 1);
             Assert.False(door.IsDoorClosed());
             Assert.False(Inv.ContainsKey("keyToStudentAccommodationName"));
-            Assert.Equal("Ch7Map5", _Core.Map.mapToLoad);
-            if (File.Exists(Path.Combine(AppContext.BaseDirectory, "Content", "maps", "Dw1", "Ch7Map5.xnb")))
-            {
-                Reach("Ch7Map5");
-            }
-            else
-            {
-                _Core.Map.mapToLoad = string.Empty;
-            }
+            Reach("Ch7Map5");
         }
     }
 }

@@ -19,7 +19,6 @@ namespace DeadWar.Tests
 
         MapManager Map { get { return fixture.Map; } }
         ItemCarrierComponent Inv { get { return Map.Player.ItemCarrierComponentLookup; } }
-        string Mission() { return Map.CurrentMap.MapEventManager.MissionTextTitle; }
         List<Entity> Squad() { return GameBase.ptr.EntityManagerContainer[7].Where(e => e.Name == "ally_squad").ToList(); }
 
         void KillAll()
@@ -66,7 +65,7 @@ namespace DeadWar.Tests
             Assert.Equal("Ch6Map1", Map.CurrentMap.Name);
             fixture.WaitFor(() => !Map.IsCameraInterpolating() && Map.Player.State.CanUpdate, 900);
             fixture.PressAThrough();
-            Assert.Equal("Find your way into the warehouse", Mission());
+            Assert.Equal("Find your way into the warehouse", fixture.Mission());
             Assert.True(Map.Player.WeaponsComponentLookup.HasWeapon("weapon_m16"));
             Assert.Equal(4, Squad().Count);
             KillAll();
@@ -95,7 +94,7 @@ namespace DeadWar.Tests
         public void Ch6Map2()
         {
             fixture.StartMap("Ch6Map2");
-            Assert.Equal("Make your way through the warehouse", Mission());
+            Assert.Equal("Make your way through the warehouse", fixture.Mission());
             KillAll();
             At(35, 31);                                               // staff room, locked
             Assert.True(fixture.Key("entityDoorStaffRoom").IsDoorClosed());
@@ -121,7 +120,7 @@ namespace DeadWar.Tests
         public void Ch6Map3()
         {
             fixture.StartMap("Ch6Map3");
-            Assert.Equal("Find the missing patrol", Mission());
+            Assert.Equal("Find the missing patrol", fixture.Mission());
             KillAll();
             At(11, 2);                                                // main office, locked
             Assert.True(fixture.Key("entityDoorMainOffice").IsDoorClosed());
@@ -137,7 +136,8 @@ namespace DeadWar.Tests
             Assert.True(Inv.ContainsKey("itemNameExitKeyCard"));
             // the survivor and the squad head back to where the player came in, and are gone
             fixture.MoveTo(20, 5);
-            fixture.WaitFor(() => Squad().Count == 0 && !GameBase.ptr.EntityManagerContainer[7].Contains(survivor), 3000);
+            for (int i = 0; i < 3000 && !(Squad().Count == 0 && !GameBase.ptr.EntityManagerContainer[7].Contains(survivor)); i++) fixture.Frames(1);
+            Assert.True(Squad().Count == 0 && !GameBase.ptr.EntityManagerContainer[7].Contains(survivor), string.Join(";", GameBase.ptr.EntityManagerContainer[7].Select(e => e.Name + e.PositionTile + e.PositionToMoveTo + e.AIOrder + e.IsAlive() + e.State.CanUpdate)));
             OpenKeypadDoor(24, 5, "Ch6Map4");
         }
 
@@ -145,7 +145,7 @@ namespace DeadWar.Tests
         public void Ch6Map4()
         {
             fixture.StartMap("Ch6Map4");
-            Assert.Equal("Find a way out of the warehouse", Mission());
+            Assert.Equal("Find a way out of the warehouse", fixture.Mission());
             KillAll();
             At(24, 10);                                               // loading bay, locked
             Assert.True(fixture.Key("entityDoorLoadingBay").IsDoorClosed());
@@ -157,7 +157,7 @@ namespace DeadWar.Tests
             Assert.True(Inv.ContainsKey("itemNameMainOfficeKey"));
             At(24, 10);
             Assert.False(fixture.Key("entityDoorLoadingBay").IsDoorClosed());
-            Assert.Equal("Find a working truck and escape", Mission());
+            Assert.Equal("Find a working truck and escape", fixture.Mission());
             fixture.MoveTo(24, 8);
             fixture.MoveTo(24, 6);                                    // a truck bay
             fixture.Frames(3);

@@ -18,7 +18,6 @@ namespace DeadWar.Tests
 
         MapManager Map { get { return fixture.Map; } }
         ItemCarrierComponent Inv { get { return Map.Player.ItemCarrierComponentLookup; } }
-        string Mission() { return Map.CurrentMap.MapEventManager.MissionTextTitle; }
 
         void Start(string name)
         {
@@ -84,7 +83,7 @@ namespace DeadWar.Tests
         public void Ch2Map1()
         {
             Start("Ch2Map1");
-            Assert.Equal("Get through the tunnel", Mission());
+            Assert.Equal("Get through the tunnel", fixture.Mission());
             At(8, 80);
             A(); Close();
             Assert.True(Inv.ContainsKey("item_silencer"));
@@ -132,7 +131,7 @@ namespace DeadWar.Tests
         public void Ch3Map1()
         {
             Start("Ch3Map1");
-            Assert.Equal("Gain access to the hospital", Mission());
+            Assert.Equal("Gain access to the hospital", fixture.Mission());
             At(9, 30); A(); Close();                  // Dr Chesterton (optional)
             At(14, 27); A(); Close();                 // examine entrance (optional)
             At(25, 28); A(); Close();
@@ -144,7 +143,7 @@ namespace DeadWar.Tests
             Assert.True(Map.Conversation.IsRunning);
             Close();
             Assert.True(Inv.ContainsKey("KeyToCafe"));
-            Assert.Equal("Search the cafe for a key", Mission());
+            Assert.Equal("Search the cafe for a key", fixture.Mission());
             At(22, 22); A(); Close();                 // tv (optional)
             fixture.WaitFor(() => survivor.State.IsDeleted, 1500);
             At(11, 18); A();
@@ -171,10 +170,10 @@ namespace DeadWar.Tests
             At(6, 5); A();
             Assert.True(Map.Conversation.IsRunning);
             Close();
-            Assert.Equal("Lead the survivors to the exit", Mission());
+            Assert.Equal("Lead the survivors to the exit", fixture.Mission());
             At(14, 10); fixture.Frames(60);
             At(15, 10);
-            Assert.Equal("Kill all the zombies!", Mission());
+            Assert.Equal("Kill all the zombies!", fixture.Mission());
             Assert.False(fixture.Key("entityDoorOpenByZombies_0").IsDoorClosed());
             foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
             {
@@ -186,10 +185,10 @@ namespace DeadWar.Tests
             At(20, 15);
             Entity s1 = fixture.Key("survivor_1"), s2 = fixture.Key("survivor_2");
             fixture.WaitFor(() => s1.State.IsDeleted && s2.State.IsDeleted, 1500);
-            Assert.Equal("Lead policeman to morgue", Mission());
+            Assert.Equal("Lead policeman to morgue", fixture.Mission());
             At(35, 10); A();
             Assert.False(fixture.Key("entityDoorPolicemanWalksToMorgue").IsDoorClosed());
-            Assert.Equal("Talk to policeman at morgue entrance", Mission());
+            Assert.Equal("Talk to policeman at morgue entrance", fixture.Mission());
             fixture.WaitFor(() => cop.PositionTile == new Point(35, 4), 2000);
             At(36, 4);
             fixture.WaitFor(() => Map.CurrentMap.MapEventManager.CanConverse(cop), 200);
@@ -197,7 +196,7 @@ namespace DeadWar.Tests
             Assert.True(Map.Conversation.IsRunning);
             Close();
             Assert.False(fixture.Key("entityDoorMorgue").IsDoorClosed());
-            Assert.Equal("Find key; policeman must survive!", Mission());
+            Assert.Equal("Find key; policeman must survive!", fixture.Mission());
             Entity kz = fixture.Key("entityZombieWithExitKey");
             foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
             {
@@ -205,7 +204,7 @@ namespace DeadWar.Tests
             }
             fixture.Touch(kz); A(); Close();
             Assert.True(Inv.ContainsKey("KeyToMapExit"));
-            Assert.Equal("Go to next floor", Mission());
+            Assert.Equal("Go to next floor", fixture.Mission());
             fixture.Touch(cop);
             fixture.WaitFor(() => Map.CurrentMap.MapEventManager.CanConverse(cop), 200);
             A(); Close();
@@ -221,7 +220,7 @@ namespace DeadWar.Tests
         public void Ch3Map3()
         {
             Start("Ch3Map3");
-            Assert.Equal("Find out what's going on", Mission());
+            Assert.Equal("Find out what's going on", fixture.Mission());
             At(19, 6); A();                                        // ward C door
             Assert.False(fixture.Key("door_ward_c").IsDoorClosed());
             At(20, 1); A(); Close();
@@ -273,10 +272,10 @@ namespace DeadWar.Tests
             At(12, 7); A();
             Assert.True(Map.Conversation.IsRunning);
             Close();
-            Assert.Equal("Protect the nurse", Mission());
+            Assert.Equal("Protect the nurse", fixture.Mission());
             At(19, 9);
             fixture.WaitFor(() => !fixture.Key("entityDoorStaffRoom").IsDoorClosed(), 2000);
-            Assert.Equal("Find the key", Mission());
+            Assert.Equal("Find the key", fixture.Mission());
             KillAll();
             fixture.WaitFor(() => nurse.State.IsDeleted, 2000);
             At(30, 10); A(); Close();
@@ -316,9 +315,9 @@ namespace DeadWar.Tests
             At(21, 11); A();
             Assert.True(Map.Conversation.IsRunning);
             Close();
-            Assert.Equal("Kill all zombies; pilot must survive", Mission());
+            Assert.Equal("Kill all zombies; pilot must survive", fixture.Mission());
             int killed = 0;
-            for (int i = 0; i < 3000 && Mission() != "speak to the pilot"; i++)
+            for (int i = 0; i < 3000 && fixture.Mission() != "speak to the pilot"; i++)
             {
                 fixture.Frames(1);
                 foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
@@ -326,7 +325,7 @@ namespace DeadWar.Tests
                     if (z.IsAlive() && z.State.CanUpdate) { Kill(z); killed++; }
                 }
             }
-            Assert.Equal("speak to the pilot", Mission());
+            Assert.Equal("speak to the pilot", fixture.Mission());
             At(21, 11); A();
             Assert.True(Map.Conversation.IsRunning);
             Close();

@@ -152,6 +152,22 @@ namespace DeadWar.Tests
             Map.Player.WeaponsComponentLookup.AddAmmo(100);
         }
 
+        public string Mission()
+        {
+            return Map.CurrentMap.MapEventManager.MissionTextTitle;
+        }
+
+        /// <summary>
+        /// Steps up to someone, presses A and reads the whole conversation.
+        /// </summary>
+        public void Talk(Entity who)
+        {
+            Touch(who);
+            Press(Keys.Enter);
+            Assert.True(Map.Conversation.IsRunning, "no conversation with " + who.Name);
+            PressAThrough();
+        }
+
         public Entity Key(string key)
         {
             Entity entity = Game.EntityManagerContainer.FromKey(key);
