@@ -121,6 +121,7 @@ namespace DeadWar.Tests
         {
             fixture.StartMap("Ch6Map3");
             Assert.Equal("Find the missing patrol", fixture.Mission());
+            fixture.Press(Keys.G);                                    // the squad waits where it stands, off the start tile
             KillAll();
             At(11, 2);                                                // main office, locked
             Assert.True(fixture.Key("entityDoorMainOffice").IsDoorClosed());
@@ -136,8 +137,7 @@ namespace DeadWar.Tests
             Assert.True(Inv.ContainsKey("itemNameExitKeyCard"));
             // the survivor and the squad head back to where the player came in, and are gone
             fixture.MoveTo(20, 5);
-            for (int i = 0; i < 3000 && !(Squad().Count == 0 && !GameBase.ptr.EntityManagerContainer[7].Contains(survivor)); i++) fixture.Frames(1);
-            Assert.True(Squad().Count == 0 && !GameBase.ptr.EntityManagerContainer[7].Contains(survivor), string.Join(";", GameBase.ptr.EntityManagerContainer[7].Select(e => e.Name + e.PositionTile + e.PositionToMoveTo + e.AIOrder + e.IsAlive() + e.State.CanUpdate)));
+            fixture.WaitFor(() => Squad().Count == 0 && !GameBase.ptr.EntityManagerContainer[7].Contains(survivor), 3000);
             OpenKeypadDoor(24, 5, "Ch6Map4");
         }
 
