@@ -130,6 +130,7 @@ namespace _Core
                 case FontType.FONT17:
                 case FontType.MenuSmall:
                 case FontType.Text_Regular_0:
+                case FontType.DIGITAL_25:
                     return "fonts/FontSmall";
                 case FontType.Medium:
                 case FontType.MediumPlus:
@@ -137,7 +138,6 @@ namespace _Core
                 case FontType.MenuLarge:
                 case FontType.ChapterDescription:
                 case FontType.TextMediumOutline:
-                case FontType.DIGITAL_25:
                     return "fonts/FontMedium";
             }
             return "fonts/FontLarge";
