@@ -24,6 +24,9 @@ namespace _Core
         /// <summary>Milliseconds until an infected entity turns; below zero when no change is due.</summary>
         public int TimeUntilChangeIntoZombie { get; set; } = -1;
 
+        /// <summary>Milliseconds a fallen ally can still be revived; 0 while he is not down.</summary>
+        public int TimeUntilDeath { get; set; }
+
         public bool IsInjured()
         {
             return HitPoints < MaxHitPoints;

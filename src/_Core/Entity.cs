@@ -13,6 +13,7 @@ namespace _Core
     {
         public static int fadeTime = 250;
         const float SlideDistance = 100;
+        const int TurningTime = 5000;
 
         static Texture2D pixel;
 
@@ -419,6 +420,7 @@ namespace _Core
         int patrolIndex;
         float spinSpeed;
         int flashTime;
+        int infectedFlash;
         TimerRandom vibration;
         string vibrationSound;
         int vibrationShake;
@@ -671,6 +673,7 @@ namespace _Core
             {
                 flashTime = Math.Max(0, flashTime - elapsed);
             }
+            infectedFlash += elapsed;
             if (vibrationShake > 0)
             {
                 vibrationShake = Math.Max(0, vibrationShake - elapsed);
@@ -687,8 +690,15 @@ namespace _Core
             return vibrationShake > 0 ? new Vector2((vibrationShake / 20 % 2) * 4 - 2, 0) : Vector2.Zero;
         }
 
-        Color GameDrawColor()
+        /// <summary>
+        /// An infected human flashes, and is green in the last seconds before he changes.
+        /// </summary>
+        internal Color GameDrawColor()
         {
+            if (kind == "npc" && awareness != null && awareness.IsInfected)
+            {
+                return awareness.TimeUntilChangeIntoZombie >= 0 && awareness.TimeUntilChangeIntoZombie < TurningTime ? Color.LightGreen : infectedFlash / 150 % 2 == 0 ? Color.OrangeRed : Color;
+            }
             return flashTime > 0 && flashTime / 150 % 2 == 0 ? Color.White : Color;
         }
 

@@ -216,10 +216,26 @@ namespace _Core
             {
                 return false;
             }
+            AddItem(itemName);
+            return true;
+        }
+
+        /// <summary>
+        /// An item into the player's inventory, with its notice; a melee weapon (the knife, the bat) joins his weapons.
+        /// </summary>
+        void AddItem(string itemName)
+        {
             player.ItemCarrierComponentLookup.Add(itemName);
+            if ((GameBase.ptr.Database.Get(VariantDB.key) as VariantDB).Get(itemName).Values.ContainsKey("melee"))
+            {
+                if (!player.IsWeaponUser())
+                {
+                    player.Add(new WeaponsComponent(player, itemName));
+                }
+                player.WeaponsComponentLookup.AddWeapon(itemName);
+            }
             ItemCarrierComponent.Item item = player.ItemCarrierComponentLookup.Items.Find(i => i.Key == itemName);
             mapManager.OnPlayerReceivedItem(item.Icon, item.Description);
-            return true;
         }
 
         public bool GiveBaseballBatToPlayer()
@@ -354,9 +370,7 @@ namespace _Core
             }
             else
             {
-                player.ItemCarrierComponentLookup.Add(item.DbKey());
-                ItemCarrierComponent.Item carried = player.ItemCarrierComponentLookup.Items.Find(i => i.Key == item.DbKey());
-                mapManager.OnPlayerReceivedItem(carried.Icon, carried.Description);
+                AddItem(item.DbKey());
             }
         }
 

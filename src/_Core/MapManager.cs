@@ -54,6 +54,10 @@ namespace _Core
         const int AttackDamage = 10;
         const int AttackDelay = 1000;
         const int FollowDistance = 2 * Map.MapTileSize;
+        const int GunfireAttractTime = 3000;
+        const int InfectionTime = 30000;
+        const int FallenTime = 6000;
+        const int RumbleTime = 200;
 
         public State state;
         public WeaponPanel weaponPanel = new WeaponPanel();
@@ -66,6 +70,7 @@ namespace _Core
         int panDuration;
         int panElapsed;
         int fireCooldown;
+        int rumbleTime;
         Vector2 tracerFrom;
         Vector2 tracerTo;
         int tracerTime;
@@ -541,6 +546,10 @@ namespace _Core
                 }
             }
             tracerTime = Math.Max(0, tracerTime - elapsed);
+            if (rumbleTime > 0 && (rumbleTime -= elapsed) <= 0)
+            {
+                GamePad.SetVibration(GameBase.ptr.InputState.ActivePlayerIndex(), 0, 0);
+            }
             weaponPanel.highlightRemaining = Math.Max(0, weaponPanel.highlightRemaining - elapsed);
             if (state != State.Playing)
             {
@@ -663,6 +672,12 @@ namespace _Core
                 direction.Normalize();
                 Player.Facing = direction;
                 Move(Player, direction * Player.Speed * (Stealth ? 0.5f : 1) * elapsed / 16.67f);
+            }
+            // the right stick aims
+            Vector2 aim = pad.ThumbSticks.Right * new Vector2(1, -1);
+            if (aim.LengthSquared() > 0.1f)
+            {
+                Player.Facing = Vector2.Normalize(aim);
             }
             if ((input.IsKeyDown(Keys.Space) || pad.IsButtonDown(Buttons.RightTrigger)) && fireCooldown <= 0)
             {
@@ -856,11 +871,7 @@ namespace _Core
                 return;
             }
             float distance = Vector2.Distance(zombie.Position, target.Position);
-            bool aware = distance < ZombieNoticeDistance / (Stealth ? 2 : 1) || zombie.AwarenessComponentLookup.IsAware || Player.AwarenessComponentLookup.AttractingAwarenessTime > 0;
-            if (zombie.AIOrder == AIOrder.Hibernate && distance > ZombieNoticeDistance / 2)
-            {
-                aware = false;
-            }
+            bool aware = HasNoticed(zombie, target);
             // bites its target, or anyone else who stands in its reach
             Entity victim = distance < AttackDistance ? target : Container[(int)EntityManagerType.ENTITIES].Find(e => e.IsAlive() && e.State.CanUpdate && Vector2.Distance(zombie.Position, e.Position) < AttackDistance);
             if (victim != null)
@@ -868,7 +879,7 @@ namespace _Core
                 if (zombie.AttackCooldown <= 0)
                 {
                     zombie.AttackCooldown = AttackDelay;
-                    Damage(victim, AttackDamage);
+                    Bite(victim);
                 }
             }
             else if (aware)
@@ -878,6 +889,47 @@ namespace _Core
             else if (zombie.AIOrder == AIOrder.Patrol && zombie.Patrol.Count > 0)
             {
                 Patrol(zombie, elapsed);
+            }
+        }
+
+        /// <summary>
+        /// A zombie notices its target near enough (half as near in stealth, and then only in front of it), when told to,
+        /// or while the player makes noise; a hibernating one only close by.
+        /// </summary>
+        bool HasNoticed(Entity zombie, Entity target)
+        {
+            Vector2 toTarget = target.Position - zombie.Position;
+            float distance = toTarget.Length();
+            bool aware = distance < ZombieNoticeDistance / (Stealth ? 2 : 1) && (!Stealth || Vector2.Dot(zombie.Facing, toTarget) >= 0) || zombie.AwarenessComponentLookup.IsAware || Player.AwarenessComponentLookup.AttractingAwarenessTime > 0;
+            if (zombie.AIOrder == AIOrder.Hibernate && distance > ZombieNoticeDistance / 2)
+            {
+                aware = false;
+            }
+            return aware;
+        }
+
+        /// <summary>
+        /// A bite hurts more on HARD and less on EASY, infects a human who can be infected, and shakes the pad of a bitten player.
+        /// </summary>
+        void Bite(Entity victim)
+        {
+            AwarenessComponent awareness = victim.AwarenessComponentLookup;
+            if (!Damage(victim, AttackDamage + ((int)GameBase.ptr.Difficulty - (int)Difficulty.Medium) * AttackDamage / 2))
+            {
+                return;
+            }
+            if (victim.IsPlayer())
+            {
+                if (GameBase.ptr.Vibration)
+                {
+                    GamePad.SetVibration(GameBase.ptr.InputState.ActivePlayerIndex(), 0.6f, 0.6f);
+                    rumbleTime = RumbleTime;
+                }
+            }
+            else if (victim.IsAlive() && awareness.CanBeInfected && !victim.Flags.IsSetFalse(EntityFlag.CanBeInfected) && !awareness.IsInfected)
+            {
+                awareness.IsInfected = true;
+                awareness.TimeUntilChangeIntoZombie = InfectionTime;
             }
         }
 
@@ -898,11 +950,21 @@ namespace _Core
         void UpdateNpc(Entity npc, int elapsed)
         {
             npc.MovedThisFrame = false;
+            AwarenessComponent awareness = npc.AwarenessComponentLookup;
+            if (npc.State.CanUpdate && awareness != null && awareness.TimeUntilDeath > 0)
+            {
+                // a fallen ally dies unless he is revived in time
+                awareness.TimeUntilDeath = Math.Max(0, awareness.TimeUntilDeath - elapsed);
+                if (awareness.TimeUntilDeath == 0)
+                {
+                    Kill(npc);
+                }
+                return;
+            }
             if (!npc.State.CanUpdate || !npc.IsAlive())
             {
                 return;
             }
-            AwarenessComponent awareness = npc.AwarenessComponentLookup;
             if (awareness.IsInfected && awareness.CanBeInfected && awareness.TimeUntilChangeIntoZombie >= 0)
             {
                 awareness.TimeUntilChangeIntoZombie = Math.Max(0, awareness.TimeUntilChangeIntoZombie - elapsed);
@@ -963,8 +1025,15 @@ namespace _Core
             }
         }
 
+        static bool IsMelee(VariantContainer weapon)
+        {
+            return weapon.Values.ContainsKey("melee");
+        }
+
         /// <summary>
         /// Fires the shooter's weapon along its facing: the first enemy on the line within range is hit, walls stop the shot.
+        /// A melee weapon strikes within its reach, silently and with no ammo; the player's gunfire draws the zombies unless silenced.
+        /// In stealth, a melee strike on an enemy that has not noticed the player kills it at once.
         /// </summary>
         public void Fire(Entity shooter)
         {
@@ -974,6 +1043,7 @@ namespace _Core
                 return;
             }
             VariantContainer weapon = weapons.CurrentVariant;
+            bool melee = IsMelee(weapon);
             int delay = int.Parse(weapon.Values["FireDelay"]);
             if (shooter.IsPlayer())
             {
@@ -983,43 +1053,65 @@ namespace _Core
             {
                 shooter.AttackCooldown = delay;
             }
-            if (weapons.Ammo <= 0)
+            if (!melee && weapons.Ammo <= 0)
             {
                 GameBase.ptr.AudioManager.PlaySound("fire_no_ammo");
                 return;
             }
-            weapons.Ammo--;
-            GameBase.ptr.AudioManager.PlaySound("fire_pistol", shooter.Position);
+            if (!melee)
+            {
+                weapons.Ammo--;
+                GameBase.ptr.AudioManager.PlaySound("fire_pistol", shooter.Position);
+                if (shooter.IsPlayer() && !shooter.ItemCarrierComponentLookup.ContainsKey("item_silencer"))
+                {
+                    shooter.AwarenessComponentLookup.AttractingAwarenessTime = Math.Max(shooter.AwarenessComponentLookup.AttractingAwarenessTime, GunfireAttractTime);
+                }
+            }
             float range = float.Parse(weapon.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
             int damage = int.Parse(weapon.Values["Damage"]);
             if (shooter.IsPlayer())
             {
-                AimAtNearestEnemy(shooter, range);
+                shooter.Facing = AimDirection(shooter, range);
             }
+            Entity hit;
+            tracerFrom = shooter.Position;
+            tracerTo = ShotEnd(shooter, shooter.Facing, range, out hit);
+            tracerTime = 80;
+            if (hit != null)
+            {
+                bool stealthKill = melee && Stealth && shooter.IsPlayer() && !(hit.IsEnemy() && HasNoticed(hit, shooter));
+                Damage(hit, stealthKill ? hit.AwarenessComponentLookup.HitPoints : damage);
+                if (stealthKill && !hit.IsAlive())
+                {
+                    GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.stealthKillOne);
+                    GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.stealthKillFifty);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Where a shot along the direction stops: at the first enemy on the line (hit), a wall, or the end of its range.
+        /// </summary>
+        Vector2 ShotEnd(Entity shooter, Vector2 direction, float range, out Entity hit)
+        {
             Vector2 point = shooter.Position;
-            Entity hit = null;
+            hit = null;
             for (float travelled = 0; travelled < range && hit == null; travelled += 8)
             {
-                point = shooter.Position + shooter.Facing * travelled;
+                point = shooter.Position + direction * travelled;
                 if (CurrentMap.IsWall(new Point((int)Math.Floor(point.X / Map.MapTileSize), (int)Math.Floor(point.Y / Map.MapTileSize))))
                 {
                     break;
                 }
                 hit = HitAt(point, shooter);
             }
-            tracerFrom = shooter.Position;
-            tracerTo = point;
-            tracerTime = 80;
-            if (hit != null)
-            {
-                Damage(hit, damage);
-            }
+            return point;
         }
 
         /// <summary>
         /// Aim assist: the player's shot turns to the nearest enemy in sight within 30 degrees of where the player faces.
         /// </summary>
-        void AimAtNearestEnemy(Entity shooter, float range)
+        Vector2 AimDirection(Entity shooter, float range)
         {
             Entity best = null;
             float bestDistance = range;
@@ -1033,10 +1125,7 @@ namespace _Core
                     bestDistance = distance;
                 }
             }
-            if (best != null)
-            {
-                shooter.Facing = Vector2.Normalize(best.Position - shooter.Position);
-            }
+            return best == null ? shooter.Facing : Vector2.Normalize(best.Position - shooter.Position);
         }
 
         /// <summary>
@@ -1075,19 +1164,31 @@ namespace _Core
             return null;
         }
 
-        public void Damage(Entity entity, int amount)
+        /// <summary>
+        /// Takes health unless the entity can't be hurt (false); an ally at no health falls, and can be revived for a short time.
+        /// </summary>
+        public bool Damage(Entity entity, int amount)
         {
             if (entity.Flags.Get(EntityFlag.INVULNERABLE) || entity.Flags.Get(EntityFlag.IsInvincible))
             {
-                return;
+                return false;
             }
             AwarenessComponent awareness = entity.AwarenessComponentLookup;
             awareness.HitPoints -= amount;
             awareness.HasBeenInjured = true;
-            if (awareness.HitPoints <= 0)
+            if (awareness.HitPoints <= 0 && entity.Kind == "npc" && entity.IsAlly() && awareness.TimeUntilDeath == 0)
+            {
+                awareness.HitPoints = 0;
+                awareness.TimeUntilDeath = FallenTime;
+                entity.StopMoving();
+                entity.Rotation = MathHelper.PiOver2;
+                ShowNotice("ui_icon_health", (entity.Description ?? "ALLY") + " IS DOWN");
+            }
+            else if (awareness.HitPoints <= 0)
             {
                 Kill(entity);
             }
+            return true;
         }
 
         /// <summary>
@@ -1178,10 +1279,21 @@ namespace _Core
         }
 
         /// <summary>
-        /// A health pack heals an injured ally next to the player, or else the player.
+        /// A health pack revives a fallen ally next to the player, or heals an injured one, or else the player.
         /// </summary>
         void UseHealthPack()
         {
+            Entity fallen = Container[(int)EntityManagerType.ENTITIES].Find(e => e.AwarenessComponentLookup != null && e.AwarenessComponentLookup.TimeUntilDeath > 0 && Vector2.Distance(e.Position, Player.Position) <= InteractDistance);
+            if (fallen != null && Player.ItemCarrierComponentLookup.UseOne("item_health"))
+            {
+                fallen.AwarenessComponentLookup.TimeUntilDeath = 0;
+                fallen.AwarenessComponentLookup.HitPoints = fallen.AwarenessComponentLookup.MaxHitPoints;
+                fallen.Rotation = 0;
+                ShowNotice("ui_icon_health", "REVIVED");
+                GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.reviveOneMember);
+                GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.reviveFiftyMembers);
+                return;
+            }
             Entity patient = AdjacentNpc(e => e.AwarenessComponentLookup.IsInjured());
             if (patient == null && Player.AwarenessComponentLookup.IsInjured())
             {
@@ -1345,7 +1457,7 @@ namespace _Core
                 ShowNotice(string.Empty, Stealth ? "STEALTH ON" : "STEALTH OFF");
                 return true;
             }
-            if (input.IsKeyPress(Keys.H))
+            if (input.IsKeyPress(Keys.H) || pad.IsNewPress(Buttons.B))
             {
                 UseHealthPack();
                 return true;
@@ -1401,6 +1513,11 @@ namespace _Core
             {
                 return;
             }
+            if (pixel == null)
+            {
+                // a map manager made anew for the next chapter
+                LoadContent();
+            }
             DrawRectangle(spriteBatch, new Rectangle(0, 0, Resolution.Width, Resolution.Height), Color.Black);
             spriteBatch.End();
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, null, null, null, CameraTransform());
@@ -1409,6 +1526,11 @@ namespace _Core
                 DrawWorld(spriteBatch);
             }
             spriteBatch.End();
+            if (CurrentMap.mainSceneRenderTarget == null)
+            {
+                // the main scene render target is created once the map has been drawn
+                CurrentMap.mainSceneRenderTarget = new RenderTarget2D(GameBase.ptr.GraphicsDevice, Resolution.Width, Resolution.Height);
+            }
             GameBase.ptr.SpriteBatchBegin();
             if (DrawMap && state != State.ChapterCompleted)
             {
@@ -1464,6 +1586,14 @@ namespace _Core
                 Vector2 line = tracerTo - tracerFrom;
                 spriteBatch.Draw(pixel, tracerFrom, null, Color.Yellow, (float)Math.Atan2(line.Y, line.X), Vector2.Zero, new Vector2(line.Length(), 2), SpriteEffects.None, 0);
             }
+            if (Player.ItemCarrierComponentLookup.ContainsKey("item_laser_sight") && Player.IsWeaponUser() && !IsMelee(Player.WeaponsComponentLookup.CurrentVariant))
+            {
+                // the laser spot, where the shot would land
+                float range = float.Parse(Player.WeaponsComponentLookup.CurrentVariant.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
+                Entity hit;
+                Vector2 spot = ShotEnd(Player, AimDirection(Player, range), range, out hit);
+                DrawRectangle(spriteBatch, new Rectangle((int)spot.X - 2, (int)spot.Y - 2, 5, 5), Color.Red);
+            }
             if (CurrentMap.LightMaskActive && CurrentMap.Darkness > 0)
             {
                 // darkness everywhere but a circle of light round the player
@@ -1503,7 +1633,11 @@ namespace _Core
                 VariantContainer weapon = weapons.CurrentVariant;
                 Color color = weaponPanel.highlightRemaining > 0 ? Color.Yellow : Color.White;
                 DrawIcon(spriteBatch, weapon.Values["Icon"], new Rectangle(x + 210, bottom - 8, 32, 32));
-                spriteBatch.DrawString(font, weapon.GetString(VariantCommonNames.name) + "  " + weapons.Ammo, new Vector2(x + 250, bottom - 4), color);
+                spriteBatch.DrawString(font, weapon.GetString(VariantCommonNames.name) + (IsMelee(weapon) ? string.Empty : "  " + weapons.Ammo), new Vector2(x + 250, bottom - 4), color);
+            }
+            if (ShowMiniMap)
+            {
+                DrawMiniMap(spriteBatch);
             }
 
             // what A would do
@@ -1571,6 +1705,28 @@ namespace _Core
                 DrawCentred(spriteBatch, font, failMessage, Resolution.HeightHalf, Color.White);
                 DrawCentred(spriteBatch, font, "[A] MAIN MENU", Resolution.HeightHalf + 60, Color.Yellow);
             }
+        }
+
+        /// <summary>
+        /// The map's walls and floor, small, in the bottom right corner, with the player on it.
+        /// </summary>
+        void DrawMiniMap(SpriteBatch spriteBatch)
+        {
+            int scale = Math.Max(1, Math.Min(240 / CurrentMap.NumTilesX, 160 / CurrentMap.NumTilesY));
+            Point corner = new Point(Resolution.Width - Resolution.SafeAreaXOffset - CurrentMap.NumTilesX * scale, Resolution.Height - Resolution.SafeAreaYOffset - CurrentMap.NumTilesY * scale);
+            DrawRectangle(spriteBatch, new Rectangle(corner.X - 2, corner.Y - 2, CurrentMap.NumTilesX * scale + 4, CurrentMap.NumTilesY * scale + 4), Color.Black * 0.7f);
+            for (int y = 0; y < CurrentMap.NumTilesY; y++)
+            {
+                for (int x = 0; x < CurrentMap.NumTilesX; x++)
+                {
+                    if (!CurrentMap.IsWall(new Point(x, y)))
+                    {
+                        DrawRectangle(spriteBatch, new Rectangle(corner.X + x * scale, corner.Y + y * scale, scale, scale), Color.Gray);
+                    }
+                }
+            }
+            Point tile = Player.PositionTile;
+            DrawRectangle(spriteBatch, new Rectangle(corner.X + tile.X * scale - 1, corner.Y + tile.Y * scale - 1, scale + 2, scale + 2), Color.Red);
         }
 
         void DrawCentred(SpriteBatch spriteBatch, SpriteFont font, string text, int y, Color color)

@@ -10,7 +10,7 @@ namespace _Core
     {
         public static int fileVersionIn;
 
-        public static string RootFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DeadWar");
+        public static string RootFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "DeadWar");
 
         bool foundSaveFile;
 

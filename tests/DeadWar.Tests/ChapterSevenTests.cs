@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using _Core;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -78,14 +81,38 @@ namespace DeadWar.Tests
             Reach("Ch7Map2");
         }
 
+        /// <summary>
+        /// Draws the map and HUD as the chapter screen does, off screen, and counts the red of the player's dot on the
+        /// minimap in the bottom right corner.
+        /// </summary>
+        int MiniMapPlayerPixels()
+        {
+            GraphicsDevice device = fixture.Game.GraphicsDevice;
+            SpriteBatch batch = (SpriteBatch)typeof(GameBase).GetField("spriteBatch", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fixture.Game);
+            using (RenderTarget2D target = new RenderTarget2D(device, Resolution.Width, Resolution.Height))
+            {
+                device.SetRenderTarget(target);
+                fixture.Game.SpriteBatchBegin();
+                Map.Draw(batch);
+                batch.End();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[Resolution.Width * Resolution.Height];
+                target.GetData(pixels);
+                return pixels.Where((c, i) => i % Resolution.Width > Resolution.Width - 300 && i / Resolution.Width > Resolution.Height - 200 && c == Color.Red).Count();
+            }
+        }
+
         [Fact]
         public void Ch7Map2()
         {
             fixture.StartMap("Ch7Map2");
             Assert.Equal("Speak to the police captain", fixture.Mission());
+            fixture.Frames(70);                                       // the map's fade in
+            Assert.Equal(0, MiniMapPlayerPixels());
             fixture.Talk(fixture.Key("entitySurvivorCanTalkTo_0"));
             Assert.Equal("Speak to the janitor", fixture.Mission());
             Assert.True(Inv.ContainsKey("item_map"));
+            Assert.NotEqual(0, MiniMapPlayerPixels());
             At(27, 21);                                               // office door
             Assert.False(fixture.Key("office_door").IsDoorClosed());
             fixture.Talk(fixture.Key("entitySurvivorCanTalkTo_1"));

@@ -77,6 +77,22 @@ namespace DeadWar.Tests
             Assert.Equal("Ch2Map3", Map.CurrentMap.Name);
             At(6, 4); fixture.Frames(2);
             Assert.Equal(MapManager.State.ChapterCompleted, Map.state);
+
+            // a paid game goes on to the next chapter's first map
+            Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(true);
+            try
+            {
+                fixture.Press(Keys.Enter);
+                fixture.Frames(2);
+            }
+            finally
+            {
+                Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(false);
+                fixture.Game.ChapterManager[2].unlocked = false;
+            }
+            Assert.Equal("Ch3Map1", Map.CurrentMap.Name);
+            Assert.Equal(MapManager.State.Playing, Map.state);
+            Assert.NotEmpty(fixture.Mission());
         }
 
         [Fact]
@@ -93,6 +109,18 @@ namespace DeadWar.Tests
             At(6, 3);
             fixture.Frames(2);
             Assert.Equal("Ch2Map2", Map.CurrentMap.Name);
+        }
+
+        [Fact]
+        public void Ch2Map1IsDarkerDeepInTheTunnel()
+        {
+            Start("Ch2Map1");
+            At(6, 97);
+            fixture.Frames(2);
+            float entrance = Map.CurrentMap.Darkness;
+            At(6, 80);
+            fixture.Frames(2);
+            Assert.True(Map.CurrentMap.Darkness > entrance + 0.5f, entrance + " at the entrance, " + Map.CurrentMap.Darkness + " deep in");
         }
 
         [Fact]
