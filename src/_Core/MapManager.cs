@@ -1011,7 +1011,7 @@ namespace _Core
                 return;
             }
             VariantContainer weapon = npc.WeaponsComponentLookup.CurrentVariant;
-            float range = float.Parse(weapon.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
+            float range = RangeOf(weapon);
             foreach (Entity zombie in Container[(int)EntityManagerType.ENEMY])
             {
                 if (zombie.IsAlive() && Vector2.Distance(zombie.Position, npc.Position) < range)
@@ -1028,6 +1028,11 @@ namespace _Core
         static bool IsMelee(VariantContainer weapon)
         {
             return weapon.Values.ContainsKey("melee");
+        }
+
+        static float RangeOf(VariantContainer weapon)
+        {
+            return float.Parse(weapon.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -1067,7 +1072,7 @@ namespace _Core
                     shooter.AwarenessComponentLookup.AttractingAwarenessTime = Math.Max(shooter.AwarenessComponentLookup.AttractingAwarenessTime, GunfireAttractTime);
                 }
             }
-            float range = float.Parse(weapon.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
+            float range = RangeOf(weapon);
             int damage = int.Parse(weapon.Values["Damage"]);
             if (shooter.IsPlayer())
             {
@@ -1589,7 +1594,7 @@ namespace _Core
             if (Player.ItemCarrierComponentLookup.ContainsKey("item_laser_sight") && Player.IsWeaponUser() && !IsMelee(Player.WeaponsComponentLookup.CurrentVariant))
             {
                 // the laser spot, where the shot would land
-                float range = float.Parse(Player.WeaponsComponentLookup.CurrentVariant.Values["Range"], System.Globalization.CultureInfo.InvariantCulture);
+                float range = RangeOf(Player.WeaponsComponentLookup.CurrentVariant);
                 Entity hit;
                 Vector2 spot = ShotEnd(Player, AimDirection(Player, range), range, out hit);
                 DrawRectangle(spriteBatch, new Rectangle((int)spot.X - 2, (int)spot.Y - 2, 5, 5), Color.Red);
