@@ -519,9 +519,16 @@ namespace _Core
             get { return awareness; }
         }
 
+        /// <summary>
+        /// A weapon handed to an NPC by a script comes with the same rounds as one from the database; the player's own ammo is his to find.
+        /// </summary>
         public void Add(WeaponsComponent component)
         {
             weapons = component;
+            if (!IsPlayer())
+            {
+                weapons.AddAmmo(1000);
+            }
         }
 
         public bool IsPlayer()

@@ -70,6 +70,9 @@ namespace DeadWar.Tests
             Entity door = fixture.Key("entityDoorUniversityEntrance");
             At(14, 3);
             Assert.True(door.IsDoorClosed());
+            fixture.WaitFor(() => List(6).Count > 0);
+            Entity first = List(6)[0];
+            fixture.WaitFor(() => first.AwarenessComponentLookup.HitPoints < 30, 3000);    // the survivors' fire; the player has not shot
             fixture.MoveTo(12, 25);                                   // near the building the zombies come faster
             FightUntil(() => fixture.Mission() == "Talk to survivors", 6000);
             Assert.All(survivors, s => Assert.True(s.IsAlive()));
