@@ -76,6 +76,10 @@ namespace _Core
 
         public void PlayMusic(string name, bool loop)
         {
+            if (!musicEnabled)
+            {
+                return;
+            }
             CurrentMusic = name;
             musicPlaying = true;
             Song song;

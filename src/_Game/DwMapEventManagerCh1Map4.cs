@@ -29,6 +29,7 @@ namespace _Game
         const string EventNameDoctorEscape = "EventNameDoctorEscape";
 
         bool isCameraInterpolating = true;
+        bool guardEscaped, doctorEscaped;
         
         //---------------------------------------------------------------------------
         public DwMapEventManagerCh1Map4( _Core.Map _map, _Core.Chapter _chapter )
@@ -135,9 +136,9 @@ namespace _Game
         {
             missionTextInventory = missionTextTitle;
             missionTextInventory += "\nBonus : Guard survives ";
-            if( entityGuard == null ) { missionTextInventory += "(FAILED)"; }
+            if( entityGuard == null && guardEscaped == false ) { missionTextInventory += "(FAILED)"; }
             missionTextInventory += "\nBonus : Doctor survives ";
-            if( entityDoctor == null ) { missionTextInventory += "(FAILED)"; }
+            if( entityDoctor == null && doctorEscaped == false ) { missionTextInventory += "(FAILED)"; }
         }
 
         //---------------------------------------------------------------------------
@@ -268,6 +269,7 @@ namespace _Game
         {
             entityGuard.FadeAndDie();
             entityGuard = null;
+            guardEscaped = true;
 
         }
 
@@ -276,6 +278,7 @@ namespace _Game
         {
             entityDoctor.FadeAndDie();
             entityDoctor = null;
+            doctorEscaped = true;
         }
 
         //---------------------------------------------------------------------------

@@ -21,8 +21,10 @@ namespace DeadWar.Tests
             get { return fixture.Map; }
         }
 
-        [Fact]
-        public void PrisonMap1FromTheCellToTheStairs()
+        /// <summary>
+        /// From the cell to the guard waiting by the cells, the player armed.
+        /// </summary>
+        void ToTheCells()
         {
             fixture.StartChapter(0);
             Entity cell = fixture.Key("entityDoorDw1Cell");
@@ -55,11 +57,24 @@ namespace DeadWar.Tests
             }
             Assert.False(door.IsDoorClosed());
             Assert.Equal(new Microsoft.Xna.Framework.Point(2, 6), guard.PositionTile);
+        }
 
-            // "Open them now"
+        void OpenTheCells()
+        {
             fixture.MoveTo(2, 7);
             fixture.Press(Keys.Enter);
             fixture.PressAThrough();
+        }
+
+        [Fact]
+        public void PrisonMap1FromTheCellToTheStairs()
+        {
+            ToTheCells();
+
+            // "Open them now" once all but two zombies are shot through the bars
+            List<Entity> zombies = new List<Entity>(GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ENEMY]);
+            zombies.GetRange(2, zombies.Count - 2).ForEach(fixture.Shoot);
+            OpenTheCells();
             Assert.Equal("Kill all the zombies", fixture.Mission());
             foreach (Entity bars in GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.DOOR])
             {
@@ -92,6 +107,15 @@ namespace DeadWar.Tests
             fixture.Frames(2);
             Assert.Equal("Ch1Map2", Map.CurrentMap.Name);
             Assert.False(Map.Player.ItemCarrierComponentLookup.ContainsKey("Ch1Map1_keycard"));
+        }
+
+        [Fact]
+        public void PrisonMap1CellsOpenedWhenEveryZombieIsShotThroughTheBars()
+        {
+            ToTheCells();
+            new List<Entity>(GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ENEMY]).ForEach(fixture.Shoot);
+            OpenTheCells();
+            Assert.Equal("Find the keycard and exit by the stairs", fixture.Mission());
         }
     
         string Passcode(string itemKey)
@@ -250,8 +274,18 @@ namespace DeadWar.Tests
             Assert.Equal("Ch1Map4", Map.CurrentMap.Name);
             Assert.True(Map.IsCameraInterpolating());
             fixture.WaitFor(() => !Map.IsCameraInterpolating());
-            Assert.NotEqual(Microsoft.Xna.Framework.Vector2.Zero, fixture.Key("DoctorMap3").PositionToMoveTo);
+            Entity guard = fixture.Key("GuardMap3"), doctor = fixture.Key("DoctorMap3");
+            Assert.NotEqual(Microsoft.Xna.Framework.Vector2.Zero, doctor.PositionToMoveTo);
             Assert.Contains("Escape before the airstrike", fixture.Mission());
+
+            // the guard gets away, then the doctor is killed: only the doctor's bonus fails
+            fixture.WaitFor(() =>
+            {
+                Map.Player.AwarenessComponentLookup.HitPoints = 100;   // the player holds out meanwhile
+                return guard.State.IsDeleted;
+            }, 2000);
+            Map.Kill(doctor);
+            Assert.EndsWith("Guard survives \nBonus : Doctor survives (FAILED)", Map.CurrentMap.MapEventManager.MissionTextInventory);
 
             fixture.MoveTo(2, 4);
             fixture.Frames(2);

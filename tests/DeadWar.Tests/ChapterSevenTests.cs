@@ -79,6 +79,14 @@ namespace DeadWar.Tests
             fixture.Talk(survivors[0]);
             Assert.Equal("Enter the university", fixture.Mission());
             Assert.False(door.IsDoorClosed());
+
+            // a survivor bitten in the fight turns and is shot: the others still head inside
+            survivors[2].AwarenessComponentLookup.IsInfected = true;
+            survivors[2].AwarenessComponentLookup.TimeUntilChangeIntoZombie = 1;
+            fixture.WaitFor(() => survivors[2].IsEnemy(), 10);
+            fixture.Shoot(survivors[2]);
+            Assert.Equal("Enter the university", fixture.Mission());
+            Assert.Equal(2, Map.CurrentMap.MapEventManager.ExitTiles.Count);
             fixture.MoveTo(14, 2);
             fixture.MoveTo(14, 1);
             Reach("Ch7Map2");

@@ -153,6 +153,20 @@ namespace DeadWar.Tests
             At(5, 5);
             fixture.Frames(2);
             Assert.Equal(MapManager.State.ChapterCompleted, Map.state);
+
+            // a map played on its own has no next chapter to go on to, even in a paid game: A is Main Menu
+            Assert.DoesNotContain("Next chapter", fixture.Texts((int)UiManager.ZOrder.Hud));
+            Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(true);
+            try
+            {
+                fixture.Press(Keys.Enter);
+                fixture.Frames(2);
+            }
+            finally
+            {
+                Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(false);
+            }
+            Assert.Equal(ScreenType.MainMenu, fixture.Game.ActiveScreen().Type());
         }
 
         [Fact]

@@ -150,6 +150,14 @@ namespace DeadWar.Tests
         }
 
         [Fact]
+        public void MusicSwitchedOffStaysOffFromTheStart()
+        {
+            fixture.Game.AudioManager.MusicEnabled = false;
+            fixture.Game.AddScreen(new CompanyLogoScreen());
+            Assert.False(fixture.Game.AudioManager.AnyMusicPlaying());
+        }
+
+        [Fact]
         public void AwardmentsCountAndDescribeTheSelectedOne()
         {
             fixture.Down(6);

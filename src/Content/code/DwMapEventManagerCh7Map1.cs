@@ -90,7 +90,7 @@ namespace _Game
 
         public override void OnStartConversation(Entity entity)
         {
-            if (entity.IsAlly())
+            if (entity.IsAlly() && entityDoorUniversityEntrance != null)
             {
                 conversation.Add(entity, "Get inside before more of them get get here!");
                 conversation.Start(entity, OnSurvivorFirstMeetingEnd, OnSurvivorFirstMeetingEnd);
@@ -131,7 +131,8 @@ namespace _Game
         {
             if (entity.IsEnemy() && // entity is zombie
                 GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Enemy].Count == 0 && // all target zombie are killed
-                numZombiesToSpawn == 0) //all to be spawned zombies are spawned and killed
+                numZombiesToSpawn == 0 && //all to be spawned zombies are spawned and killed
+                entityDoorUniversityEntrance != null) // the survivors have not yet been sent in
             {
 
                 foreach (Entity ent in GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Ally])

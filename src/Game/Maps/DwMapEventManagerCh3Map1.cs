@@ -276,7 +276,7 @@ namespace _Game
 
         private void OnSpokenToSurvivor(object sender, EventArgs e)
         {
-            if (!player.ItemCarrierComponentLookup.ContainsKey(KeyToCafe))
+            if (entityDoorCafe != null && !player.ItemCarrierComponentLookup.ContainsKey(KeyToCafe))
             {
                 var text = "Key to Cafe";
                 player.ItemCarrierComponentLookup.Add(KeyToCafe, "Key", text, "ui_icon_key");

@@ -409,7 +409,13 @@ namespace _Game
 
             GameBase.ptr.AudioManager.PlaySound("fire_alarm_with_fade_out");
 
-            playCombatMusic = GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ENEMY].Count > 4;
+            playCombatMusic = GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ENEMY].Count > 0;
+            if (!playCombatMusic)
+            {
+                // every zombie was shot through the bars
+                missionTextTitle = "Find the keycard and exit by the stairs";
+                missionTextInventory = missionTextTitle;
+            }
         }
 
         public void OnUseComputer1(object sender, EventArgs args)

@@ -159,7 +159,7 @@ namespace _Game
 
 		public bool CanAdvanceChapter()
 		{
-			return chapter == null || ( chapter != null && chapter.ChapterType != ChapterType.Ch7 );
+			return chapter != null && chapter.ChapterType != ChapterType.Ch7;
 		}
 
 		public void OnNextChapter( object sender, EventArgs _args )

@@ -96,7 +96,7 @@ namespace _Game
                     conversation.Add(entity, "I am going to stay here and wait for evac. I have some supplies, which do you need?", "Take Ammo", new EventHandler(OnGiveAmmo), "Take Medpack", new EventHandler(OnGiveHealth));
                     conversation.Start(entity, null, new EventHandler(OnGiveAmmo));
                 }
-                else
+                else if (entityDoorExit != null)
                 {
                     conversation.Add(entityPilot, "Can you tell me the situation here? We need to get to the forward command base");
                     conversation.Add(entity, "The situation is... bad. We thought we had control of things a couple of hours ago.");
