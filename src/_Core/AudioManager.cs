@@ -105,6 +105,11 @@ namespace _Core
             {
                 return null;
             }
+            foreach (SoundEffectInstance done in playing.FindAll(p => p.State == SoundState.Stopped))
+            {
+                done.Dispose();
+                playing.Remove(done);
+            }
             SoundEffectInstance instance = effect.CreateInstance();
             instance.Volume = Math.Clamp(volume, 0, 1);
             instance.Play();
@@ -142,6 +147,7 @@ namespace _Core
             foreach (SoundEffectInstance instance in playing)
             {
                 instance.Stop();
+                instance.Dispose();
             }
             playing.Clear();
         }

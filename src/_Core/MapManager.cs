@@ -134,6 +134,13 @@ namespace _Core
 
         public void UnloadContent()
         {
+            pixel?.Dispose();
+            lightTexture?.Dispose();
+            foreach (Map map in maps.Values)
+            {
+                map.mainSceneRenderTarget?.Dispose();
+                map.mainSceneRenderTarget = null;
+            }
             maps.Clear();
         }
 
@@ -1758,6 +1765,11 @@ namespace _Core
             SpriteFont font = Font(FontType.Hud);
             Rectangle box = new Rectangle(Resolution.WidthHalf - 360, Resolution.HeightHalf - 220, 720, 440);
             DrawRectangle(spriteBatch, box, new Color(20, 30, 40) * 0.95f);
+            if (!string.IsNullOrEmpty(panel.Texture) && panel.Kind != "TV")
+            {
+                // a help or information panel's own picture, behind its text
+                spriteBatch.Draw(GameBase.ptr.TextureManager.Get(panel.Texture, new Point(box.Width, box.Height), Color.Gray), box, Color.White * 0.3f);
+            }
             spriteBatch.DrawString(font, panel.Kind, new Vector2(box.X + 16, box.Y + 12), Color.Orange);
             int textY = box.Y + 48;
             string title = panel.Page < panel.Titles.Count ? panel.Titles[panel.Page] : string.Empty;

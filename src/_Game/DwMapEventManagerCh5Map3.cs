@@ -93,7 +93,7 @@ namespace _Game
 			}
 
 			// scenery survivors
-			if (entitySurvivors.Contains(entity) == true)
+			if (entitySurvivors.Contains(entity) == true && entity.PositionTile == map.playerStartTile)
 			{
 				entity.FadeAndDie();
 				entitySurvivors.Remove(entity);

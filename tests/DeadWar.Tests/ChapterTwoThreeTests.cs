@@ -58,6 +58,23 @@ namespace DeadWar.Tests
             Close();
         }
 
+        /// <summary>
+        /// A pressed in a game that has been paid for.
+        /// </summary>
+        void PaidA()
+        {
+            Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(true);
+            try
+            {
+                A();
+                fixture.Frames(2);
+            }
+            finally
+            {
+                Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(false);
+            }
+        }
+
         string Code(string itemKey)
         {
             return Inv.Items.Find(i => i.Key == itemKey).Description.Split(": ")[1].TrimEnd(')');
@@ -79,17 +96,8 @@ namespace DeadWar.Tests
             Assert.Equal(MapManager.State.ChapterCompleted, Map.state);
 
             // a paid game goes on to the next chapter's first map
-            Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(true);
-            try
-            {
-                fixture.Press(Keys.Enter);
-                fixture.Frames(2);
-            }
-            finally
-            {
-                Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(false);
-                fixture.Game.ChapterManager[2].unlocked = false;
-            }
+            PaidA();
+            fixture.Game.ChapterManager[2].unlocked = false;
             Assert.Equal("Ch3Map1", Map.CurrentMap.Name);
             Assert.Equal(MapManager.State.Playing, Map.state);
             Assert.NotEmpty(fixture.Mission());
@@ -156,16 +164,7 @@ namespace DeadWar.Tests
 
             // a map played on its own has no next chapter to go on to, even in a paid game: A is Main Menu
             Assert.DoesNotContain("Next chapter", fixture.Texts((int)UiManager.ZOrder.Hud));
-            Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(true);
-            try
-            {
-                fixture.Press(Keys.Enter);
-                fixture.Frames(2);
-            }
-            finally
-            {
-                Microsoft.Xna.Framework.GamerServices.Guide.SetPaidForTest(false);
-            }
+            PaidA();
             Assert.Equal(ScreenType.MainMenu, fixture.Game.ActiveScreen().Type());
         }
 

@@ -13,7 +13,7 @@ namespace _Game
     {
         private const int numPages = 4;
         private Entity entityNextPageButton;
-        private Texture2D loadoutBackgroundTexture;
+        private static Texture2D loadoutBackgroundTexture;
         private int numAdviceParagraphs;
         private int pageNumber;
         private List<Entity> entityList = new List<Entity>();
@@ -26,7 +26,10 @@ namespace _Game
             
             var spriteSheetDB = GameBase.ptr.Database.Get(SpriteSheetDB.key) as SpriteSheetDB;
             var uiSpriteSheet = spriteSheetDB.Get("ui");
-            loadoutBackgroundTexture = _Core.TextureHelper.CreateTexture(GameBase.ptr.GraphicsDevice, 100, 100, Color.White);
+            if (loadoutBackgroundTexture == null)
+            {
+                loadoutBackgroundTexture = _Core.TextureHelper.CreateTexture(GameBase.ptr.GraphicsDevice, 100, 100, Color.White);
+            }
 
             Entity entity = null;
 

@@ -65,6 +65,7 @@ namespace _Game
 		public override void OnExit()
 		{
 			GameBase.ptr.MapManager.OnExit();
+			GameBase.ptr.MapManager.UnloadContent();
 			GameBase.ptr.MapManager = null;
 			GameBase.ptr.EntityManagerContainer.Init();
 		}

@@ -169,6 +169,7 @@ namespace _Game
                         entityPoliceman.Flags.Set(EntityFlag.SoundEnabled, true);
                         entityPoliceman.Flags.Set(EntityFlag.AttackForever, true);
 
+                        this.DeleteVisualIndicator();
                         this.entityVisualIndicator = EntityFactory.CreateVisualIndicator(entityPoliceman);
                     }
                 }

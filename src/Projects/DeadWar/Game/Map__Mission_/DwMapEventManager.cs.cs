@@ -336,7 +336,7 @@ Ms Denton is a complex personality with borderline sociopathic tendencies and an
                         {
                             if (conversationSurvivor == ConversationSurvivor.FirstMeeting)
                             {
-                                entityVisualIndicator?.FadeAndDie();
+                                entityVisualIndicator.FadeAndDie();
                                 entityVisualIndicator = null;
                                 // start
                                 conversation.Add(entity, "You are lucky to be alive. We saw your truck coming and decided to see if we could help.");
@@ -365,7 +365,7 @@ Ms Denton is a complex personality with borderline sociopathic tendencies and an
                         }
                     case 1:
                         {
-                            if (player.ItemCarrierComponentLookup.ContainsKey(keycardName))
+                            if (player.ItemCarrierComponentLookup.ContainsKey(keycardName) || conversationSurvivor == ConversationSurvivor.FirstMeeting)
                             {
                                 conversation.Add(entity, "Be careful in there...");
                                 conversation.Start(entity);

@@ -96,6 +96,7 @@ namespace _Game {
 				entityDoorOffice.Flags.Set(EntityFlag.CanInteractWithButton, true);
 				mapManager.OnPlayerReceivedKey(itemName);
 				entityWithDoorToOffice = null;
+				RemoveEntityFromInteractionManager(entity);
 				return;
 			}
 			base.OnInteract(entity);
