@@ -33,12 +33,12 @@ namespace _Game
                 entityList.Add(entity);
             }
 
-			entity = EntityFactory.CreateText("", FontType.FONT17, Temp.Vector2((float)Resolution.WidthHalf, (float)(Resolution.SafeAreaYOffset + 40)), "CONTROLS", Color.White, Vector2.Zero, TextProperties.TEXT_ALIGN_CENTER);
+			entity = EntityFactory.CreateText("", FontType.FONT17, Temp.Vector2(Resolution.WidthHalf, Resolution.SafeAreaYOffset + 40), "CONTROLS", Color.White, Vector2.Zero, TextProperties.TEXT_ALIGN_CENTER);
 			entity.FadeInFromLeft();
 			entityList.Add(entity);
 			GameBase.ptr.EntityManagerContainer[(int)EntityManagerName.PANELS].Add(entity);
 
-			entity = EntityFactory.CreateSprite(string.Empty, GameBase.ptr.TextureManager.Get("textures/ui/controller", Temp.Point(300, 300), Color.White), Temp.Vector2((float)Resolution.WidthHalf, (float)Resolution.HeightHalf), Vector2.Zero);
+			entity = EntityFactory.CreateSprite(string.Empty, GameBase.ptr.TextureManager.Get("textures/ui/controller", Temp.Point(300, 300), Color.White), Temp.Vector2(Resolution.WidthHalf, Resolution.HeightHalf), Vector2.Zero);
 			entity.SetOriginCentreOfTexture();
 			entity.FadeIn();
 			entityList.Add(entity);
@@ -47,7 +47,7 @@ namespace _Game
 			FontType fontType = FontType.SMALL2_WHITE;
 			str = "BACK";
 			Buttons btn = Buttons.B;
-			float y = (float)(Resolution.Height - Resolution.SafeAreaYOffset - 50);
+			float y = Resolution.Height - Resolution.SafeAreaYOffset - 50;
 
 			entity = EntityFactory.CreateUIButton(string.Empty, GameBase.ptr.ButtonToTextureName(btn), new Vector2(Resolution.WidthHalf - 100f, y), str, btn, Microsoft.Xna.Framework.Input.Keys.Escape, new System.EventHandler(this.OnBack), false, fontType, Vector2.Zero, GameBase.ptr.InputState.ActivePlayerIndex(), UIHelper.GetTextSize(str, fontType, btn));
 			entity.FadeIn();

@@ -25,7 +25,7 @@ namespace _Game
                 return true;
             }
 
-            var isPlayer = entity.IsPlayer();
+            entity.IsPlayer();
 
             return false;
         }

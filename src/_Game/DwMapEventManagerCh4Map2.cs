@@ -224,7 +224,7 @@ namespace _Game
 				entity.AIOrder = AIOrder.Patrol;
 			}
 
-			PanCameraToPosition(new Vector2((float)(map.NumTilesX - 1) * (float)Map.MapTileSize, (float)(map.NumTilesY / 2) * (float)Map.MapTileSize), 5000);
+			PanCameraToPosition(new Vector2((map.NumTilesX - 1) * Map.MapTileSize, (map.NumTilesY / 2) * Map.MapTileSize), 5000);
 		}
 
 		public override void OnOpenKeyPad(Entity entity)
