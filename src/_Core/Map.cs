@@ -29,7 +29,7 @@ namespace _Core
         public RenderTarget2D mainSceneRenderTarget;
 
         [ContentSerializerIgnore]
-        public ParticleEmitterManager particleEmmiterManager = new ParticleEmitterManager();
+        public ParticleEmitterManager particleEmitterManager = new ParticleEmitterManager();
 
         [ContentSerializerIgnore]
         public string Name { get; set; }
@@ -115,7 +115,7 @@ namespace _Core
             {
                 Darkness = Math.Max(darknessTarget, Darkness - step);
             }
-            particleEmmiterManager.Update(gameTime);
+            particleEmitterManager.Update(gameTime);
         }
 
         /// <summary>

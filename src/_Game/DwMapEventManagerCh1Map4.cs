@@ -123,7 +123,7 @@ namespace _Game
 
             _Core.Entity entityV2 = _Core.GameBase.ptr.EntityManagerContainer.FromKey( "prop_tank_turret" );
             Vector2 smokePosition = entityV2.Position + _Core.SpatialHelper.Rotated( _Core.Temp.Vector2( 192, 117 ), Vector2.Zero, entityV2.Rotation + entityV2.DrawRotationOffset ) - _Core.SpatialHelper.Rotated( entityV2.Origin, Vector2.Zero, entityV2.Rotation + entityV2.DrawRotationOffset );
-            map.particleEmmiterManager.Add( new EventHandler( _Core.EntityFactory.CreateSmokeParticle ), new _Core.SmokeParticleEventArgs( smokePosition, 500, 6000, 1f, 6f ), 25, 100, -1 );
+            map.particleEmitterManager.Add( new EventHandler( _Core.EntityFactory.CreateSmokeParticle ), new _Core.SmokeParticleEventArgs( smokePosition, 500, 6000, 1f, 6f ), 25, 100, -1 );
 
             missionTextTitle = "Escape before the airstrike";
 

@@ -151,14 +151,14 @@ namespace _Game
 
             if (entityZombieWithExitKey == entity)
             {
-                var keyToHospietalWingEntranceText = "Key to main hospital wing";
+                var keyToHospitalWingEntranceText = "Key to main hospital wing";
 
-                player.ItemCarrierComponentLookup.Add(KeyToHospitalWingEntrance, "Key", keyToHospietalWingEntranceText, "ui_icon_key");
+                player.ItemCarrierComponentLookup.Add(KeyToHospitalWingEntrance, "Key", keyToHospitalWingEntranceText, "ui_icon_key");
 
                 // unlock the door
                 entityDoorHospitalWingEntrance.Flags.Set(EntityFlag.MapPassable, true);
 
-                mapManager.OnPlayerReceivedKey(keyToHospietalWingEntranceText);
+                mapManager.OnPlayerReceivedKey(keyToHospitalWingEntranceText);
                 entityZombieWithExitKey = null;
 
                 RemoveEntityFromInteractionManager(entity);

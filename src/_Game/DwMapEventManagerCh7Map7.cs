@@ -141,9 +141,9 @@ namespace _Game {
 			entityCutsceneBackground.FadeIn(500);
 			GameBase.ptr.EntityManagerContainer[(int)GameScreenLayer.UIText].Add(entityCutsceneBackground);
 			// Cutscene text
-			string funerickText = "I had managed to rescue my son, but countless others had not been so lucky. As our helicopter flew to safety we heard reports that the undead had started appearing in other cities around the country. As the army fought running battles in the streets society was descending into chaos.\n\nThis was the end of my battle to save my son, but for the rest of humanity the war against the dead was just beginning...";
-			funerickText = StringHelper.Wrap(funerickText, 50);
-			entityCutsceneText = EntityFactory.CreateTimedText(string.Empty, FontType.INGAMETEXT, Temp.Vector2((float)Resolution.WidthHalf, 300), funerickText, Color.White, Vector2.Zero, TextProperties.Centered, 50);
+			string endingText = "I had managed to rescue my son, but countless others had not been so lucky. As our helicopter flew to safety we heard reports that the undead had started appearing in other cities around the country. As the army fought running battles in the streets society was descending into chaos.\n\nThis was the end of my battle to save my son, but for the rest of humanity the war against the dead was just beginning...";
+			endingText = StringHelper.Wrap(endingText, 50);
+			entityCutsceneText = EntityFactory.CreateTimedText(string.Empty, FontType.INGAMETEXT, Temp.Vector2(Resolution.WidthHalf, 300), endingText, Color.White, Vector2.Zero, TextProperties.Centered, 50);
 			entityCutsceneText.FadeIn(500);
 			GameBase.ptr.EntityManagerContainer[(int)GameScreenLayer.UIText].Add(entityCutsceneText);
 			GameBase.ptr.AchievementManager.UpdateAchievementProgress(AchievementType.CompletedChapter6);
