@@ -17,7 +17,7 @@ namespace _Core
         public bool HasBeenInjured { get; set; }
         public bool IsAware { get; set; }
         public int AttractingAwarenessTime { get; set; }
-        public string PortaitTextureName { get; set; }
+        public string PortraitTextureName { get; set; }
         public bool IsInfected { get; set; }
         public bool CanBeInfected { get; set; }
 

@@ -661,7 +661,7 @@ namespace _Core
             flashTime = ms;
         }
 
-        public void AddRandomVIbration(int minMs, int maxMs, string soundName)
+        public void AddRandomVibration(int minMs, int maxMs, string soundName)
         {
             vibration = new TimerRandom(minMs, maxMs);
             vibrationSound = soundName;

@@ -270,7 +270,7 @@ namespace _Core
         {
             Entity son = GameBase.ptr.EntityManagerContainer.FromKey("entitySon");
             son.Description = "JOSEPH";
-            son.AwarenessComponentLookup.PortaitTextureName = "hud_portrait_son";
+            son.AwarenessComponentLookup.PortraitTextureName = "hud_portrait_son";
             return son;
         }
 

@@ -1694,7 +1694,7 @@ namespace _Core
             int portraitY = Resolution.HeightHalf - 60;
             foreach (Entity entity in PortraitManager.Entities)
             {
-                string portrait = entity.AwarenessComponentLookup.PortaitTextureName ?? "hud_portrait_player";
+                string portrait = entity.AwarenessComponentLookup.PortraitTextureName ?? "hud_portrait_player";
                 int left = Resolution.Width - Resolution.SafeAreaXOffset - 48;
                 DrawIcon(spriteBatch, portrait, new Rectangle(left, portraitY, 48, 48));
                 string name = entity.Description ?? entity.Name;

@@ -87,8 +87,8 @@ namespace _Game
 
             zombieSpawnDoor1 = _Core.GameBase.ptr.EntityManagerContainer.FromKey( "SecondSpawnDoor1" );
             zombieSpawnDoor2 = _Core.GameBase.ptr.EntityManagerContainer.FromKey( "SecondSpawnDoor2" );
-            zombieSpawnDoor1.AddRandomVIbration( 500, 3000, "door_rattle_wood" );
-            zombieSpawnDoor2.AddRandomVIbration( 500, 3000, "door_rattle_wood" );
+            zombieSpawnDoor1.AddRandomVibration( 500, 3000, "door_rattle_wood" );
+            zombieSpawnDoor2.AddRandomVibration( 500, 3000, "door_rattle_wood" );
 
             List<Point> spawnPoints = new List<Point>();
             spawnPoints.Clear(); map.MapTilesFromRectangle( _Core.Temp.Point( 9, 32 ), _Core.Temp.Point( 15, 32 ), spawnPoints );

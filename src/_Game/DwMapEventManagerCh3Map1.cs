@@ -85,7 +85,7 @@ namespace _Game
             entityDoorHospitalWingEntrance.Description = "MAIN HOSPITAL WING";
 
             entitySurvivor = GameBase.ptr.EntityManagerContainer.FromKey("entitySurvivor");
-            entitySurvivor.AwarenessComponentLookup.PortaitTextureName = "hud_portrait_female_1";
+            entitySurvivor.AwarenessComponentLookup.PortraitTextureName = "hud_portrait_female_1";
             entitySurvivor.Description = "HOSPITAL WORKER";
             entitySurvivor.Flags.Set(EntityFlag.IsWounded, true);
             entitySurvivor.Flags.Set(EntityFlag.NotPassable, false);

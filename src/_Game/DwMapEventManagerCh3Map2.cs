@@ -92,7 +92,7 @@ namespace _Game
             {
                 Entity entityDoorTemp = GameBase.ptr.EntityManagerContainer.FromKey("entityDoorOpenByZombies_" + i.ToString());
                 entityDoorTemp.Flags.Set(EntityFlag.OpenByKeyPad, false);
-                entityDoorTemp.AddRandomVIbration(500, 3000, "door_rattle_wood");
+                entityDoorTemp.AddRandomVibration(500, 3000, "door_rattle_wood");
                 entityDoorsOpenedByZombies.Add(entityDoorTemp);
             }
         }

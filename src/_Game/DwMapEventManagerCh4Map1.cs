@@ -34,7 +34,7 @@ namespace _Game
             entityDoorExit = GameBase.ptr.EntityManagerContainer.FromKey("entityDoorExit");
             entityDoorExit.Flags.Set(EntityFlag.NoBarricade, false); // can't open door
             entityDoorExit.Description = "EXIT TO STREET";
-            entityDoorExit.AddRandomVIbration(500, 3000, "door_rattle_wood");
+            entityDoorExit.AddRandomVibration(500, 3000, "door_rattle_wood");
 
             // hide zombie spawn door
             entityDoorZombieSpawn = GameBase.ptr.EntityManagerContainer.FromKey("entityDoorZombieSpawn");
@@ -149,7 +149,7 @@ namespace _Game
             spawnTiles.Add(new Point(36, 50));
             spawnTiles.Add(new Point(36, 51));
             spawnTiles.Add(new Point(36, 52));
-            entityDoorZombieSpawn.AddRandomVIbration(500, 3000, "door_rattle_wood");
+            entityDoorZombieSpawn.AddRandomVibration(500, 3000, "door_rattle_wood");
             timeZombieSpawn = new TimerRandom(250, 2000);
 
             // sort out doors

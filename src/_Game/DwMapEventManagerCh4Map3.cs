@@ -58,7 +58,7 @@ namespace _Game
       foreach (Entity door in doorsToUnlock)
       {
         door.Flags.Set(EntityFlag.CANT_INTERACT, false);
-        door.AddRandomVIbration(500, 3000, "door_rattle_wood"); // shake the door
+        door.AddRandomVibration(500, 3000, "door_rattle_wood"); // shake the door
       }
 
       GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ENTITIES].FromKey("entitySurvivors", entitySurvivors);

@@ -54,7 +54,7 @@ namespace _Game
 			entityArmyCommander.AwarenessComponentLookup.CanBeInfected = false;
 
 			entityDoor = GameBase.ptr.EntityManagerContainer.FromKey("lockedDoor");
-			entityDoor.AddRandomVIbration(500, 3000, "door_rattle_wood");
+			entityDoor.AddRandomVibration(500, 3000, "door_rattle_wood");
 
 			entityDoctor = GameBase.ptr.EntityManagerContainer.FromKey("entityDoctor");
 			entityDoctor.Flags.Set(EntityFlag.Visible, true);

@@ -118,8 +118,8 @@ namespace _Game
                 entity.AIOrder = AIOrder.None;
             }
 
-            entityDoorZombie1.AddRandomVIbration(500, 3000, "door_rattle_wood");
-            entityDoorZombie2.AddRandomVIbration(500, 3000, "door_rattle_wood");
+            entityDoorZombie1.AddRandomVibration(500, 3000, "door_rattle_wood");
+            entityDoorZombie2.AddRandomVibration(500, 3000, "door_rattle_wood");
             spokenToSurvivors = true;
         }
 

@@ -76,7 +76,7 @@ namespace _Game
 			entityHusband.Flags.Set(EntityFlag.Input, true);
 			entityHusband.Flags.Set(EntityFlag.Awareness, true);
 			entityHusband.Description = "STEVE DENTON";
-			entityHusband.AwarenessComponentLookup.PortaitTextureName = "hud_portrait_husband";
+			entityHusband.AwarenessComponentLookup.PortraitTextureName = "hud_portrait_husband";
 
 			GameBase.ptr.AudioManager.PlayVoice("vo_player_Dw1_where_is_everyone");
 		}
