@@ -140,8 +140,7 @@ namespace _Game
                 tempPosition.X += 110;
             }
 
-            var text1 = StringHelper.Wrap(text, lineLength);
-            entityHintsList.Add(EntityFactory.CreateText(string.Empty, FontType.TextSmallOutline, tempPosition, text1, Color.White));
+            entityHintsList.Add(EntityFactory.CreateText(string.Empty, FontType.TextSmallOutline, tempPosition, StringHelper.Wrap(text, lineLength), Color.White));
         }
 
         public void OnBack(object sender, System.EventArgs args)

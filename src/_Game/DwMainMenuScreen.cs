@@ -134,8 +134,8 @@ namespace _Game {
 		void resumeGameMenuEntrySelected(object sender, EventArgs e) {
 			Clear();
 			DwGame game = GameBase.ptr as DwGame;
-			Chapter v = game.ChapterManager[game.ChapterManager.NumUnlockedChapters() - 1];
-			GameBase.ptr.AddScreen(new DwChapterScreen(v));
+			Chapter lastUnlockedChapter = game.ChapterManager[game.ChapterManager.NumUnlockedChapters() - 1];
+			GameBase.ptr.AddScreen(new DwChapterScreen(lastUnlockedChapter));
 		}
 
 		void chapterSelectMenuEntrySelected(object sender, EventArgs e) {

@@ -22,9 +22,9 @@ namespace _Game
             entityScreenBackground.Fade(250, UIHelper.entityBackGroundAlpha);
             GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.UI].Add(entityScreenBackground);
 
-            Vector2 topLeft = new Vector2(Resolution.WidthHalf, Resolution.HeightHalf);
+            Vector2 screenCentre = new Vector2(Resolution.WidthHalf, Resolution.HeightHalf);
             Texture2D textureBackground = GameBase.ptr.TextureManager.Get("textures/panels/ui_blank_panel_large", new Point(450, 225), UIHelper.panelColor);
-            entityBackground = EntityFactory.CreateSprite("background", textureBackground, topLeft, new Vector2(textureBackground.Width / 2, textureBackground.Height / 2));
+            entityBackground = EntityFactory.CreateSprite("background", textureBackground, screenCentre, new Vector2(textureBackground.Width / 2, textureBackground.Height / 2));
             entityBackground.FadeIn();
             entityBackground.Color = UIHelper.panelColor;
             entityBackground.DropShadowOffset = 10;
@@ -35,17 +35,17 @@ namespace _Game
             Buttons buttonType = Buttons.A;
             UIKeyboardKey key = UIHelper.ButtonToKey(buttonType);
             string text = "QUIT GAME";
-            entityButtonQuit = EntityFactory.CreateUIButton(string.Empty, GameBase.ptr.FloatingButtonInputHandlerToTextureName(buttonType), Temp.Vector2(topLeft.X - textureBackground.Width / 4, topLeft.Y + textureBackground.Height / 2), text, buttonType, key, null, false, font, Vector2.Zero, GameBase.ptr.InputState.ActivePlayerIndex(), UIHelper.GetTextSize(text, font, buttonType));
+            entityButtonQuit = EntityFactory.CreateUIButton(string.Empty, GameBase.ptr.FloatingButtonInputHandlerToTextureName(buttonType), Temp.Vector2(screenCentre.X - textureBackground.Width / 4, screenCentre.Y + textureBackground.Height / 2), text, buttonType, key, null, false, font, Vector2.Zero, GameBase.ptr.InputState.ActivePlayerIndex(), UIHelper.GetTextSize(text, font, buttonType));
             GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.UI].Add(entityButtonQuit);
 
             int textXDistanceFromCenter = 200;
             buttonType = Buttons.B;
             key = UIHelper.ButtonToKey(buttonType);
             text = "BACK";
-            entityButtonBack = EntityFactory.CreateUIButton(string.Empty, GameBase.ptr.FloatingButtonInputHandlerToTextureName(buttonType), Temp.Vector2(textXDistanceFromCenter + (topLeft.X - textureBackground.Width / 4), topLeft.Y + textureBackground.Height / 2), text, buttonType, key, null, false, font, Vector2.Zero, GameBase.ptr.InputState.ActivePlayerIndex(), UIHelper.GetTextSize(text, font, buttonType));
+            entityButtonBack = EntityFactory.CreateUIButton(string.Empty, GameBase.ptr.FloatingButtonInputHandlerToTextureName(buttonType), Temp.Vector2(textXDistanceFromCenter + (screenCentre.X - textureBackground.Width / 4), screenCentre.Y + textureBackground.Height / 2), text, buttonType, key, null, false, font, Vector2.Zero, GameBase.ptr.InputState.ActivePlayerIndex(), UIHelper.GetTextSize(text, font, buttonType));
             GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.UI].Add(entityButtonBack);
 
-            entityText = EntityFactory.CreateText("item text", FontType.DIGITAL_25, topLeft, "Do you really want to quit the game?\n\nYou will lose all progress in this chapter", UIHelper.panelTextColor, Vector2.Zero, TextProperties.DROP_SHADOW);
+            entityText = EntityFactory.CreateText("item text", FontType.DIGITAL_25, screenCentre, "Do you really want to quit the game?\n\nYou will lose all progress in this chapter", UIHelper.panelTextColor, Vector2.Zero, TextProperties.DROP_SHADOW);
             GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.UI].Add(entityText);
         }
 
