@@ -109,7 +109,7 @@ namespace _Core
             AddTileEvent(eventName, null, who, handler, tiles);
         }
 
-        public void RemoveEventEventOnEnteredTile(string eventName)
+        public void RemoveEventOnEnteredTile(string eventName)
         {
             TileEvents.RemoveAll(e => e.Name == eventName);
         }

@@ -56,15 +56,15 @@ namespace _Game
 
 		public void OnUseComputer1(object sender, EventArgs args)
 		{
-			List<string> notesLine1 = new List<string>();
-			notesLine1.Add(string.Empty);
-			notesLine1.Add(string.Empty);
+			List<string> titles = new List<string>();
+			titles.Add(string.Empty);
+			titles.Add(string.Empty);
 
-			List<string> notesLine2 = new List<string>();
-			notesLine2.Add("Psychiatrist case notes 1\n\nName : Dw1 Denton\nDescription : Caucasian female, aged 28 years.\nJoint American/British citizenship.\nCrime : homicide\nTrial verdict : death penalty by lethal injection");
-			notesLine2.Add("Summary\n\nMs Denton is a complex personality with borderline sociopathic tendencies and anger-management issues. A former alcoholic, Ms Denton murdered her partner as she claimed he was mistreating her son (although this was not proven in court). Her son has since been placed in the custody of his biological father.");
+			List<string> pages = new List<string>();
+			pages.Add("Psychiatrist case notes 1\n\nName : Dw1 Denton\nDescription : Caucasian female, aged 28 years.\nJoint American/British citizenship.\nCrime : homicide\nTrial verdict : death penalty by lethal injection");
+			pages.Add("Summary\n\nMs Denton is a complex personality with borderline sociopathic tendencies and anger-management issues. A former alcoholic, Ms Denton murdered her partner as she claimed he was mistreating her son (although this was not proven in court). Her son has since been placed in the custody of his biological father.");
 
-			mapManager.AddComputerPanel(notesLine1, notesLine2);
+			mapManager.AddComputerPanel(titles, pages);
 		}
 
 		public override void OnExitMapTiles(object sender, EventArgs args)

@@ -63,9 +63,9 @@ namespace _Game
         
         public void OnUseComputer1(object sender, EventArgs args)
         {
-            var message = new List<string>();
-            message.Add("");
-            message.Add("");
+            var titles = new List<string>();
+            titles.Add("");
+            titles.Add("");
 
             var lines = new List<string>();
             lines.Add(
@@ -82,7 +82,7 @@ Trial verdict : death penalty by lethal injection"
 
 Ms Denton is a complex personality with borderline sociopathic tendencies and anger-management issues. A former alcoholic, Ms Denton murdered her partner as she claimed he was mistreating her son (although this was not proven in court). Her son has since been placed in the custody of his biological father."
 );
-            mapManager.AddComputerPanel(message, lines);
+            mapManager.AddComputerPanel(titles, lines);
         }
 
         public override void OnExitMapTiles(object sender, EventArgs args)

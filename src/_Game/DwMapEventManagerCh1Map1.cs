@@ -166,10 +166,10 @@ namespace _Game
             else if (entity == entityWithKeyToExitMapTiles)
             {
                 entityWithKeyToExitMapTiles = null;
-                string id = "Keycard (door code : " + passCode.ToString() + ")";
+                string desc = "Keycard (door code : " + passCode.ToString() + ")";
                 string textureName = "ui_icon_keycard";
-                player.ItemCarrierComponentLookup.Add("Ch1Map1_keycard", "Keycard", id, textureName);
-                mapManager.OnPlayerReceivedItem(textureName, id);
+                player.ItemCarrierComponentLookup.Add("Ch1Map1_keycard", "Keycard", desc, textureName);
+                mapManager.OnPlayerReceivedItem(textureName, desc);
                 entityGuard.Flags.Set(EntityFlag.IGNORE_PLAYER, true);
                 canHaveConversationGuard_4 = true;
                 RemoveEntityFromInteractionManager(entity);
@@ -442,7 +442,7 @@ namespace _Game
         public void OnExamineCorpse(object sender, EventArgs args)
         {
             mapManager.AddDeadBodyPanel("This man is dead... what on earth is going on?");
-            RemoveEventEventOnEnteredTile(examineCorpseEventName);
+            RemoveEventOnEnteredTile(examineCorpseEventName);
         }
 
         public override void OnExitMapTiles(object sender, EventArgs args)

@@ -22,7 +22,7 @@ namespace _Game
 		Entity entityCorpseWithKeyToGuardOffice = null;
 		Entity entityCorpseWithKeyToSecurityCheckpoint = null;
 		Entity entityPrisonerInfected = null;
-		Entity entitystealthKill = null;
+		Entity entityStealthKill = null;
 		Entity entityZombieWithKeyToKitchen = null;
 		
 		Entity entityGuardInjured = null;
@@ -59,26 +59,26 @@ namespace _Game
 			
 		    passCode = UIKeyPadPanel.GetRandomPasscode();
 			
-			List<Point> collisionRectangle = new List<Point>();
+			List<Point> eventTiles = new List<Point>();
 					
-			collisionRectangle.Clear();
-			collisionRectangle.Add(Temp.Point(2, 1));
-			collisionRectangle.Add(Temp.Point(2, 2));
-			AddEventOnEnteredTile("tv1", "WATCH TV", OnWatchTv1, collisionRectangle);
+			eventTiles.Clear();
+			eventTiles.Add(Temp.Point(2, 1));
+			eventTiles.Add(Temp.Point(2, 2));
+			AddEventOnEnteredTile("tv1", "WATCH TV", OnWatchTv1, eventTiles);
 						
-			collisionRectangle.Clear();
-			collisionRectangle.Add(Temp.Point(22, 26));
-			collisionRectangle.Add(Temp.Point(23, 26));
-			AddEventOnEnteredTile("tv2", "WATCH TV", OnWatchTv2, collisionRectangle);
+			eventTiles.Clear();
+			eventTiles.Add(Temp.Point(22, 26));
+			eventTiles.Add(Temp.Point(23, 26));
+			AddEventOnEnteredTile("tv2", "WATCH TV", OnWatchTv2, eventTiles);
 			
-			collisionRectangle.Clear();
-			collisionRectangle.Add(Temp.Point(27, 28));
-			AddEventOnEnteredTile("computer", "USE COMPUTER", OnUseComputer, collisionRectangle);
+			eventTiles.Clear();
+			eventTiles.Add(Temp.Point(27, 28));
+			AddEventOnEnteredTile("computer", "USE COMPUTER", OnUseComputer, eventTiles);
 			
-			collisionRectangle.Clear();
-			collisionRectangle.Add(Temp.Point(29, 29));
-			collisionRectangle.Add(Temp.Point(29, 30));
-			AddEventOnEnteredTile(EventNameUnlockCells, "UNLOCK CELLS", OnUnlockCells, collisionRectangle);
+			eventTiles.Clear();
+			eventTiles.Add(Temp.Point(29, 29));
+			eventTiles.Add(Temp.Point(29, 30));
+			AddEventOnEnteredTile(EventNameUnlockCells, "UNLOCK CELLS", OnUnlockCells, eventTiles);
 			
 			exitTiles.Add(new Point(19, 1)); // Chapter 1, map 3
 			exitTiles.Add(new Point(20, 1));
@@ -154,9 +154,9 @@ namespace _Game
 			// Lock the steel cell doors until fire alarm rings
 			UnlockCellDoors(false);
 			
-			entitystealthKill = GameBase.ptr.EntityManagerContainer.FromKey("stealthKill");
-			entitystealthKill.Flags.Set(EntityFlag.Ally, false);
-			entitystealthKill.Flags.Set(EntityFlag.Interactive);
+			entityStealthKill = GameBase.ptr.EntityManagerContainer.FromKey("stealthKill");
+			entityStealthKill.Flags.Set(EntityFlag.Ally, false);
+			entityStealthKill.Flags.Set(EntityFlag.Interactive);
 			
 			entityZombieWithKeyToKitchen = GameBase.ptr.EntityManagerContainer.FromKey("ZombieWithKeyToKitchen");
 			entityZombieWithKeyToKitchen.Flags.Set(EntityFlag.Interactive);
@@ -256,11 +256,11 @@ namespace _Game
 				RemoveEntityFromInteractionManager(entity);
 				return;
 			}
-			if(entity == entitystealthKill)
+			if(entity == entityStealthKill)
 			{
 				string desc = "Key to common room";
 				player.ItemCarrierComponentLookup.Add("CommonRoomKey", "Key", desc, "ui_icon_key");
-				entitystealthKill = null;
+				entityStealthKill = null;
 
 				entityDoorCommonRoom.Flags.Set(EntityFlag.Lock);
 				mapManager.OnPlayerReceivedKey(desc);
@@ -541,7 +541,7 @@ namespace _Game
 		
 		public void OnUnlockCells(object sender, EventArgs args)
 		{
-			RemoveEventEventOnEnteredTile(EventNameUnlockCells);
+			RemoveEventOnEnteredTile(EventNameUnlockCells);
 			
 			UnlockCellDoors(true);		
 			GameBase.ptr.AudioManager.PlaySound("fire_alarm_with_fade_out");

@@ -314,7 +314,7 @@ namespace _Game
 				break;
 				
 			case conversationDoctorStages.WaitingAtGuardOfficeDoor:
-				if (GameBase.ptr.EntityManagerContainer[6].Count == 0)
+				if (GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Enemy].Count == 0)
 				{
 					conversation.Clear ();
 					conversation.Add (player, "It's safe now.");

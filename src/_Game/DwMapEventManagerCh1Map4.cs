@@ -121,8 +121,8 @@ namespace _Game
             // Countdown panel
             countdownPanel = new _Core.UICountdown( "ui_panel_countdown", new Vector2( _Core.Resolution.SafeAreaXOffset, _Core.Resolution.SafeAreaYOffset + 90 ), countdownTime );
 
-            _Core.Entity entityV2 = _Core.GameBase.ptr.EntityManagerContainer.FromKey( "prop_tank_turret" );
-            Vector2 smokePosition = entityV2.Position + _Core.SpatialHelper.Rotated( _Core.Temp.Vector2( 192, 117 ), Vector2.Zero, entityV2.Rotation + entityV2.DrawRotationOffset ) - _Core.SpatialHelper.Rotated( entityV2.Origin, Vector2.Zero, entityV2.Rotation + entityV2.DrawRotationOffset );
+            _Core.Entity entityTankTurret = _Core.GameBase.ptr.EntityManagerContainer.FromKey( "prop_tank_turret" );
+            Vector2 smokePosition = entityTankTurret.Position + _Core.SpatialHelper.Rotated( _Core.Temp.Vector2( 192, 117 ), Vector2.Zero, entityTankTurret.Rotation + entityTankTurret.DrawRotationOffset ) - _Core.SpatialHelper.Rotated( entityTankTurret.Origin, Vector2.Zero, entityTankTurret.Rotation + entityTankTurret.DrawRotationOffset );
             map.particleEmitterManager.Add( new EventHandler( _Core.EntityFactory.CreateSmokeParticle ), new _Core.SmokeParticleEventArgs( smokePosition, 500, 6000, 1f, 6f ), 25, 100, -1 );
 
             missionTextTitle = "Escape before the airstrike";
@@ -183,14 +183,14 @@ namespace _Game
             {
                 entityDoctor = null;
 
-                RemoveEventEventOnEnteredTile( EventNameDoctorEscape );
+                RemoveEventOnEnteredTile( EventNameDoctorEscape );
                 UpdateMissionTextInventory();
             }
             else if( entityGuard == entity )
             {
                 entityGuard = null;
 
-                RemoveEventEventOnEnteredTile( EventNameGuardEscape );
+                RemoveEventOnEnteredTile( EventNameGuardEscape );
                 UpdateMissionTextInventory();
             }
 

@@ -9,7 +9,7 @@ namespace _Game
     public class DwMapEventManagerCh2Map1 : MapEventManager
     {
         // ambient lighting
-        private float DarkNessYPos;
+        private float darknessYPos;
         private float darknessYPosMultiplier;
         private bool triggeredVo;
         private bool triggerSirenHelp = GameBase.ptr.Tutorial;
@@ -34,19 +34,18 @@ namespace _Game
             // use the last weapon in the player's inventory.
             EquipPlayerInventory();
             player.WeaponsComponentLookup.ChangeWeaponByIndex(player.WeaponsComponentLookup.NumWeapons() - 1);
-            var panel = GameBase.ptr.MapManager.weaponPanel;
-            panel.OnChangeWeapon(0); // no slide
+            GameBase.ptr.MapManager.weaponPanel.OnChangeWeapon(0); // no slide
         }
 
         private void UpdateMapDarknessLevel()
         {
-            if (player.Position.Y <= DarkNessYPos)
+            if (player.Position.Y <= darknessYPos)
             {
                 map.DarknessLevel = 1.0f;
             }
             else
             {
-                float height = player.Position.Y - DarkNessYPos;
+                float height = player.Position.Y - darknessYPos;
 
                 // 1 is dark, 0 is light.
                 map.DarknessLevel = 1.0f - (height * darknessYPosMultiplier);
@@ -122,8 +121,8 @@ namespace _Game
                     map.ActivateLightMask();
 
                     map.DarknessLevel = 0.0f;
-                    DarkNessYPos = Map.MapTileSize * (map.NumTilesY - 25);
-                    float size = (Map.MapTileSize*map.NumTilesY) - DarkNessYPos;
+                    darknessYPos = Map.MapTileSize * (map.NumTilesY - 25);
+                    float size = (Map.MapTileSize*map.NumTilesY) - darknessYPos;
                     darknessYPosMultiplier = 1.0f / size;
                 }
                 else

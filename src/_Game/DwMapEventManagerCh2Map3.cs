@@ -5,15 +5,15 @@ namespace _Game
 {
     public class DwMapEventManagerCh2Map3 : MapEventManager
     {
-        private float DarkNessYPos = 0;               // The Y position at which the lighting layer starts to disappear and show the world behind it.
+        private float darknessYPos = 0;               // The Y position at which the lighting layer starts to disappear and show the world behind it.
         private float darknessYPosMultiplier = 0;
         public DwMapEventManagerCh2Map3(Map _map, Chapter _chapter) : base(_map, _chapter)
         {
             map.ActivateLightMask();
             map.DarknessLevel = 0;
 
-            DarkNessYPos = (Map.MapTileSize * 15);
-            darknessYPosMultiplier = 1.0f / DarkNessYPos;
+            darknessYPos = (Map.MapTileSize * 15);
+            darknessYPosMultiplier = 1.0f / darknessYPos;
 
             SpatialHelper.RectangleAsPoints(new Rectangle(4, 2, 4, 4), exitTiles);
 
@@ -46,13 +46,13 @@ namespace _Game
 
         private void UpdateMapDarknessLevel()
         {
-            if (player.Position.Y >= DarkNessYPos)
+            if (player.Position.Y >= darknessYPos)
             {
                 map.DarknessLevel = 1;
             }
             else
             {
-                float diff = DarkNessYPos - player.Position.Y;
+                float diff = darknessYPos - player.Position.Y;
                 map.DarknessLevel = 1 - (diff * darknessYPosMultiplier);
             }
         }

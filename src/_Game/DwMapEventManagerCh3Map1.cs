@@ -137,13 +137,13 @@ namespace _Game
             {
                 entityCorpseHospitalWingEntranceHospitalEntranceKey = null;
 
-                var keyToAmbulanceEntrance = "Key to ambulance entrance";
-                player.ItemCarrierComponentLookup.Add(KeyToAmbulanceEntrance, "Key", keyToAmbulanceEntrance, "ui_icon_key");
+                var keyToAmbulanceEntranceText = "Key to ambulance entrance";
+                player.ItemCarrierComponentLookup.Add(KeyToAmbulanceEntrance, "Key", keyToAmbulanceEntranceText, "ui_icon_key");
 
                 // unlock the door
                 entityDoorAmbulanceEntrance.Flags.Set(EntityFlag.MapPassable, true);
 
-                mapManager.OnPlayerReceivedKey(keyToAmbulanceEntrance);
+                mapManager.OnPlayerReceivedKey(keyToAmbulanceEntranceText);
 
                 RemoveEntityFromInteractionManager(entity);
                 return;

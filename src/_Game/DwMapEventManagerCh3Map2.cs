@@ -183,11 +183,11 @@ namespace _Game
             if (!player.ItemCarrierComponentLookup.ContainsKey(KeyToMapExit) && 
                 ReferenceEquals(this.entityZombieWithExitKey, entity))
             {
-                string keyToMapExit = "Key to second floor";
+                string keyToMapExitText = "Key to second floor";
 
-                player.ItemCarrierComponentLookup.Add(KeyToMapExit, "Key", keyToMapExit, "ui_icon_key");
+                player.ItemCarrierComponentLookup.Add(KeyToMapExit, "Key", keyToMapExitText, "ui_icon_key");
                 this.entityDoorExit.Flags.Set(EntityFlag.OpenByKeyPad, true);
-                this.mapManager.OnPlayerReceivedKey(keyToMapExit);
+                this.mapManager.OnPlayerReceivedKey(keyToMapExitText);
                 this.missionTextTitle = "Go to next floor";
                 this.missionTextInventory = missionTextTitle;
                 this.entityZombieWithExitKey = null;

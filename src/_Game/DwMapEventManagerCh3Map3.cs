@@ -85,10 +85,10 @@ namespace _Game
 
 			passCode = UIKeyPadPanel.GetRandomPasscode();
 
-			List<Entity> _ally = new List<Entity>();
+			List<Entity> allies = new List<Entity>();
 
-			GameBase.ptr.EntityManagerContainer[(int)EntityManagerName.ALLIES].FromKey("allyToSave", _ally);
-			foreach(Entity ally in _ally)
+			GameBase.ptr.EntityManagerContainer[(int)EntityManagerName.ALLIES].FromKey("allyToSave", allies);
+			foreach(Entity ally in allies)
 			{
 				ally.Flags.Set(EntityFlag.INVULNERABLE, true);
                 ally.Flags.Set(EntityFlag.NO_CONVERT, true);
@@ -273,7 +273,7 @@ namespace _Game
             List<string> text = new List<string>();
             text.Add("The boxes are full of little potted green and red herbs.\n\nWhat on earth are they all for?");
             mapManager.AddInformationPanel("textures/panels/ui_blank_panel_very_large", headers, text);
-            RemoveEventEventOnEnteredTile(examineBoxesEventName);
+            RemoveEventOnEnteredTile(examineBoxesEventName);
         }
         public override void Update(GameTime gameTime)
         {

@@ -337,25 +337,25 @@ namespace _Game
 
 		public void OnExamineBedRickGrimes(object sender, EventArgs args)
 		{
-			List<string> lines25 = new List<string>();
-			lines25.Add(string.Empty);
+			List<string> titles = new List<string>();
+			titles.Add(string.Empty);
 
-			List<string> lines35 = new List<string>();
-			lines35.Add("To whoever finds this note. I don't know what is happening in this hospital.\n\nI was in a coma and when I awoke the hospital was full of the dead.\n\nI'm going to try and get back to my house to look for my family.\n\nBut first I need to stop this bleeding. Rick.");
+			List<string> texts = new List<string>();
+			texts.Add("To whoever finds this note. I don't know what is happening in this hospital.\n\nI was in a coma and when I awoke the hospital was full of the dead.\n\nI'm going to try and get back to my house to look for my family.\n\nBut first I need to stop this bleeding. Rick.");
 
-			mapManager.AddInformationPanel("textures/panels/ui_blank_panel_very_large", lines25, lines35);
+			mapManager.AddInformationPanel("textures/panels/ui_blank_panel_very_large", titles, texts);
 			GameBase.ptr.AudioManager.PlayVoice("vo_player_Dw1_looks_like_he_wont_be_walking_with_the_dead");
 		}
 
 		public void OnExamineBedJoseph(object sender, EventArgs args)
 		{
-			List<string> lines25 = new List<string>();
-			lines25.Add(string.Empty);
+			List<string> titles = new List<string>();
+			titles.Add(string.Empty);
 
-			List<string> lines35 = new List<string>();
-			lines35.Add("I don't like Steve very much, he isn't my real dad. I just wish my mom was here to look after me but she was sent somewhere. Steve is taking me away from here soon, back to the city.\n\nJoseph Denton");
+			List<string> texts = new List<string>();
+			texts.Add("I don't like Steve very much, he isn't my real dad. I just wish my mom was here to look after me but she was sent somewhere. Steve is taking me away from here soon, back to the city.\n\nJoseph Denton");
 
-			mapManager.AddInformationPanel("textures/panels/ui_blank_panel_very_large", lines25, lines35);
+			mapManager.AddInformationPanel("textures/panels/ui_blank_panel_very_large", titles, texts);
 		}
 
 		public override void Update(GameTime gameTime)

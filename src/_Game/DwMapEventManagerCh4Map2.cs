@@ -69,7 +69,7 @@ namespace _Game
 			entityDoorOffices.Flags.Set(EntityFlag.Locked, false);
 			entityDoorOffices.Description	= "OFFICES";
 
-			((List<EntityManager>)GameBase.ptr.EntityManagerContainer)[5].FromKey("door_bars_medium", entityDoorCells);
+			GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.DOOR].FromKey("door_bars_medium", entityDoorCells);
 			foreach (Entity entity in entityDoorCells)
 			{
 				entity.Description	= "CELL";
@@ -168,7 +168,7 @@ namespace _Game
 			listTilePositions.Add(new Point(56, 23));
 			map.MapToWorld(listTilePositions, listWorldPositions, true);
 			List<Entity> entities = new List<Entity>();
-			((List<EntityManager>)GameBase.ptr.EntityManagerContainer)[6].FromKey("zombiePatrol_route_1", entities);
+			GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Enemy].FromKey("zombiePatrol_route_1", entities);
 			foreach (Entity entity in entities)
 			{
 				entity.Speed = entity.VariantsDB.GetFloat(VariantCommonNames.SpeedSlow);
@@ -189,7 +189,7 @@ namespace _Game
 			listTilePositions.Add(new Point(69, 22));
 			map.MapToWorld(listTilePositions, listWorldPositions, true);
 			entities.Clear();
-			((List<EntityManager>)GameBase.ptr.EntityManagerContainer)[6].FromKey("zombiePatrol_route_2", entities);
+			GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Enemy].FromKey("zombiePatrol_route_2", entities);
 			foreach (Entity entity in entities)
 			{
 				entity.Speed = entity.VariantsDB.GetFloat(VariantCommonNames.SpeedSlow);
@@ -198,7 +198,7 @@ namespace _Game
 			}	
 
 			// Setup allied survivor
-			((List<EntityManager>)GameBase.ptr.EntityManagerContainer)[7].FromKey("allyToSave", entityAlliesToSave);
+			GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Ally].FromKey("allyToSave", entityAlliesToSave);
 			foreach (Entity entity in entityAlliesToSave)
 			{
 				entity.Flags.Set(EntityFlag.ConversationListener, true);
@@ -215,7 +215,7 @@ namespace _Game
 			}
 
 			// Allies staying put
-			((List<EntityManager>)GameBase.ptr.EntityManagerContainer)[7].FromKey("allyStayingPut", entityAlliesStayingPut);
+			GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Ally].FromKey("allyStayingPut", entityAlliesStayingPut);
 			foreach (Entity entity in entityAlliesStayingPut)
 			{
 				entity.Flags.Set(EntityFlag.ConversationListener, true);
@@ -414,7 +414,7 @@ namespace _Game
 				conversation.Add(entity, "Thanks. You might find this useful, it's the access code for the police station");
 				conversation.Add(entity, "I work as a cleaner there. There may be more survivors...");
 
-				conversation.Start(entity, OnSpokenToNurse, OnSpokenToNurse);
+				conversation.Start(entity, OnSpokenToKeyCardHolder, OnSpokenToKeyCardHolder);
 
 				// Change ally's AI
 				entity.Flags.Set(EntityFlag.ConversationListener, false);
@@ -549,7 +549,7 @@ namespace _Game
 			mapManager.AddDeadBodyPanel("There's a note on the body:\n\n\"I am dying...\n\nDear sister Emily, I will spend my last moments praying that you have managed to escape this nightmare...Aimee\"");
 		}		
 
-		void OnSpokenToNurse(object sender, EventArgs e)
+		void OnSpokenToKeyCardHolder(object sender, EventArgs e)
 		{
 			string description			= "KEYCARD (passcode : " + passCode + ")";
 			player.ItemCarrierComponentLookup.Add( PoliceStationKeyCard, "Keycard", description, "ui_icon_keycard" );
@@ -579,7 +579,7 @@ namespace _Game
 			missionTextInventory	= missionTextTitle;
 
 			// Remove event
-			RemoveEventEventOnEnteredTile( EventNameUnlockCells );
+			RemoveEventOnEnteredTile( EventNameUnlockCells );
 
 			// Unlock the cells
 			foreach (Entity entity in entityDoorCells)

@@ -39,8 +39,8 @@ namespace _Game
 			missionTextTitle = "Speak to the pilot";
 			missionTextInventory = missionTextTitle;
 
-			base.PanCameraToPosition(new Vector2((map.NumTilesX - 1) * (float)Map.MapTileSize, 
-				(map.NumTilesY / 2) * (float)Map.MapTileSize));
+			base.PanCameraToPosition(new Vector2((map.NumTilesX - 1) * Map.MapTileSize, 
+				(map.NumTilesY / 2) * Map.MapTileSize));
 			entityPilot = GameBase.ptr.EntityManagerContainer.FromKey("entityPilot");
 			entityPilot.Flags.Set(EntityFlag.Visible, true);
 			entityPilot.Flags.Set(EntityFlag.Input, true);
@@ -61,7 +61,7 @@ namespace _Game
 			entityDoctor.Flags.Set(EntityFlag.Input, true);
 			entityDoctor.Description = "MEDIC";
 
-			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[7]) {
+			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Ally]) {
 				if (entity != entityPilot && entity != entityArmyCommander) {
 					entity.Flags.Set(EntityFlag.Visible, true);
 					entity.Flags.Set(EntityFlag.AI, true);
@@ -207,7 +207,7 @@ namespace _Game
 			timeZombieSpawn = new TimerRandom(100, 1000);
 			conversationStage = ConversationArmyCommander.Max;
 
-			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[7]) {
+			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Ally]) {
 				entity.Flags.Set(EntityFlag.Visible, false);
 				entity.Flags.Set(EntityFlag.AI, true);
 			}
@@ -229,7 +229,7 @@ namespace _Game
 			conversationStage = ConversationArmyCommander.NothingLeftToSay;
 			entityVisualIndicator.State.deleteMe(true);
 			entityVisualIndicator = null;
-			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[7]) {
+			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Ally]) {
 				entity.Flags.Set(EntityFlag.Visible, true);
 				entity.Flags.Set(EntityFlag.AI, true);
 				entity.Flags.Set(EntityFlag.Input, false);
@@ -283,7 +283,7 @@ namespace _Game
 				entityArmyCommander = null;
 			}
 
-			if (_entity.IsEnemy() && numZombiesToSpawn < 1 && GameBase.ptr.EntityManagerContainer[6].Count == 0) {
+			if (_entity.IsEnemy() && numZombiesToSpawn < 1 && GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Enemy].Count == 0) {
 				entityArmyCommander.Flags.Set(EntityFlag.Visible, true);
 				entityArmyCommander.Flags.Set(EntityFlag.Input, true);
 				conversationStage = ConversationArmyCommander.AfterZombieAttack; 
@@ -317,7 +317,7 @@ namespace _Game
 			base.Update(gameTime);
 
 			if (timeZombieSpawn != null && timeZombieSpawn.Update(gameTime)) {
-				if (GameBase.ptr.EntityManagerContainer[6].Count < 100) { 		
+				if (GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Enemy].Count < 100) { 		
 					EntityFactory.CreateZombie(Temp.Point(1, 5 + GameBase.ptr.Rand.GetInt(map.NumTilesY - 5)), 7);
 					numZombiesToSpawn--;
 					if (numZombiesToSpawn < 1) {

@@ -17,7 +17,7 @@ namespace _Game
         private TimerRandom timeZombieSpawn;
         private int numZombiesToSpawn;
 
-        private float DarkNessYPos;
+        private float darknessYPos;
         private float darknessYPosMultiplier;
         private Entity entitySurvivorVaccinated;
         private bool triggeredVo;
@@ -28,8 +28,8 @@ namespace _Game
             map.ActivateLightMask();
 
             map.DarknessLevel = 0.0f;
-            DarkNessYPos = Map.MapTileSize * (map.NumTilesY - 25);
-            float size = (Map.MapTileSize*map.NumTilesY) - DarkNessYPos;
+            darknessYPos = Map.MapTileSize * (map.NumTilesY - 25);
+            float size = (Map.MapTileSize*map.NumTilesY) - darknessYPos;
             darknessYPosMultiplier = 1.0f / size;
 
             missionTextTitle = "Get to the end of subway";
@@ -69,7 +69,7 @@ namespace _Game
             // apply to the subway station and not the start. It's
             // a bit of a cheat, but qickest way I could think of to
             // achieve this.
-            if (player.Position.Y <= DarkNessYPos)
+            if (player.Position.Y <= darknessYPos)
             {
                 map.DarknessLevel = 1.0f;
 
@@ -81,7 +81,7 @@ namespace _Game
             }
             else
             {
-                float height = player.Position.Y - DarkNessYPos;
+                float height = player.Position.Y - darknessYPos;
                 
                 // 1 is dark, 0 is light.
                 map.DarknessLevel = 1.0f - (height * darknessYPosMultiplier);

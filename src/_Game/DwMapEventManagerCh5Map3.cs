@@ -32,7 +32,7 @@ namespace _Game
 			missionTextInventory = missionTextTitle;
 
 			// police survivors
-			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[7])
+			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Ally])
 			{
 				if (entity.Name.Contains("policeSurvivor") == true)
 				{
@@ -46,7 +46,7 @@ namespace _Game
 			}
 
 			// attackers
-			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[6])
+			foreach (Entity entity in GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Enemy])
 			{
 				if (entity.Name.Contains("zombiePoliceSurvivorAttacker") == true)
 				{
@@ -62,7 +62,7 @@ namespace _Game
 			entityInfected.AwarenessComponentLookup.TimeUntilChangeIntoZombie = 20000;
 
 			// scenery survivors
-			GameBase.ptr.EntityManagerContainer[7].FromKey("entitySurvivor", entitySurvivors);
+			GameBase.ptr.EntityManagerContainer[EntityManagerContainer.EntityManagerType.Ally].FromKey("entitySurvivor", entitySurvivors);
 			foreach (Entity entity in entitySurvivors)
 			{
 				entity.Flags.Set(EntityFlag.AI_FaceRandomDirection, true);

@@ -11,7 +11,7 @@ namespace _Game
 
         Entity entityDoorExit;
         Entity entityzombieWithExitKey;
-        private float DarkNessYPos = 0;               // The Y position at which the lighting layer starts to disappear and show the world behind it.
+        private float darknessYPos = 0;               // The Y position at which the lighting layer starts to disappear and show the world behind it.
         private float darknessYPosMultiplier = 0;
 
         private List<Entity> entityZombiePatrol = new List<Entity>();
@@ -21,8 +21,8 @@ namespace _Game
             map.ActivateLightMask();
             map.DarknessLevel = 0;
 
-            DarkNessYPos = (Map.MapTileSize * 20);
-            darknessYPosMultiplier = 1.0f / DarkNessYPos;
+            darknessYPos = (Map.MapTileSize * 20);
+            darknessYPosMultiplier = 1.0f / darknessYPos;
 
 
             missionTextTitle = "Continue along the subway track";
@@ -53,13 +53,13 @@ namespace _Game
 
         private void UpdateMapDarknessLevel()
         {
-            if (player.Position.Y >= DarkNessYPos)
+            if (player.Position.Y >= darknessYPos)
             {
                 map.DarknessLevel = 1;
             }
             else
             {
-                float diff = DarkNessYPos - player.Position.Y;
+                float diff = darknessYPos - player.Position.Y;
                 map.DarknessLevel = 1 - (diff * darknessYPosMultiplier);
             }
         }
@@ -89,9 +89,9 @@ namespace _Game
                 entityzombieWithExitKey = null;
 
                 entityDoorExit.Flags.Set(EntityFlag.Locked, true);
-                string pickupTextIcon = "Key to street level";
-                player.ItemCarrierComponentLookup.Add(KeyToExitMap, "Key", pickupTextIcon, "ui_icon_key");
-                mapManager.OnPlayerReceivedKey(pickupTextIcon);
+                string description = "Key to street level";
+                player.ItemCarrierComponentLookup.Add(KeyToExitMap, "Key", description, "ui_icon_key");
+                mapManager.OnPlayerReceivedKey(description);
 
                 RemoveEntityFromInteractionManager(entity);
 

@@ -71,10 +71,10 @@ namespace _Game {
 		public override void OnInteract(Entity entity) {
 			if (entityWithExitMapKeyCard == entity) {
 				// Get the keycard and give to player
-				string itemName = $"KEYCARD (passcode : {passCode})";
+				string itemDescription = $"KEYCARD (passcode : {passCode})";
 				string spriteName = "ui_icon_keycard";
-				player.ItemCarrierComponentLookup.Add(itemNameExitKeyCard, "Keycard", itemName, spriteName);
-				mapManager.OnPlayerReceivedItem(spriteName, itemName);
+				player.ItemCarrierComponentLookup.Add(itemNameExitKeyCard, "Keycard", itemDescription, spriteName);
+				mapManager.OnPlayerReceivedItem(spriteName, itemDescription);
 				entityWithExitMapKeyCard = null;
 				RemoveEntityFromInteractionManager(entity);
 				mapManager.AddDeadBodyPanel("Looks like this guy was part of the missing patrol. I guess we are heading in the right direction.\n\nI can use his keycard to get into the warehouse.");
@@ -91,10 +91,10 @@ namespace _Game {
 			}
 			else if (entityWithDoorToOffice == entity) {
 				// Find the key to open the office door
-				string itemName = "Key to Office";
-				player.ItemCarrierComponentLookup.Add(KeyToOffice, "Key", itemName, "ui_icon_key");
+				string itemDescription = "Key to Office";
+				player.ItemCarrierComponentLookup.Add(KeyToOffice, "Key", itemDescription, "ui_icon_key");
 				entityDoorOffice.Flags.Set(EntityFlag.CanInteractWithButton, true);
-				mapManager.OnPlayerReceivedKey(itemName);
+				mapManager.OnPlayerReceivedKey(itemDescription);
 				entityWithDoorToOffice = null;
 				RemoveEntityFromInteractionManager(entity);
 				return;

@@ -49,10 +49,10 @@ namespace _Game
 		{
 			GameBase.ptr.AudioManager.PlayVoice("vo_player_Dw1_he_looks_like_a_slimey_character");
 
-			string line4 = "\n\nIt looks like this man tried to hide inside a box!\n\n What kind of slippery character would try to do something like that?";
-			mapManager.AddDeadBodyPanel(line4);
+			string text = "\n\nIt looks like this man tried to hide inside a box!\n\n What kind of slippery character would try to do something like that?";
+			mapManager.AddDeadBodyPanel(text);
 
-			RemoveEventEventOnEnteredTile("examine_snake");
+			RemoveEventOnEnteredTile("examine_snake");
 		}
 
 		public void OnWatchTv1(object sender, EventArgs args)

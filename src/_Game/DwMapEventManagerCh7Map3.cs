@@ -97,20 +97,20 @@ namespace _Game
 		{
 			if(entityWithKeyToLectureTheatres == entity)
 			{
-				string s = "Key to lecture theatres";
-				player.ItemCarrierComponentLookup.Add(keyNameLectureTheatres, "Key", s, "ui_icon_key");
+				string description = "Key to lecture theatres";
+				player.ItemCarrierComponentLookup.Add(keyNameLectureTheatres, "Key", description, "ui_icon_key");
 				entityDoorLectureTheatre1.Flags.Set(EntityFlag.Visible, true);
 				entityDoorLectureTheatre2.Flags.Set(EntityFlag.Visible, true);
-				mapManager.OnPlayerReceivedKey(s);
+				mapManager.OnPlayerReceivedKey(description);
 				RemoveEntityFromInteractionManager(entity);
 				entityWithKeyToLectureTheatres = null;
 			}
 			else if(entityWithKeyToGeneratorRoom == entity)
 			{
-				string ss = "Key to generator room";
-				player.ItemCarrierComponentLookup.Add(keyNameGeneratorRoom, "Key", ss, "ui_icon_key");
+				string description = "Key to generator room";
+				player.ItemCarrierComponentLookup.Add(keyNameGeneratorRoom, "Key", description, "ui_icon_key");
 				entityDoorGeneratorRoom.Flags.Set(EntityFlag.Visible, true);
-				mapManager.OnPlayerReceivedKey(ss);
+				mapManager.OnPlayerReceivedKey(description);
 				RemoveEntityFromInteractionManager(entity);
 				entityWithKeyToGeneratorRoom = null;
 			}
@@ -198,7 +198,7 @@ namespace _Game
 
 		public void OnActivateGenerator(object sender, EventArgs args)
 		{
-			base.RemoveEventEventOnEnteredTile("generator");
+			base.RemoveEventOnEnteredTile("generator");
 			entityDoorExit.Flags.Set(EntityFlag.Visible, true);
 			missionTextTitle = "Exit teaching block";
 			missionTextInventory = missionTextTitle;

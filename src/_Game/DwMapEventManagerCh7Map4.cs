@@ -225,10 +225,10 @@ namespace _Game
       List<String> lines = new List<string>();
       lines.Add("placeholder");
 
-      List<String> passwordHints = new List<string>();
-      passwordHints.Add("");
+      List<String> textures = new List<string>();
+      textures.Add("");
 
-      mapManager.AddInformationPanel(passwordHints, lines);
+      mapManager.AddInformationPanel(textures, lines);
     }
 
     public override void Update(GameTime gameTime)

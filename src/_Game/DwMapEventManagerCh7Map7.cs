@@ -9,7 +9,7 @@ namespace _Game {
 		private TimerRandom timeZombieSpawn;
 		private List<Point> spawnTiles = new List<Point>();
 		private Entity entitySon;
-		private bool playEndingmusic;
+		private bool playEndingMusic;
 
 		public DwMapEventManagerCh7Map7(Map _map, Chapter _chapter) : base(_map, _chapter) {
 			missionTextTitle = "Get to the chopper!";
@@ -29,7 +29,7 @@ namespace _Game {
 			spawnTiles.Add(new Point(100, 16));
 			spawnTiles.Add(new Point(100, 20));
 			spawnTiles.Add(new Point(100, 23));
-			// Funerick
+			// Son
 			entitySon = base.InitSon();
 			entitySon.AIOrder = AIOrder.Stay;
 			portraitManager.Add(entitySon);
@@ -86,7 +86,7 @@ namespace _Game {
 		}
 
 		public override string MusicName() {
-			if (playEndingmusic) {
+			if (playEndingMusic) {
 				return "Zodiac_Credits";
 			}
 			return "ZodiacCore_Combat";
@@ -128,7 +128,7 @@ namespace _Game {
 		}
 
 		private void EndCutscene() {
-			playEndingmusic = true;
+			playEndingMusic = true;
 			if (entityCutsceneButton != null) {
 				EndGame();
 				return;

@@ -60,17 +60,17 @@ namespace _Game
 
         public void OnUseComputer1(object sender, System.EventArgs args)
         {
-            List<string> levelZeroPicturePaths = new List<string>();
+            List<string> titles = new List<string>();
 
-            levelZeroPicturePaths.Add(string.Empty);
-            levelZeroPicturePaths.Add(string.Empty);
+            titles.Add(string.Empty);
+            titles.Add(string.Empty);
 
-            List<string> levelZeroText = new List<string>();
+            List<string> pages = new List<string>();
 
-            levelZeroText.Add("Psychiatrist case notes 1\n\nName : Dw1 Denton\nDescription : Caucasian female, aged 28 years.\nJoint American/British citizenship.\nCrime : homicide\nTrial verdict : death penalty by lethal injection");
-            levelZeroText.Add("Summary\n\nMs Denton is a complex personality with borderline sociopathic tendencies and anger-management issues. A former alcoholic, Ms Denton murdered her partner as she claimed he was mistreating her son (although this was not proven in court). Her son has since been placed in the custody of his biological father.");
+            pages.Add("Psychiatrist case notes 1\n\nName : Dw1 Denton\nDescription : Caucasian female, aged 28 years.\nJoint American/British citizenship.\nCrime : homicide\nTrial verdict : death penalty by lethal injection");
+            pages.Add("Summary\n\nMs Denton is a complex personality with borderline sociopathic tendencies and anger-management issues. A former alcoholic, Ms Denton murdered her partner as she claimed he was mistreating her son (although this was not proven in court). Her son has since been placed in the custody of his biological father.");
 
-            mapManager.AddComputerPanel(levelZeroPicturePaths, levelZeroText);
+            mapManager.AddComputerPanel(titles, pages);
         }
 
         public override void OnExitMapTiles(object sender, System.EventArgs args)
