@@ -188,7 +188,7 @@ namespace DeadWar.Tests
             At(8, 22);                                                // vaccine
             Assert.Equal(1, Count("item_vaccine"));
             KillAll();
-            Entity first = fixture.Key("entitySurvivor");
+            fixture.Key("entitySurvivor");
             Stand(9, 17); fixture.Press(Keys.V);
             Assert.Equal(0, Count("item_vaccine"));
             int waited = 0;

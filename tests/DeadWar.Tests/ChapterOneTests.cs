@@ -226,7 +226,7 @@ namespace DeadWar.Tests
             fixture.PressAThrough();
             Assert.True(inventory.ContainsKey("item_flashlight"));
             Assert.False(fixture.Key("DoorGuardArea").IsDoorClosed());
-            foreach (Entity enemy in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
+            foreach (Entity enemy in new List<Entity>(GameBase.ptr.EntityManagerContainer[(int)EntityManagerType.ENEMY]))
             {
                 fixture.Shoot(enemy);
             }

@@ -86,7 +86,7 @@ namespace DeadWar.Tests
             Assert.Equal(5, List(6).Count(z => z.IsAlive()));
             KillAll(5, 10);
             Stand(20, 16); Stand(45, 19); Stand(50, 24);
-            fixture.WaitFor(() => Vector2.Distance(son.Position, Map.Player.Position) < 3 * 32, 1500);  // he follows
+            fixture.WaitFor(() => Vector2.Distance(son.Position, Map.Player.Position) < 3 * _Core.Map.MapTileSize, 1500);  // he follows
             Assert.True(son.IsAlive());
             At(53, 24);
             fixture.Frames(3);

@@ -19,11 +19,11 @@ namespace DeadWar.Tests
 
         MapManager Map { get { return fixture.Map; } }
         ItemCarrierComponent Inv { get { return Map.Player.ItemCarrierComponentLookup; } }
-        List<Entity> Squad() { return GameBase.ptr.EntityManagerContainer[7].Where(e => e.Name == "ally_squad").ToList(); }
+        List<Entity> Squad() { return GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Allies].Where(e => e.Name == "ally_squad").ToList(); }
 
         void KillAll()
         {
-            foreach (Entity z in GameBase.ptr.EntityManagerContainer[6].ToList())
+            foreach (Entity z in GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Enemies].ToList())
             {
                 if (z.IsAlive())
                 {
@@ -137,7 +137,7 @@ namespace DeadWar.Tests
             Assert.True(Inv.ContainsKey("itemNameExitKeyCard"));
             // the survivor and the squad head back to where the player came in, and are gone
             fixture.MoveTo(20, 5);
-            fixture.WaitFor(() => Squad().Count == 0 && !GameBase.ptr.EntityManagerContainer[7].Contains(survivor), 3000);
+            fixture.WaitFor(() => Squad().Count == 0 && !GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Allies].Contains(survivor), 3000);
             OpenKeypadDoor(24, 5, "Ch6Map4");
         }
 

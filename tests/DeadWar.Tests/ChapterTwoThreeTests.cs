@@ -32,7 +32,7 @@ namespace DeadWar.Tests
 
         void KillAll()
         {
-            foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
+            foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Enemies]))
             {
                 if (z.IsAlive()) fixture.Shoot(z);
             }
@@ -216,7 +216,7 @@ namespace DeadWar.Tests
             At(15, 10);
             Assert.Equal("Kill all the zombies!", fixture.Mission());
             Assert.False(fixture.Key("entityDoorOpenByZombies_0").IsDoorClosed());
-            foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
+            foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Enemies]))
             {
                 if (z.Name == "zombieHidingBehindDoor") Kill(z);
             }
@@ -239,7 +239,7 @@ namespace DeadWar.Tests
             Assert.False(fixture.Key("entityDoorMorgue").IsDoorClosed());
             Assert.Equal("Find key; policeman must survive!", fixture.Mission());
             Entity kz = fixture.Key("entityZombieWithExitKey");
-            foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
+            foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Enemies]))
             {
                 if (z.Name == "zombieInMorgue" || z == kz) Kill(z);
             }
@@ -293,7 +293,7 @@ namespace DeadWar.Tests
             Start("Ch3Map3");
             At(3, 6); A();
             List<Entity> allies = new List<Entity>();
-            GameBase.ptr.EntityManagerContainer[7].FromKey("allyToSave", allies);
+            GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Allies].FromKey("allyToSave", allies);
             Entity ally = allies.Find(a => a.PositionTile == new Point(2, 2));
             ally.AwarenessComponentLookup.IsInfected = false;
             At(2, 3); A();
@@ -309,7 +309,7 @@ namespace DeadWar.Tests
         {
             Start("Ch3Map4");
             Entity nurse = fixture.Key("entityNurse");
-            nurse.AwarenessComponentLookup.IsInfected = false;     // see report: 1 in 3 runs infect her
+            nurse.AwarenessComponentLookup.IsInfected = false;     // 1 in 3 runs infect her
             At(12, 7); A();
             Assert.True(Map.Conversation.IsRunning);
             Close();
@@ -336,7 +336,7 @@ namespace DeadWar.Tests
         public void Ch3Map4Civilians()
         {
             Start("Ch3Map4");
-            foreach (Entity e in GameBase.ptr.EntityManagerContainer[7]) e.AwarenessComponentLookup.IsInfected = false;
+            foreach (Entity e in GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Allies]) e.AwarenessComponentLookup.IsInfected = false;
             Entity civ = fixture.Key("civilian_1");
             At(3, 6); A();
             At(2, 3); A();
@@ -357,13 +357,12 @@ namespace DeadWar.Tests
             Assert.True(Map.Conversation.IsRunning);
             Close();
             Assert.Equal("Kill all zombies; pilot must survive", fixture.Mission());
-            int killed = 0;
             for (int i = 0; i < 3000 && fixture.Mission() != "speak to the pilot"; i++)
             {
                 fixture.Frames(1);
-                foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[6]))
+                foreach (Entity z in new List<Entity>(GameBase.ptr.EntityManagerContainer[EntityManagerIndex.Enemies]))
                 {
-                    if (z.IsAlive() && z.State.CanUpdate) { Kill(z); killed++; }
+                    if (z.IsAlive() && z.State.CanUpdate) { Kill(z); }
                 }
             }
             Assert.Equal("speak to the pilot", fixture.Mission());
